@@ -1,0 +1,58 @@
+using System;
+
+namespace MISAREN.DCOM.DBFile
+{
+	/// <summary>
+	/// YWDM DBF文件中用到的结构
+	/// </summary>
+	[Serializable()]
+	public class YWDMREC:Record
+	{
+        /// <summary>
+        /// YWBS is registered here, while YWDMDBF's required-column list names YWBZ.
+        /// </summary>
+        public YWDMREC()
+        {
+            AddField("YWDM");
+            AddField("YWSM");
+            AddField("YWBS");
+        }
+
+        /// <summary>
+        /// The property names and string keys must match the names registered in the constructor.
+        /// </summary>
+        public string YWDM
+        {
+            get
+            {
+                return this.GetValueAsString("YWDM");
+            }
+            set
+            {
+                this.SetValue("YWDM", value);
+            }
+        }
+        public string YWSM
+        {
+            get
+            {
+                return this.GetValueAsString("YWSM");
+            }
+            set
+            {
+                this.SetValue("YWSM", value);
+            }
+        }
+        public string YWBS
+        {
+            get
+            {
+                return this.GetValueAsString("YWBS");
+            }
+            set
+            {
+                this.SetValue("YWBS", value);
+            }
+        }
+	}
+}

@@ -26,6 +26,11 @@ namespace MISAREN.DCOM.DBFile
 			this.Length	=Length;
 			this.DecLen	=DecLen;
 		}
+
+		public FieldInfo(string Name,char Type,int Offset,byte Length,byte DecLen)
+			:this(Name,(byte)Type,Offset,Length,DecLen)
+		{
+		}
 	}
 	
 	/// <summary>

@@ -57,6 +57,22 @@ namespace MISAREN.DCOM.DBFile
         }
 
         /// <summary>
+        /// Returns the first index at or after startIndex whose SXSQLS equals lsNum, or -1.
+        /// </summary>
+        public int IndexOfRecord(int lsNum, int startIndex)
+        {
+            int recNum = RecNum;
+            for (int i = startIndex; i < recNum; i++)
+            {
+                ISTSXREC rec = (ISTSXREC)GetRecord(i, 1)[0];
+                int streamNo;
+                if (int.TryParse(rec.SXSQLS.Trim(), out streamNo) && streamNo == lsNum)
+                    return i;
+            }
+            return -1;
+        }
+
+        /// <summary>
         /// Returns the largest SXSQLS value, or -1 when the file has no records or no record holds
         /// a parseable serial.
         /// </summary>

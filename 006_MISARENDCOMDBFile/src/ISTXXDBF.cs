@@ -109,6 +109,22 @@ namespace MISAREN.DCOM.DBFile
         }
 
         /// <summary>
+        /// Returns the first index at or after startIndex whose XXSQLS equals lsNum, or -1.
+        /// </summary>
+        public int IndexOfRecord(int lsNum, int startIndex)
+        {
+            int recNum = RecNum;
+            for (int i = startIndex; i < recNum; i++)
+            {
+                ISTXXREC rec = (ISTXXREC)GetRecord(i, 1)[0];
+                int streamNo;
+                if (int.TryParse(rec.XXSQLS.Trim(), out streamNo) && streamNo == lsNum)
+                    return i;
+            }
+            return -1;
+        }
+
+        /// <summary>
         /// Returns the largest XXSQLS value over all rows, or -1 when the table is empty or no row
         /// parses.
         /// </summary>

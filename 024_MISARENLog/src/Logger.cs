@@ -12,7 +12,15 @@ namespace MISAREN.Log
         INFO = 0,
         DEBUG = 1,
         WARN = 2,
-        ERROR = 3
+        ERROR = 3,
+        // The spellings that callers across the folders use, each mapped to one of the four above.
+        Info = INFO, info = INFO, normal = INFO, Operation = INFO, INFOR = INFO, INFORM = INFO,
+        LOG_INFO = INFO, LOG_INFORMATION = INFO, LOGLEVEL_INFO = INFO, LOGLEVEL_MSG = INFO, PriorityLevel_INFO = INFO,
+        Debug = DEBUG, debug = DEBUG, LOGLEVEL_DEBUG = DEBUG,
+        Warn = WARN, warning = WARN, Warning = WARN, WARNING = WARN, notice = WARN, important = WARN,
+        LOG_WARN = WARN, LOG_WARNING = WARN, LOGLEVEL_WARN = WARN,
+        Error = ERROR, error = ERROR, FATAL = ERROR, Fatal = ERROR, FAULT = ERROR, FATAL_INFO = ERROR,
+        LOG_ERROR = ERROR, LOGLEVEL_ERROR = ERROR, PriorityLevel_ERROR = ERROR
     }
     public delegate void PublishMsgDgt(string _msg, LogLevel _logLevel);
     public class Logger : ILog
@@ -31,7 +39,7 @@ namespace MISAREN.Log
         /// </summary>
         private object flag = new object();
 
-        private string logFileFolder = Application.StartupPath + "\\Log\\";
+        private string logFileFolder = System.IO.Path.Combine(Application.StartupPath, "Log") + System.IO.Path.DirectorySeparatorChar;
         private string logFileNamePattern = LoggerFlag.LogFileNamePattern;
         public Logger()
         {

@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using System.IO;
 using ICSharpCode.SharpZipLib.Zip;
-using ICSharpCode.SharpZipLib.Checksums;
+using ICSharpCode.SharpZipLib.Checksum;
 using System.Collections;
 
 namespace MISAREN.Zip

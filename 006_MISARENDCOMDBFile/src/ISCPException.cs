@@ -1,13 +1,13 @@
 using System;
 
-namespace MISAREN.DBFFile
+namespace MISAREN.DCOM.DBFile
 {
 
 	/// <summary>
 	/// Reports file and structure errors with a category. The text passed in is kept in ErrMessage
 	/// and is not given to the base class, so Message does not carry it.
 	/// </summary>
-	public class DBFException:System.Exception
+	public class ISCPException:System.Exception
 	{
 		public enum EXCEPTIONTYPE  
 		{
@@ -22,17 +22,23 @@ namespace MISAREN.DBFFile
 			FILE_LOCKED,
 			FILE_PERMISSION_ERROR,
 			FILE_NOT_OPEN,
-			IO_ERROR
+			IO_ERROR,
+			// The spellings that callers of CheckDBF use for the same results.
+			FIELD_NOT_EXIST = FIELD_NOT_FIND,
+			FIELD_CONTENT_INVALID = FIELDVALUE_INVALID,
+			FIELD_STRUCT_INVALID = STRUCT_INVALID,
+			FILE_IO_ERROR = IO_ERROR,
+			FILE_OPEN_FAIL = FILE_NOT_OPEN
 		}
 
 		protected string errmessage;
 		protected EXCEPTIONTYPE type;
 		
-		public DBFException()
+		public ISCPException()
 		{
 		}
 
-		public DBFException(EXCEPTIONTYPE type, string message)
+		public ISCPException(EXCEPTIONTYPE type, string message)
 		{
 			this.type = type;
 			this.errmessage = message;

@@ -2,7 +2,7 @@ using System.Text;
 using System;
 using System.Runtime.InteropServices;
 
-namespace MISAREN.DBFFile
+namespace MISAREN.DCOM.DBFile
 {
     public class ConvFunc
     {

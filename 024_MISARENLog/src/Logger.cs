@@ -34,10 +34,9 @@ namespace MISAREN.Log
         private string threadParamMsg;
 
         /// <summary>
-        /// Per-instance lock object, so two Loggers built on different threads at once can both see
-        /// TheLogger as null.
+        /// Static like TheLogger, so two Loggers built on different threads at once set log4net up only once.
         /// </summary>
-        private object flag = new object();
+        private static object flag = new object();
 
         private string logFileFolder = System.IO.Path.Combine(Application.StartupPath, "Log") + System.IO.Path.DirectorySeparatorChar;
         private string logFileNamePattern = LoggerFlag.LogFileNamePattern;

@@ -13,7 +13,11 @@ namespace MISAREN.DCOM.Entity
         DONE = 4,
         CANCLED = 5,
         All = 6,
-        ERROR = 7
+        ERROR = 7,
+
+        Verifiable = FILLED,
+        Verified = CHECKED,
+        Authed = AUTHED
     }
 
     /// <summary>
@@ -29,6 +33,11 @@ namespace MISAREN.DCOM.Entity
         DONE = 4,
         CANCLED = 5,
         All = 6,
-        ERROR = 7
+        ERROR = 7,
+
+        voucherStateWaitForCheck = FILLED,
+        voucherStateWaitForAuth = CHECKED,
+        voucherStateWaitForSend = AUTHED,
+        voucherStateSearchChed = All
     }
 }

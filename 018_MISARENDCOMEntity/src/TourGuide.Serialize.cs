@@ -12,6 +12,9 @@ namespace MISAREN.DCOM.Entity
         NOT_ANNO,
         ANNO_BODY,
         ANNO_ATTACH,
+
+        ANNOUNCE_FILE_TYPE_NORMAL = ANNO_BODY,
+        ANNOUNCE_FILE_TYPE_ATTACHMENT = ANNO_ATTACH,
     }
 
     [Serializable()]
@@ -20,6 +23,14 @@ namespace MISAREN.DCOM.Entity
         UNLINK,
         LINKING,
         LINKED,
+
+        OFFLINE = UNLINK,
+        // TempBuffer ends its wait with "connection broken" when the status equals this name.
+        IN_SEND_AND_RECIEVE_DATA = UNLINK,
+        CONNECTED = LINKED,
+        CONNECT_OK = LINKED,
+        CONTENT = LINKED,
+        COMMSTATUS_DCOM = LINKED,
     }
 
     [Serializable()]
@@ -33,6 +44,13 @@ namespace MISAREN.DCOM.Entity
         SSKHXX,
         XMLSX,
         XMLXX,
+
+        DCOM_DB_ZJSX = ZJSXK,
+        DCOM_DB_ZJXX = ZJXXK,
+        DCOM_DB_FJYSX = FJYBS,
+        DCOM_DB_FJYXX = FJYQR,
+        DCOM_DB_XMLSX = XMLSX,
+        DCOM_DB_XMLXX = XMLXX,
     }
 
     [Serializable()]
@@ -42,6 +60,11 @@ namespace MISAREN.DCOM.Entity
         Announce,
         ISTUpload,
         ISTUpdateFiles,
+
+        DCOM_FILE_BIZ = BizFile,
+        DCOM_FILE_ANNOUNCE = Announce,
+        DCOM_FILE_ISTUPLOAD = ISTUpload,
+        DCOM_FILE_ISTUPDATE = ISTUpdateFiles,
     }
 
     [Serializable()]
@@ -49,6 +72,10 @@ namespace MISAREN.DCOM.Entity
     {
         CHN,
         ENG,
+
+        DSPLANGUAGE_CHN = CHN,
+        LANGUAGE_SCH = CHN,
+        Chinese = CHN,
     }
 
     [Serializable()]
@@ -57,6 +84,12 @@ namespace MISAREN.DCOM.Entity
         SUCCESS,
         FAILURE,
         INVALID_CALL,
+
+        OK = SUCCESS,
+        SYNC_DCOMMainPC_RETURN_OK = SUCCESS,
+        RS_None = FAILURE,
+        RETURNTYPE_FAIL_Not_MainPC = INVALID_CALL,
+        CANNOT_MASTER = INVALID_CALL,
     }
 
     /// <summary>
@@ -74,6 +107,28 @@ namespace MISAREN.DCOM.Entity
         ZDGD_CFG,				//交易所文件：Tra?Dep.txt
         VOUCHER_DB3,			//BS构建凭证库临时文件，存储于备份机
         XML_DB3,				//XML备份配置
-        RTGS_PROC				//RTGS清算处理
+        RTGS_PROC,				//RTGS清算处理
+
+        // Names used by the backup sync thread and by the main PC's answer for the kinds above.
+        User = USER_CFG,
+        Account = ACCOUNT_CFG,
+        RTGS = RTGS_CFG,
+        VoucherXSD = VOUCHER,
+        XMLXSD = XML,
+        DCOMCfg = DCOM_CFG,
+        ZDGDCfg = ZDGD_CFG,
+        VoucherDB3 = VOUCHER_DB3,
+        XMLDB3 = XML_DB3,
+        RTGSPROC = RTGS_PROC,
+        SYNC_DCOMMainPC_DATA_USERCFG = USER_CFG,
+        SYNC_DCOMMainPC_DATA_CNAPSCFG = ACCOUNT_CFG,
+        SYNC_DCOMMainPC_DATA_MT202 = RTGS_CFG,
+        SYNC_DCOMMainPC_DATA_VOUCHER = VOUCHER,
+        SYNC_DCOMMainPC_DATA_BIZNAME = XML,
+        SYNC_DCOMMainPC_DATA_DCOMCFGDATA = DCOM_CFG,
+        SYNC_DCOMMainPC_DATA_ZDGDCFG = ZDGD_CFG,
+        SYNC_DCOMMainPC_DATA_STRNMT = VOUCHER_DB3,
+        SYNC_DCOMMainPC_DATA_STRNINDX = XML_DB3,
+        SYNC_DCOMMainPC_DATA_RTGSINFO = RTGS_PROC
     }
 }

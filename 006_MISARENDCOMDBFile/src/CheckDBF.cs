@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Text;
 using System.Text.RegularExpressions;
+using MISAREN.DCOM.Entity;
 
 namespace MISAREN.DCOM.DBFile
 {
@@ -46,6 +47,20 @@ namespace MISAREN.DCOM.DBFile
 			string StructStr ,
 			ref string RetMessage)
 		{
+			return DoCheckWithRefreshHeartTime(dbfpath, FieldBeCheck, ValueBeCheck, StructStr, ref RetMessage, null, null);
+		}
+
+		/// <summary>
+		/// 同DoCheck，逐条检查记录时以用户名调用心跳委托，使IST终端在长时间检查中保持在线
+		/// </summary>
+		public static ISCPException.EXCEPTIONTYPE DoCheckWithRefreshHeartTime(string dbfpath , 
+			string FieldBeCheck , 
+			string[] ValueBeCheck , 
+			string StructStr ,
+			ref string RetMessage,
+			DelegateRefreshHeartBeatTimeBy RefreshHeartBeatTimeBy,
+			string UserName)
+		{
 			// Constructed before the empty-StructStr check, so a skipped check still builds an
 			// instance but never opens or closes it.
 			CheckDBF cdbf = new CheckDBF(dbfpath);
@@ -74,6 +89,8 @@ namespace MISAREN.DCOM.DBFile
 					Record rec = cdbf.GetRecord(i);
 					if(rec == null)
 						break;
+					if(RefreshHeartBeatTimeBy != null)
+						RefreshHeartBeatTimeBy(UserName);
 
 					//检查数据的合法性
 					foreach(FieldInfo fld in FieldInfs)

@@ -205,7 +205,13 @@ namespace MISAREN.DCOM.Common
             AckReqCfgFilePkt,
             AckReqUploadFile,
             AckFileTaskStop,
-            AckSession
+            AckSession,
+
+            ACK_FILETASK_HISTORY = AckFileTaskHistoryQueryPkt,
+            ACK_REQ_HISTORYFILE = AckReqHisFilePkt,
+            ARC_FILE = AckReqCfgFilePkt,
+            PKT_ACK_REQ_UPLOAD_FILE = AckReqUploadFile,
+            PKT_ACK_TASK_STOP = AckFileTaskStop
         }
 
         /// <summary>

@@ -1493,9 +1493,9 @@ namespace MISAREN.DCOM.WanM
                 // the instruction file.
                 order.RecNo = (uint)rec.Recno;
                 
-                // The one-byte buffer is passed by reference for GetRecordMemory to fill.
+                // GetRecordMemory hands back the record's bytes in recMemory.
                 byte[] recMemory=new byte[1];
-                _dbfFile.GetRecordMemory(rec, ref recMemory);
+                _dbfFile.GetRecordMemory(rec, out recMemory);
 
 
                 order.OrderData = new byte[instRecLen];

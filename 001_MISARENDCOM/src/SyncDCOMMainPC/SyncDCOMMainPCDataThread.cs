@@ -137,7 +137,7 @@ namespace MISAREN.DCOM.SyncDCOMMainPC
             try
             {
                 DateTime dateTime = DateTime.MinValue;
-                r_service.TestService(ref dateTime);
+                r_service.TestService(out dateTime);
                 string verCode = r_service.GetISCPLoginMainExeVer();
                 string branchVerEdition = "20180315";
                 if (long.Parse(verCode) < long.Parse(branchVerEdition))
@@ -160,18 +160,18 @@ namespace MISAREN.DCOM.SyncDCOMMainPC
 
 
                     List<EtyBizRecord> root_biz = new List<EtyBizRecord>();
-                    r_biz.GetBizRecordList("", ref root_biz);//测试业务模块连通性
+                    r_biz.GetBizRecordList("", out root_biz);//测试业务模块连通性
 
 
                     bool lxyg = false;
-                    r_istCfg.GetStep(ISTStepCfgType.MAIN, ref lxyg, ref lxyg, ref lxyg, ref lxyg, ref lxyg, ref lxyg);//测试设置模块连通性
+                    r_istCfg.GetStep(ISTStepCfgType.MAIN, out lxyg, out lxyg, out lxyg, out lxyg, out lxyg, out lxyg);//测试设置模块连通性
                     List<VoucherInfo> voucher_list = new List<VoucherInfo>();
-                    r_voucher.GetVoucherList(-1, DateTime.MinValue, DateTime.MinValue, ref voucher_list);//测试凭证模块连通性
+                    r_voucher.GetVoucherList(-1, DateTime.MinValue, DateTime.MinValue, out voucher_list);//测试凭证模块连通性
                     logger.PublishMsg(LogLevel.Info, true, "SyncDCOMMainPCLog:连接D-COM网关主用机器数据成功(IP地址:" + ConfigInfoXML.GetInstance().DCOMMainPCAddress + ")");
                 }
 
                 dateTime = DateTime.MinValue;
-                r_service.TestService(ref dateTime);
+                r_service.TestService(out dateTime);
                 DateTime localtime = System.DateTime.Now;
 
                 if (Math.Abs((dateTime - localtime).Ticks) > 30000000)//30000000(3秒) 10000000(一秒)
@@ -183,7 +183,7 @@ namespace MISAREN.DCOM.SyncDCOMMainPC
                 queryList = new List<EtySyncDCOMMainPC_QueryInfo>();
                 try
                 {
-                    SYNC_DCOMMainPC_RETURNTYPE qret = r_service.SyncDCOMMainPC_Query(ref queryList);
+                    SYNC_DCOMMainPC_RETURNTYPE qret = r_service.SyncDCOMMainPC_Query(out queryList);
                     if (SYNC_DCOMMainPC_RETURNTYPE.CANNOT_MASTER == qret)
                     {
                         //备用状态 获取主用状态信息
@@ -216,7 +216,7 @@ namespace MISAREN.DCOM.SyncDCOMMainPC
                                         accountUpdateTime = item.LastTime;
 
                                         object data = null;
-                                        SYNC_DCOMMainPC_RETURNTYPE qret = r_service.SyncDCOMMainPC_GetData(SYNC_DCOMMainPC_TYPE.Account, "", ref data);
+                                        SYNC_DCOMMainPC_RETURNTYPE qret = r_service.SyncDCOMMainPC_GetData(SYNC_DCOMMainPC_TYPE.Account, "", out data);
                                         if (qret != SYNC_DCOMMainPC_RETURNTYPE.OK)
                                         {
                                             logger.PublishMsg(LogLevel.Error, true, "SyncDCOMMainPCLog:同步D-COM网关主用机器(IP地址:" + ConfigInfoXML.GetInstance().DCOMMainPCAddress + ")资金账户配置数据失败！");
@@ -255,7 +255,7 @@ namespace MISAREN.DCOM.SyncDCOMMainPC
                                         userUpdateTime = item.LastTime;
 
                                         object data = null;
-                                        SYNC_DCOMMainPC_RETURNTYPE qret = r_service.SyncDCOMMainPC_GetData(SYNC_DCOMMainPC_TYPE.User, "", ref data);
+                                        SYNC_DCOMMainPC_RETURNTYPE qret = r_service.SyncDCOMMainPC_GetData(SYNC_DCOMMainPC_TYPE.User, "", out data);
                                         if (qret != SYNC_DCOMMainPC_RETURNTYPE.OK)
                                         {
                                             logger.PublishMsg(LogLevel.Error, true, "SyncDCOMMainPCLog:同步D-COM网关主用机器(IP地址:" + ConfigInfoXML.GetInstance().DCOMMainPCAddress + ")用户配置数据失败！");
@@ -290,7 +290,7 @@ namespace MISAREN.DCOM.SyncDCOMMainPC
                                         rtgsUpdateTime = item.LastTime;
 
                                         object data = null;
-                                        SYNC_DCOMMainPC_RETURNTYPE qret = r_service.SyncDCOMMainPC_GetData(SYNC_DCOMMainPC_TYPE.RTGS, "", ref data);
+                                        SYNC_DCOMMainPC_RETURNTYPE qret = r_service.SyncDCOMMainPC_GetData(SYNC_DCOMMainPC_TYPE.RTGS, "", out data);
                                         if (qret != SYNC_DCOMMainPC_RETURNTYPE.OK)
                                         {
                                             logger.PublishMsg(LogLevel.Error, true, "SyncDCOMMainPCLog:同步D-COM网关主用机器(IP地址:" + ConfigInfoXML.GetInstance().DCOMMainPCAddress + ")RTGS配置数据失败！");
@@ -325,7 +325,7 @@ namespace MISAREN.DCOM.SyncDCOMMainPC
                                         voucherXSDUpdateTime = item.LastTime;
 
                                         object data = null;
-                                        SYNC_DCOMMainPC_RETURNTYPE qret = r_service.SyncDCOMMainPC_GetData(SYNC_DCOMMainPC_TYPE.VoucherXSD, "", ref data);
+                                        SYNC_DCOMMainPC_RETURNTYPE qret = r_service.SyncDCOMMainPC_GetData(SYNC_DCOMMainPC_TYPE.VoucherXSD, "", out data);
                                         if (qret != SYNC_DCOMMainPC_RETURNTYPE.OK)
                                         {
                                             logger.PublishMsg(LogLevel.Error, true, "SyncDCOMMainPCLog:同步D-COM网关主用机器(IP地址:" + ConfigInfoXML.GetInstance().DCOMMainPCAddress + ")资金上行指令缓存数据失败！");
@@ -372,7 +372,7 @@ namespace MISAREN.DCOM.SyncDCOMMainPC
                                             xmlUpdateTime[item.BizName] = item.LastTime;
 
                                             object data = null;
-                                            SYNC_DCOMMainPC_RETURNTYPE qret = r_service.SyncDCOMMainPC_GetData(SYNC_DCOMMainPC_TYPE.XMLXSD, item.BizName, ref data);
+                                            SYNC_DCOMMainPC_RETURNTYPE qret = r_service.SyncDCOMMainPC_GetData(SYNC_DCOMMainPC_TYPE.XMLXSD, item.BizName, out data);
                                             if (qret != SYNC_DCOMMainPC_RETURNTYPE.OK)
                                             {
                                                 logger.PublishMsg(LogLevel.Error, true, "SyncDCOMMainPCLog:同步D-COM网关主用机器(IP地址:" + ConfigInfoXML.GetInstance().DCOMMainPCAddress + ")" + item.BizName + "业务(XML指令)上行指令缓存数据失败！");
@@ -418,7 +418,7 @@ namespace MISAREN.DCOM.SyncDCOMMainPC
                                         dcomCfgUpdateTime[item.BizName] = item.LastTime;
 
                                         object data = null;
-                                        SYNC_DCOMMainPC_RETURNTYPE qret = r_service.SyncDCOMMainPC_GetData(SYNC_DCOMMainPC_TYPE.DCOMCfg, item.BizName, ref data);
+                                        SYNC_DCOMMainPC_RETURNTYPE qret = r_service.SyncDCOMMainPC_GetData(SYNC_DCOMMainPC_TYPE.DCOMCfg, item.BizName, out data);
                                         if (qret != SYNC_DCOMMainPC_RETURNTYPE.OK)
                                         {
                                             logger.PublishMsg(LogLevel.Error, true, "SyncDCOMMainPCLog:同步D-COM网关主用机器(IP地址:" + ConfigInfoXML.GetInstance().DCOMMainPCAddress + ")DCOM配置数据(" + item.BizName + ")失败！");
@@ -482,7 +482,7 @@ namespace MISAREN.DCOM.SyncDCOMMainPC
                                         zdgdUpdateTime = item.LastTime;
 
                                         object data = null;
-                                        SYNC_DCOMMainPC_RETURNTYPE qret = r_service.SyncDCOMMainPC_GetData(SYNC_DCOMMainPC_TYPE.ZDGDCfg, "", ref data);
+                                        SYNC_DCOMMainPC_RETURNTYPE qret = r_service.SyncDCOMMainPC_GetData(SYNC_DCOMMainPC_TYPE.ZDGDCfg, "", out data);
                                         if (qret != SYNC_DCOMMainPC_RETURNTYPE.OK)
                                         {
                                             logger.PublishMsg(LogLevel.Error, true, "SyncDCOMMainPCLog:同步D-COM网关主用机器(IP地址:" + ConfigInfoXML.GetInstance().DCOMMainPCAddress + ")自动勾单配置数据失败！");
@@ -519,7 +519,7 @@ namespace MISAREN.DCOM.SyncDCOMMainPC
                                         voucherDB3UpdateTime = item.LastTime;
 
                                         object data = null;
-                                        SYNC_DCOMMainPC_RETURNTYPE qret = r_service.SyncDCOMMainPC_GetData(SYNC_DCOMMainPC_TYPE.VoucherDB3, "", ref data);
+                                        SYNC_DCOMMainPC_RETURNTYPE qret = r_service.SyncDCOMMainPC_GetData(SYNC_DCOMMainPC_TYPE.VoucherDB3, "", out data);
                                         if (qret != SYNC_DCOMMainPC_RETURNTYPE.OK)
                                         {
                                             logger.PublishMsg(LogLevel.Error, true, "SyncDCOMMainPCLog:同步D-COM网关主用机器(IP地址:" + ConfigInfoXML.GetInstance().DCOMMainPCAddress + ")资金上行指令缓存数据失败！");
@@ -566,7 +566,7 @@ namespace MISAREN.DCOM.SyncDCOMMainPC
                                             xmlUpdateTime[item.BizName] = item.LastTime;
 
                                             object data = null;
-                                            SYNC_DCOMMainPC_RETURNTYPE qret = r_service.SyncDCOMMainPC_GetData(SYNC_DCOMMainPC_TYPE.XMLDB3, item.BizName, ref data);
+                                            SYNC_DCOMMainPC_RETURNTYPE qret = r_service.SyncDCOMMainPC_GetData(SYNC_DCOMMainPC_TYPE.XMLDB3, item.BizName, out data);
                                             if (qret != SYNC_DCOMMainPC_RETURNTYPE.OK)
                                             {
                                                 logger.PublishMsg(LogLevel.Error, true, "SyncDCOMMainPCLog:同步D-COM网关主用机器(IP地址:" + ConfigInfoXML.GetInstance().DCOMMainPCAddress + ")" + item.BizName + "业务(XML指令)上行指令缓存数据失败！");
@@ -603,7 +603,7 @@ namespace MISAREN.DCOM.SyncDCOMMainPC
                                         rtgsProcUpdateTime = item.LastTime;
 
                                         object data = null;
-                                        SYNC_DCOMMainPC_RETURNTYPE qret = r_service.SyncDCOMMainPC_GetData(SYNC_DCOMMainPC_TYPE.RTGSPROC, "", ref data);
+                                        SYNC_DCOMMainPC_RETURNTYPE qret = r_service.SyncDCOMMainPC_GetData(SYNC_DCOMMainPC_TYPE.RTGSPROC, "", out data);
                                         if (qret != SYNC_DCOMMainPC_RETURNTYPE.OK)
                                         {
                                             logger.PublishMsg(LogLevel.Error, true, "SyncDCOMMainPCLog:同步D-COM网关主用机器(IP地址:" + ConfigInfoXML.GetInstance().DCOMMainPCAddress + ")RTGS勾单操作数据失败！");

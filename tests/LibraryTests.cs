@@ -20,7 +20,7 @@ namespace DCOM.Tests
             return dir;
         }
 
-        static ISTSXREC SxRecord(string lsNum, string skhh)
+        internal static ISTSXREC SxRecord(string lsNum, string skhh)
         {
             ISTSXREC rec = new ISTSXREC();
             foreach (string name in new[] { "SXJGBS", "SXJYDM", "SXMXZH", "SXDWMC", "SXHBDH", "SXSKZH", "SXFKHH", "SXFKZH",

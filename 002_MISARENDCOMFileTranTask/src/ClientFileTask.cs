@@ -1,10 +1,7 @@
 using System;
 using MISAREN.DCOM.Entity.WanM;
 using MISAREN.DCOM.Entity;
-using MISAREN.DCOM.Config;
-using MISAREN.DCOMI.Entity;
 using System.IO;
-using MISAREN.DCOM.Entity.Extend;
 using MISAREN.Log;
 
 namespace MISAREN.DCOM.FileTranTask

@@ -1145,6 +1145,7 @@ namespace MISAREN.DCOM.Remoting
                     retVal = AppendXMLSXK(_rec, out _recno, istName);
                     break;
                 default:
+                    retVal = RSERV_ERR_TYPE.RSERV_ERR_FileIO;//权限检查已覆盖了初值
                     break;
             }
             return retVal;

@@ -2240,6 +2240,7 @@ namespace MISAREN.DCOM.Configuration
             }
 
             string[] myGroupValues = getChildValues(CI_MyGroup_PATH);
+            myGroup.Clear();
             if (myGroupValues != null)
             {
                 myGroup.AddRange(myGroupValues);
@@ -2357,6 +2358,7 @@ namespace MISAREN.DCOM.Configuration
 
             // This walks the user entries by element name, so the names must stay unique.
             // Set_XMLSTRMUserInfo numbers them for that reason.
+            xmlStrmUIUserInfo.Clear();
             foreach (XmlNode xnUser in (this.currentConVal.SelectSingleNode(CI_XMLSTRMUIUser_PATH) as XmlElement).ChildNodes)
             {
                 string userPath = CI_XMLSTRMUIUser_PATH + "//" + xnUser.Name;

@@ -15,13 +15,11 @@ using MISAREN.OnlineUpdate;
 using MISAREN.OnlineUpgrade;
 using MISAREN.LockScreen;
 using MISAREN.DCOM.MACL;
-using MISAREN.DCOM.EtyShortData;
 
 //DCOM增加如下命名空间:
 using MISAREN.DCOM.ControlerInterface;
 using MISAREN.ISF;
 using MISAREN.DCOM.Configuration;
-using MISAREN.DCOM.RemotingService;
 using MISAREN.DCOM.ISTUserManagement;
 using MISAREN.DCOM.ISTBIZ;
 using MISAREN.DCOM.Monitor;
@@ -2018,6 +2016,24 @@ namespace MISAREN.DCOM
             {
                 lblSystemTime.ForeColor = Color.Red;
                 Microsoft.VisualBasic.Interaction.Beep();
+            }
+        }
+
+        /// <summary>
+        /// 开闭市时间更新后，状态栏从头滚动显示新的开闭市时间。在界面线程上替换 strServiceTime，
+        /// 与同在界面线程上以它加锁的 setMarketInfoStatusBar 不会交错。
+        /// </summary>
+        protected void handleOnServiceTimeUpdateFunc()
+        {
+            if (this.InvokeRequired)
+            {
+                this.BeginInvoke(new handleOnServiceTimeUpdateDelegate(handleOnServiceTimeUpdateFunc));
+                return;
+            }
+            if (!string.IsNullOrEmpty(MarketServiceTimeCfg.MarketServiceTimeCfgStr))
+            {
+                strServiceTime = MarketServiceTimeCfg.MarketServiceTimeCfgStr;
+                ServiceTimeBegin = 0;
             }
         }
 

@@ -1067,7 +1067,7 @@ namespace MISAREN.DCOM.Configuration
                 string retVal = "";
                 // This returns the key of the "00" group, which updateLocalBuffer sets to
                 // GroupPath. It returns an empty string when there is no such group, so the paths
-                // built from it start with a bare backslash.
+                // built from it are bare file names.
                 foreach (KeyValuePair<string, EtyInstGroupInfo> entry in this.Get_InstGroupInfoConfigValue())
                 {
                     EtyInstGroupInfo egif = entry.Value;
@@ -1106,9 +1106,9 @@ namespace MISAREN.DCOM.Configuration
             get
             {
                 // This and the similar properties below join a fixed file name to the "00" group
-                // directory. They return a rooted name such as "\SJSKW.dbf" when that directory is
-                // empty.
-                return this.ISTDBFPath + "\\" + "SJSKW.dbf";
+                // directory. They return the bare file name, such as "SJSKW.dbf", when that
+                // directory is empty.
+                return Path.Combine(this.ISTDBFPath, "SJSKW.dbf");
             }
         }
 
@@ -1116,63 +1116,63 @@ namespace MISAREN.DCOM.Configuration
         {
             get
             {
-                return this.ISTDBFPath + "\\" + "SJSKB.dbf";
+                return Path.Combine(this.ISTDBFPath, "SJSKB.dbf");
             }
         }
         public string FJYSXPath
         {
             get
             {
-                return this.ISTDBFPath + "\\" + "FJYBS.dbf";
+                return Path.Combine(this.ISTDBFPath, "FJYBS.dbf");
             }
         }
         public string FJYXXPath
         {
             get
             {
-                return this.ISTDBFPath + "\\" + "FJYQR.dbf";
+                return Path.Combine(this.ISTDBFPath, "FJYQR.dbf");
             }
         }
         public string ISTSXPath
         {
             get
             {
-                return this.ISTDBFPath + "\\" + "ZJSXK.dbf";
+                return Path.Combine(this.ISTDBFPath, "ZJSXK.dbf");
             }
         }
         public string ISTXXPath
         {
             get
             {
-                return this.ISTDBFPath + "\\" + "ZJXXK.dbf";
+                return Path.Combine(this.ISTDBFPath, "ZJXXK.dbf");
             }
         }
         public string XMLSXPath
         {
             get
             {
-                return this.XMLISFPath + "\\" + "XMLSX.isf";
+                return Path.Combine(this.XMLISFPath, "XMLSX.isf");
             }
         }
         public string XMLSXDailyPath
         {
             get
             {
-                return this.XMLISFPath + "\\" + DCOMSystemBizFlag.XMLSXFILE_DAILYNAME;
+                return Path.Combine(this.XMLISFPath, DCOMSystemBizFlag.XMLSXFILE_DAILYNAME);
             }
         }
         public string XMLXXPath
         {
             get
             {
-                return this.XMLISFPath + "\\" + "XMLXX.isf";
+                return Path.Combine(this.XMLISFPath, "XMLXX.isf");
             }
         }
         public string XMLXXDailyPath
         {
             get
             {
-                return this.XMLISFPath + "\\" + DCOMSystemBizFlag.XMLXXFILE_DAILYNAME;
+                return Path.Combine(this.XMLISFPath, DCOMSystemBizFlag.XMLXXFILE_DAILYNAME);
             }
         }
 

@@ -12,7 +12,6 @@ using MISAREN.DCOM.FileTranTask;
 using MISAREN.DCOM.InstTran;
 using MISAREN.DCOM.Configuration;
 using MISAREN.DCOM.XMLStreamUI;
-using MISAREN.DCOM.CommonException;
 
 namespace MISAREN.DCOM.MACL
 {

@@ -7,7 +7,6 @@ using MISAREN.DCOM.Entity;
 using MISAREN.DCOM.Common;
 using MISAREN.DCOM.FileTranTask;
 using MISAREN.DCOM.WanM;
-using MISAREN.DCOM.CommonException;
 using MISAREN.DCOM.DBFile;
 using MISAREN.DCOM.Entity.WanM;
 using MISAREN.DCOM.Configuration;

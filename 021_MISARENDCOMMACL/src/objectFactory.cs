@@ -1,5 +1,4 @@
 using MISAREN.DCOM.FileTranTask;
-using MISAREN.DCOM.Config;
 using MISAREN.Log;
 using MISAREN.Zip;
 

@@ -1,0 +1,241 @@
+// Stand-in for the central ISCP server the gateway logs in to, which cannot be had: a console
+// program on the WanM stand-in's Listener, bound to 127.0.0.1, answering what the gateway asks
+// (protocol of WanMProtocolEngine, packet classes and codes of MISAREN.DCOM.Entity.WanM).
+//
+//   ISCPServer.exe --port N --account USER:PASSWORD [--account USER:PASSWORD ...] --files DIR --uploads DIR
+//
+// --port 0 listens on a free port. Once listening it prints "ISCPServer listening on 127.0.0.1:PORT".
+// --account may be given more than once. Each file of --files (top level) is a download task
+// for every user, USERCONFIG.ZIP only on the configuration file request. Uploads are stored
+// into --uploads under their client file name. Every packet received and sent is logged to
+// stdout; it runs until it is killed.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Threading;
+using MISAREN.DCOM.Entity.WanM;
+using misaren.WanM.DotNetWanM;
+
+namespace ISCPServer
+{
+    /// <summary>
+    /// A file task the server holds: a file of the files folder (download) or a file a gateway
+    /// uploads. The Receiver of a download is the user of the session that sends it.
+    /// </summary>
+    public class ServerFileTask
+    {
+        public FileTaskInfo Info;
+        public string Path;
+        public bool Upload;
+        /// <summary>The upload file while a transfer of it runs.</summary>
+        public FileStream Stream;
+    }
+
+    public class Program : ICommContextEventHandler, ILogHandler
+    {
+        public const string USERCONFIG_FILE = "USERCONFIG.ZIP";
+        private const string USAGE = "usage: ISCPServer.exe --port N --account USER:PASSWORD [--account ...] --files DIR --uploads DIR";
+
+        public readonly Dictionary<string, string> Accounts = new Dictionary<string, string>();
+        public string FilesDir;
+        public string UploadsDir;
+        private readonly Dictionary<uint, ServerFileTask> tasks = new Dictionary<uint, ServerFileTask>();
+        private uint lastFileID;
+        private readonly ManualResetEvent listenerClosed = new ManualResetEvent(false);
+
+        public static int Main(string[] args)
+        {
+            Program server = new Program();
+            int port = -1;
+            for (int i = 0; i + 1 < args.Length; i += 2)
+            {
+                string value = args[i + 1];
+                switch (args[i])
+                {
+                    case "--port":
+                        port = ushort.Parse(value);
+                        break;
+                    case "--account":
+                        int colon = value.IndexOf(':');
+                        if (colon > 0)
+                        {
+                            server.Accounts[value.Substring(0, colon)] = value.Substring(colon + 1);
+                        }
+                        break;
+                    case "--files":
+                        server.FilesDir = Path.GetFullPath(value);
+                        break;
+                    case "--uploads":
+                        server.UploadsDir = Path.GetFullPath(value);
+                        break;
+                    default:
+                        port = -1;
+                        i = args.Length;
+                        break;
+                }
+            }
+            if (port < 0 || args.Length % 2 != 0 || server.Accounts.Count == 0 || server.FilesDir == null || server.UploadsDir == null)
+            {
+                Console.Error.WriteLine(USAGE);
+                return 2;
+            }
+            Directory.CreateDirectory(server.FilesDir);
+            Directory.CreateDirectory(server.UploadsDir);
+
+            CommContext context = new CommContext();
+            CommContextConfig config = new CommContextConfig();
+            config.EventHandler = server;
+            config.LogHandler = server;
+            context.Init(config);
+            context.Start();
+            ErrorCode code;
+            if (null == context.NewListener("127.0.0.1", (ushort)port, new ListenerConfig(), out code))
+            {
+                Console.Error.WriteLine("cannot listen on 127.0.0.1:" + port + ": " + code);
+                return 1;
+            }
+            server.listenerClosed.WaitOne();
+            context.Destroy();
+            return 1;
+        }
+
+        /// <summary>
+        /// The download tasks of the files folder as it is now: a file keeps its FileID while its
+        /// name stays, a new file gets the next one. USERCONFIG.ZIP is left out unless asked for.
+        /// </summary>
+        public List<ServerFileTask> ScanFiles(bool _withUserConfig)
+        {
+            List<ServerFileTask> found = new List<ServerFileTask>();
+            string[] paths = Directory.GetFiles(this.FilesDir);
+            Array.Sort(paths, StringComparer.Ordinal);
+            lock (this.tasks)
+            {
+                foreach (string path in paths)
+                {
+                    string name = Path.GetFileName(path);
+                    if (!_withUserConfig && string.Equals(name, USERCONFIG_FILE, StringComparison.OrdinalIgnoreCase))
+                    {
+                        continue;
+                    }
+                    ServerFileTask task = null;
+                    foreach (ServerFileTask known in this.tasks.Values)
+                    {
+                        if (!known.Upload && known.Path == path)
+                        {
+                            task = known;
+                        }
+                    }
+                    FileInfo file = new FileInfo(path);
+                    if (task == null)
+                    {
+                        task = new ServerFileTask();
+                        task.Path = path;
+                        task.Info = new FileTaskInfo();
+                        task.Info.FileID = ++this.lastFileID;
+                        task.Info.GroupName = "DEFAULT";
+                        task.Info.TypeName = "DEFAULT";
+                        task.Info.Sender = "CENTRALHUB";
+                        task.Info.ClientFileName = name;
+                        task.Info.OverWrittenID = -1;
+                        task.Info.IsAutoDownload = "Y";
+                        task.Info.Attachment = "";
+                        this.tasks.Add(task.Info.FileID, task);
+                    }
+                    task.Info.FileLength = (ulong)file.Length;
+                    task.Info.ReceivedLength = (ulong)file.Length;
+                    task.Info.FileTime = file.LastWriteTime.ToString("yyyyMMddHHmmss");
+                    found.Add(task);
+                }
+            }
+            return found;
+        }
+
+        /// <summary>
+        /// A new upload task for a PktReqUploadFile, stored into the uploads folder.
+        /// </summary>
+        public ServerFileTask AddUpload(PktReqUploadFile _request)
+        {
+            ServerFileTask task = new ServerFileTask();
+            task.Upload = true;
+            task.Path = Path.Combine(this.UploadsDir, Path.GetFileName(_request.ClientFileName));
+            task.Info = new FileTaskInfo();
+            task.Info.GroupName = _request.GroupName;
+            task.Info.TypeName = _request.TypeName;
+            task.Info.Sender = _request.Sender;
+            task.Info.Receiver = _request.Receiver;
+            task.Info.ClientFileName = _request.ClientFileName;
+            task.Info.FileLength = _request.FileLength;
+            task.Info.ReceivedLength = 0;
+            task.Info.FileStatus = 1;
+            task.Info.OverWrittenID = _request.OverWrittenID;
+            task.Info.FileTime = _request.FileTime;
+            task.Info.IsAutoDownload = "N";
+            task.Info.Attachment = "";
+            lock (this.tasks)
+            {
+                task.Info.FileID = ++this.lastFileID;
+                this.tasks.Add(task.Info.FileID, task);
+            }
+            return task;
+        }
+
+        public ServerFileTask FindTask(uint _fileID)
+        {
+            ServerFileTask task;
+            lock (this.tasks)
+            {
+                this.tasks.TryGetValue(_fileID, out task);
+            }
+            return task;
+        }
+
+        /// <summary>
+        /// Downloads of the files folder (but USERCONFIG.ZIP) and the user's uploads whose file
+        /// time falls on the date (yyyyMMdd).
+        /// </summary>
+        public List<ServerFileTask> TasksOfDate(string _date, string _user)
+        {
+            List<ServerFileTask> found = this.ScanFiles(false).FindAll(t => t.Info.FileTime.StartsWith(_date));
+            lock (this.tasks)
+            {
+                foreach (ServerFileTask task in this.tasks.Values)
+                {
+                    if (task.Upload && task.Info.Sender == _user && task.Info.FileTime != null && task.Info.FileTime.StartsWith(_date))
+                    {
+                        found.Add(task);
+                    }
+                }
+            }
+            return found;
+        }
+
+        public void OnListenerReady(Listener listener)
+        {
+            Console.WriteLine("ISCPServer listening on " + listener.GetInfo().PeerIp + ":" + listener.GetInfo().Port);
+        }
+
+        public void OnConnectionAccepted(Listener listener, Connection connection, out ConnectionConfig connectionConfig)
+        {
+            Session session = new Session(this, connection);
+            connectionConfig = new ConnectionConfig();
+            connectionConfig.EventHandler = session;
+            connectionConfig.MsgHandler = session;
+        }
+
+        public void OnAcceptFailed(Listener listener, string peerIp, string interfaceIp, ushort port, ErrorCode errCode, string errInfo)
+        {
+            Console.WriteLine("accept failed: " + errCode + " " + errInfo);
+        }
+
+        public void OnListenerClose(Listener listener, ErrorCode errCode, string errInfo)
+        {
+            Console.WriteLine("listener closed: " + errCode + " " + errInfo);
+            this.listenerClosed.Set();
+        }
+
+        public void Log(misaren.WanM.DotNetWanM.LogLevel level, string message)
+        {
+            Console.WriteLine("wanm " + level + ": " + message);
+        }
+    }
+}

@@ -444,7 +444,7 @@ namespace MISAREN.DCOM.ISTConfig
             // every key is -999, so it matches no real account or user.
             ISTCfgOperatorDataSet.OperatorRTGSRow optRTGS = cfgOperatorDataSet.OperatorRTGS.NewOperatorRTGSRow();
             optRTGS.accountId = -999;
-            optRTGS.bz = -999;
+            optRTGS.bz = "-999";
             optRTGS.enabled = false;
             optRTGS.groupId = -999;
             optRTGS.jsxw = "-999";

@@ -49,7 +49,7 @@ namespace MISAREN.DCOM.ISTConfig
                 Columns.Add("jszh", typeof(string));
                 Columns.Add("jszhmc", typeof(string));
                 Columns.Add("zhlx", typeof(int));
-                Columns.Add("bz", typeof(int));
+                Columns.Add("bz", typeof(string));
                 Columns.Add("enabled", typeof(bool)).DefaultValue = true;
             }
             public int Count { get { return Rows.Count; } }
@@ -67,7 +67,7 @@ namespace MISAREN.DCOM.ISTConfig
             public string jszh { get { return (string)this["jszh"]; } set { this["jszh"] = value; } }
             public string jszhmc { get { return (string)this["jszhmc"]; } set { this["jszhmc"] = value; } }
             public int zhlx { get { return (int)this["zhlx"]; } set { this["zhlx"] = value; } }
-            public int bz { get { return (int)this["bz"]; } set { this["bz"] = value; } }
+            public string bz { get { return (string)this["bz"]; } set { this["bz"] = value; } }
             public bool enabled { get { return (bool)this["enabled"]; } set { this["enabled"] = value; } }
         }
 
@@ -86,7 +86,7 @@ namespace MISAREN.DCOM.ISTConfig
                 Columns.Add("skyhzh", typeof(string));
                 Columns.Add("skyhhh", typeof(string));
                 Columns.Add("zhlx", typeof(int));
-                Columns.Add("bz", typeof(int));
+                Columns.Add("bz", typeof(string));
                 Columns.Add("enabled", typeof(bool)).DefaultValue = true;
             }
             public int Count { get { return Rows.Count; } }
@@ -105,7 +105,7 @@ namespace MISAREN.DCOM.ISTConfig
             public string skyhzh { get { return (string)this["skyhzh"]; } set { this["skyhzh"] = value; } }
             public string skyhhh { get { return (string)this["skyhhh"]; } set { this["skyhhh"] = value; } }
             public int zhlx { get { return (int)this["zhlx"]; } set { this["zhlx"] = value; } }
-            public int bz { get { return (int)this["bz"]; } set { this["bz"] = value; } }
+            public string bz { get { return (string)this["bz"]; } set { this["bz"] = value; } }
             public bool enabled { get { return (bool)this["enabled"]; } set { this["enabled"] = value; } }
         }
 

@@ -44,7 +44,7 @@ namespace MISAREN.DCOM.ISTConfig
             table.Columns.Add("jszh", typeof(string));
             table.Columns.Add("jszhmc", typeof(string));
             table.Columns.Add("zhlx", typeof(int));
-            table.Columns.Add("bz", typeof(int));
+            table.Columns.Add("bz", typeof(string));
             table.Columns.Add("username", typeof(string));
             table.Columns.Add("enabled", typeof(bool)).DefaultValue = true;
         }
@@ -92,7 +92,7 @@ namespace MISAREN.DCOM.ISTConfig
             public string jszh { get { return (string)this["jszh"]; } set { this["jszh"] = value; } }
             public string jszhmc { get { return (string)this["jszhmc"]; } set { this["jszhmc"] = value; } }
             public int zhlx { get { return (int)this["zhlx"]; } set { this["zhlx"] = value; } }
-            public int bz { get { return (int)this["bz"]; } set { this["bz"] = value; } }
+            public string bz { get { return (string)this["bz"]; } set { this["bz"] = value; } }
             public string username { get { return (string)this["username"]; } set { this["username"] = value; } }
             public bool enabled { get { return (bool)this["enabled"]; } set { this["enabled"] = value; } }
         }

@@ -36,4 +36,25 @@ namespace MISAREN.DCOM.Entity
         public string CurrentIPAddress;
         public List<EtyXMLSTRMUIUser> XMLSTRMUIUserList;
     }
+
+    /// <summary>
+    /// 主用网关同步给备用网关的自动勾单数据(每业务一项)
+    /// </summary>
+    [Serializable]
+    public class EtySyncDCOMMainPC_ZDGDCfgData
+    {
+        public List<EtySyncDCOMMainPC_ZDGDCfgDataDetail> ZDGDConfigData = new List<EtySyncDCOMMainPC_ZDGDCfgDataDetail>();
+    }
+
+    /// <summary>
+    /// 一个业务的自动勾单额度配置、资金账户权限和当日勾单处理信息
+    /// </summary>
+    [Serializable]
+    public class EtySyncDCOMMainPC_ZDGDCfgDataDetail
+    {
+        public string BizType;
+        public List<EtyZDGDConfigInfoDetail> ZDGDConfigInfoList;
+        public List<EtyZDGDCashAccountRight> ZDGDCashAcntRightList;
+        public List<EtyZDGDProcInfo> ZDGDProcInfoList;
+    }
 }

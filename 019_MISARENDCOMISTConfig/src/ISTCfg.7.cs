@@ -7,7 +7,6 @@ using MISAREN.DCOM.Common;
 using System.Data.OleDb;
 using MISAREN.DCOM.ISTUserManagement;
 using System.Runtime.Remoting.Messaging;
-using MISAREN.DCOM.RemotingService;
 
 namespace MISAREN.DCOM.ISTConfig
 {

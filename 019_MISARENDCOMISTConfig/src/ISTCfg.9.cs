@@ -12,7 +12,6 @@ using MISAREN.DCOM.Common;
 using MISAREN.DCOM.Entity;
 using System.Runtime.Remoting.Messaging;
 using MISAREN.DCOM.Remoting;
-using MISAREN.DCOM.Common.UtilityTool;
 using MISAREN.DCOM.Common.ConstString;
 
 namespace MISAREN.DCOM.ISTConfig

@@ -467,7 +467,7 @@ namespace MISAREN.DCOM.ISTConfig
                 System.Collections.ArrayList list = new System.Collections.ArrayList();
                 // The user list is fetched with argument 1; each later entry is then expanded by
                 // its userId into its member users.
-                bool flag = userCfg.GetUserList(1, out list);
+                RSERV_ERR_TYPE flag = userCfg.GetUserList(1, out list);
                 EtyISTUserInfo parentUser = new EtyISTUserInfo();
                 // The table is emptied outside the lock; the lock is reentrant, so a caller
                 // already holding it, as Load does, does not deadlock.
@@ -533,7 +533,7 @@ namespace MISAREN.DCOM.ISTConfig
             System.Collections.ArrayList list = new System.Collections.ArrayList();
             // Same user walk as initOperatorRTGS, but all three permission tables are rebuilt
             // through setUserOperatorRights.
-            bool flag = userCfg.GetUserList(1, out list);
+            RSERV_ERR_TYPE flag = userCfg.GetUserList(1, out list);
             EtyISTUserInfo parentUser = new EtyISTUserInfo();
             EtyISTUserInfo childUser = new EtyISTUserInfo();
             cfgOperatorDataSet.OperatorInquire.Clear();

@@ -58,6 +58,7 @@ namespace DCOM.Tests
             EtyInstGroupInfo group = config.Get_InstGroupInfoConfigValue()["inst00"];
             Assert.Equal("00", group.GroupName);
             Assert.Equal("B", EtyLSNumPrefix.ConvertLSValueToString(group.LSPrefix));
+            Assert.Equal("B0000000", config.FJYInstFZLSBS_STARTVAL);
             EtyXMLSTRMUIUser user = Assert.Single(config.Get_XMLSTRMUIUserInfo());
             Assert.Equal("app1", user.UserName);
             Assert.Equal("", user.Description);
@@ -160,11 +161,12 @@ namespace DCOM.Tests
             Assert.Equal("7", EtyLSNumPrefix.ConvertLSValueToString((LS_VALUE_TYPE)7));
             Assert.Equal("A", EtyLSNumPrefix.ConvertLSValueToString(LS_VALUE_TYPE.TYPE_DCOM));
             Assert.Equal((LS_VALUE_TYPE)62, EtyLSNumPrefix.ConvertStringToLSValue("z"));
+            Assert.Equal(LS_VALUE_TYPE.TYPE_XML, EtyLSNumPrefix.ConvertStringToLSValue("X"));
             Assert.Equal((LS_VALUE_TYPE)10, EtyLSNumPrefix.ConvertStringToLSValue(EtyLSNumPrefix.ConvertLSValueToString((LS_VALUE_TYPE)10)));
             List<string> free = EtyLSNumPrefix.GetNonSelectedLSValue(new List<LS_VALUE_TYPE> { (LS_VALUE_TYPE)0, LS_VALUE_TYPE.TYPE_XML });
             Assert.DoesNotContain("0", free);
             Assert.Contains("1", free);
-            Assert.Equal(63, free.Count);
+            Assert.Equal(62, free.Count);
         }
     }
 }

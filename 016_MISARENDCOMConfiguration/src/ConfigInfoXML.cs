@@ -1456,10 +1456,9 @@ namespace MISAREN.DCOM.Configuration
                 {
                     //large fe 11-62
                     validPfx = (LS_VALUE_TYPE)((int)LS_VALUE_TYPE.TYPE_DCOM + ran.Next(52));
-                    // Here and in the last branch the enum's ToString is used, so the text is the
-                    // member name when the value is defined. The ergodic branches return the
-                    // number instead.
-                    retVal = validPfx.ToString();
+                    // Here and in the last branch the prefix is the one-character text of the
+                    // value (a letter). The ergodic branches return the digit.
+                    retVal = EtyLSNumPrefix.ConvertLSValueToString(validPfx);
                 }
                 else if (validPfx >= LS_VALUE_TYPE.TYPE_ERGODIC_START && validPfx <= LS_VALUE_TYPE.TYPE_ERGODIC_END)
                 {
@@ -1468,7 +1467,7 @@ namespace MISAREN.DCOM.Configuration
                 }
                 else
                 {
-                    retVal = validPfx.ToString();
+                    retVal = EtyLSNumPrefix.ConvertLSValueToString(validPfx);
                 }
                 return retVal;
             }
@@ -2214,6 +2213,7 @@ namespace MISAREN.DCOM.Configuration
             // that fails to parse is not repaired: the exception leaves updateLocalBuffer and
             // LoadEx.
             XmlElement xeTypeInfo = this.currentConVal.SelectSingleNode(CI_TypeInfo_PATH) as XmlElement;
+            typeInfo.Clear();
             if (xeTypeInfo != null && 0 < xeTypeInfo.ChildNodes.Count)
             {
                 foreach (XmlNode xnType in xeTypeInfo.ChildNodes)
@@ -2285,6 +2285,7 @@ namespace MISAREN.DCOM.Configuration
             // Group entries are read by element name in the same way as TypeInfo, and a value that
             // fails to parse throws out of the load. Groups are keyed by GroupPath, so two groups
             // with the same path leave only the later one.
+            instGroupInfo.Clear();
             foreach (XmlNode xnGroup in (this.currentConVal.SelectSingleNode(CI_InstGroupInfo_PATH) as XmlElement).ChildNodes)
             {
                 string groupPath = CI_InstGroupInfo_PATH + "//" + xnGroup.Name;

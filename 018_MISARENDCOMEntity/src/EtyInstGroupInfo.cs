@@ -18,9 +18,10 @@ namespace MISAREN.DCOM.Entity
     }
 
     /// <summary>
-    /// 流水号首位标识符。0..9 are the digits (ergodic: 0..9 in turn); the configuration stores 10
-    /// (ConfigInfoXML.IST_COUNT_DEFAULT) for "a random digit"; TYPE_DCOM + 0..51 (11..62) are the
-    /// letters A..Z, a..z; TYPE_LARGE_FE stands for "a random letter".
+    /// 流水号首位标识符 (the one character that starts an instruction serial number). 0..9 are the
+    /// digits; the configuration stores 10 (ConfigInfoXML.IST_COUNT_DEFAULT) for "a random digit";
+    /// TYPE_DCOM + 0..51 (11..62) are the letters A..Z, a..z, among them TYPE_XML, the letter X of
+    /// the system group; TYPE_LARGE_FE stands for "a random letter".
     /// </summary>
     [Serializable]
     public enum LS_VALUE_TYPE
@@ -28,8 +29,8 @@ namespace MISAREN.DCOM.Entity
         TYPE_ERGODIC_START = 0,
         TYPE_ERGODIC_END = 9,
         TYPE_DCOM = 11,
-        TYPE_LARGE_FE = 63,
-        TYPE_XML = 64
+        TYPE_XML = TYPE_DCOM + 23,
+        TYPE_LARGE_FE = 63
     }
 
     /// <summary>
@@ -41,7 +42,6 @@ namespace MISAREN.DCOM.Entity
         private const string LS_LETTERS = "ABCDEFGHIJKLMNOPQRSTUVWXYZabcdefghijklmnopqrstuvwxyz";
         private const string LS_RANDOM_ERGODIC_TEXT = "0-9";
         private const string LS_LARGE_FE_TEXT = "A-z";
-        private const string LS_XML_TEXT = "XML";
 
         public static string ConvertLSValueToString(LS_VALUE_TYPE _value)
         {
@@ -58,11 +58,7 @@ namespace MISAREN.DCOM.Entity
             {
                 return LS_LETTERS[value - (int)LS_VALUE_TYPE.TYPE_DCOM].ToString();
             }
-            if (LS_VALUE_TYPE.TYPE_LARGE_FE == _value)
-            {
-                return LS_LARGE_FE_TEXT;
-            }
-            return LS_XML_TEXT;
+            return LS_LARGE_FE_TEXT;
         }
 
         /// <summary>
@@ -98,7 +94,7 @@ namespace MISAREN.DCOM.Entity
 
         private static IEnumerable<LS_VALUE_TYPE> allValues()
         {
-            for (int i = (int)LS_VALUE_TYPE.TYPE_ERGODIC_START; i <= (int)LS_VALUE_TYPE.TYPE_XML; i++)
+            for (int i = (int)LS_VALUE_TYPE.TYPE_ERGODIC_START; i <= (int)LS_VALUE_TYPE.TYPE_LARGE_FE; i++)
             {
                 yield return (LS_VALUE_TYPE)i;
             }

@@ -3,8 +3,8 @@ namespace MISAREN.DCOM.Entity
     public delegate void DelegateRefreshHeartBeatTimeBy(string _userName);
 
     /// <summary>
-    /// The member names are Chinese identifiers and can be shown to the user directly by ToString;
-    /// renaming them changes that display text.
+    /// The first five member names are the Chinese display texts. The names after them are other
+    /// spellings of the same values, so ToString may give one of those instead.
     /// </summary>
     public enum FileTaskStatus
     {

@@ -65,7 +65,7 @@ namespace MISAREN.OnlineUpdate
             // Depends on Init having set updateFileName; before that the method logs an error and
             // returns -1.
             if ( !string.IsNullOrEmpty(updateFileName) 
-                && UpdateConfig.UpdateFileIsExist(ref updateFileName,ref _forceUpdate))
+                && UpdateConfig.UpdateFileIsExist(ref updateFileName,out _forceUpdate))
             {
                 logger.PublishMsg(LogLevel.INFO, "可用版本更新文件" + updateFileName);
                 // updateFileName is passed by ref, so the name handed back is the one
@@ -443,7 +443,7 @@ namespace MISAREN.OnlineUpdate
                     // Ordered so the file must exist and be newer before any subscriber is
                     // notified.
                     if (!string.IsNullOrEmpty(updateFileName)
-                        && UpdateConfig.UpdateFileIsExist(ref updateFileName, ref _isForceUpdate)
+                        && UpdateConfig.UpdateFileIsExist(ref updateFileName, out _isForceUpdate)
                         && _isLastUpdateVersion(updateFileName)
                         && AvailableVersionEvent != null)
                     {

@@ -216,8 +216,8 @@ namespace MISAREN.OnlineUpdate
                 versionIno.LoadConfigFile(cfgPath);
                 // Example: StartupPath C:\App with OnlineUpgraterDir Upgrader gives
                 // C:\App\Upgrader\OnlineUpgrade.exe.
-                upgraterExeName = Application.StartupPath + @"\"
-                            + versionIno.OnlineUpgraterDir + @"\OnlineUpgrade.exe";
+                upgraterExeName = Path.Combine(Application.StartupPath
+                            , versionIno.OnlineUpgraterDir, "OnlineUpgrade.exe");
             }
             catch (Exception e)
             {
@@ -323,8 +323,8 @@ namespace MISAREN.OnlineUpdate
                 OnlineUpgrateConfig onlineUpgrateVersionInfo = getOnlineUpgrateConfig();
                 // Update packages are always looked for under the OnlineUpdateFiles folder beside
                 // the host executable.
-                strUpdateFileName = Application.StartupPath + "\\OnlineUpdateFiles\\"
-                                  + onlineUpgrateVersionInfo.TargetUpgrateFileName;
+                strUpdateFileName = Path.Combine(Application.StartupPath, "OnlineUpdateFiles"
+                                  , onlineUpgrateVersionInfo.TargetUpgrateFileName);
             }
             catch (Exception e)
             {

@@ -150,13 +150,13 @@ namespace MISAREN.OnlineUpgrade
         private int resetResource()
         {
             // 如果在线更新器自身已下载到最新在线更新程序包，则映射在线更新器的生存文件夹
-            String tmpstr = Application.StartupPath + "\\OnlineUpgrater\\lastvertemp";
+            String tmpstr = Path.Combine(Application.StartupPath, "OnlineUpgrater", "lastvertemp");
             // 映射备份文件的存储文件夹
-            String tmpstr_2 = Application.StartupPath + "\\OnlineUpgrater\\backuptemp";
+            String tmpstr_2 = Path.Combine(Application.StartupPath, "OnlineUpgrater", "backuptemp");
             // 映射目标程序备份的存储文件夹
-            String tmpstr_1 = Application.StartupPath + "\\OnlineUpgrater\\targetbackuptem";
+            String tmpstr_1 = Path.Combine(Application.StartupPath, "OnlineUpgrater", "targetbackuptem");
             // 映射目标程序解压缩的存储文件夹
-            String tmpstr_3 = Application.StartupPath + "\\OnlineUpgrater\\targetunziptemp";
+            String tmpstr_3 = Path.Combine(Application.StartupPath, "OnlineUpgrater", "targetunziptemp");
 
             // 如果备份文件夹已存在，则先临时递归删除
             if (Directory.Exists(tmpstr))
@@ -238,7 +238,7 @@ namespace MISAREN.OnlineUpgrade
             {
                 _dir = Path.GetFullPath(_dir);
             }
-            return _dir + "\\" + _fileShortName;
+            return Path.Combine(_dir, _fileShortName);
         }
 
         /// <summary>
@@ -401,8 +401,8 @@ namespace MISAREN.OnlineUpgrade
         /// <returns>false，则说明是新增文件;true,则说明是替换文件</returns>
         private bool backupSystemFile(string _targetDir, string _backupDir, string _fileName)
         {
-            string targetFileName = _targetDir + "\\" + _fileName;
-            string backupFileName = _backupDir + "\\" + _fileName;
+            string targetFileName = Path.Combine(_targetDir, _fileName);
+            string backupFileName = Path.Combine(_backupDir, _fileName);
             logger.PublishMsg(LogLevel.Info, true, "正在备份" + targetFileName + "文件到" + backupFileName);
             if (File.Exists(targetFileName))
             {
@@ -422,8 +422,8 @@ namespace MISAREN.OnlineUpgrade
         /// <param name="_fileName">系统文件名</param>
         private void copySystemFile(string _sourceDir, string _targetDir, string _fileName)
         {
-            string targetFile = _targetDir + "\\" + _fileName;
-            string sourceFile = _sourceDir + "\\" + _fileName;
+            string targetFile = Path.Combine(_targetDir, _fileName);
+            string sourceFile = Path.Combine(_sourceDir, _fileName);
             logger.PublishMsg(LogLevel.Info, true, "正在复制" + sourceFile + "文件到目标文件" + targetFile);
             if (!Directory.Exists(Path.GetDirectoryName(targetFile)))
                 Directory.CreateDirectory(Path.GetDirectoryName(targetFile));
@@ -508,7 +508,7 @@ namespace MISAREN.OnlineUpgrade
         /// <param name="_FileName">在线更新器文件名</param>
         private void deleteSystemFile(string _targetDir, string _FileName)
         {
-            string targetFile = _targetDir + "\\" + _FileName;
+            string targetFile = Path.Combine(_targetDir, _FileName);
             logger.PublishMsg(LogLevel.Info, true, "正在删除" + targetFile + "文件.");
             if (File.Exists(targetFile))
                 File.Delete(targetFile);
@@ -743,8 +743,8 @@ namespace MISAREN.OnlineUpgrade
         public void UpgrateTarget()
         {
             string targetDir = Path.GetFullPath(onlineUpgrateConfigFile.TargetDir);
-            string targetBackupDir = Application.StartupPath + "\\OnlineUpgrater\\targetbackuptem";
-            string targetUnZipTempDir = Application.StartupPath + "\\OnlineUpgrater\\targetunziptemp";
+            string targetBackupDir = Path.Combine(Application.StartupPath, "OnlineUpgrater", "targetbackuptem");
+            string targetUnZipTempDir = Path.Combine(Application.StartupPath, "OnlineUpgrater", "targetunziptemp");
             int total = 0;
             string failReason = "";
 
@@ -916,7 +916,7 @@ namespace MISAREN.OnlineUpgrade
             }
 
             // 把指定文件夹下待更新的文件临时解压到在线更新程序自身更新包期待解压的文件夹下，准备在线更新
-            String targetUnZipTempDir = Application.StartupPath + "\\OnlineUpgrater\\targetunziptemp";
+            String targetUnZipTempDir = Path.Combine(Application.StartupPath, "OnlineUpgrater", "targetunziptemp");
             unzipFileToTargetDir(readOnlyTargetFile, targetUnZipTempDir);
             if (!isNeedToUpdateByVersion(readOnlyTargetFile,targetUnZipTempDir))
                 return false;
@@ -938,7 +938,7 @@ namespace MISAREN.OnlineUpgrade
             }
 
             // 把指定文件夹下待更新的文件临时解压到在线更新程序自身更新包期待解压的文件夹下，准备在线更新
-            String targetUnZipTempDir = Application.StartupPath + "\\OnlineUpgrater\\targetunziptemp";
+            String targetUnZipTempDir = Path.Combine(Application.StartupPath, "OnlineUpgrater", "targetunziptemp");
             unzipFileToTargetDir(readOnlyTargetFile, targetUnZipTempDir);
             if (!isNeedToUpdateByVersion(readOnlyTargetFile, targetUnZipTempDir))
                 return false;

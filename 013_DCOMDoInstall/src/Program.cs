@@ -69,9 +69,7 @@ namespace DCOMDoInstall
             FileInfo[] fileinfos = source.GetFiles();
             foreach (FileInfo fileinfo in fileinfos)
             {
-                // The target path is built by hand with a backslash, so _targetDir must not end in
-                // one.
-                File.Move(fileinfo.FullName, _targetDir + @"\" + fileinfo.Name);
+                File.Move(fileinfo.FullName, Path.Combine(_targetDir, fileinfo.Name));
                 Console.WriteLine("移动" + fileinfo.FullName + "文件到" + _targetDir + "目录");
                 LogWriter.WriteLine("移动" + fileinfo.FullName + "文件到" + _targetDir + "目录");
             }
@@ -121,7 +119,7 @@ namespace DCOMDoInstall
                 //保存安装路径
                 string proInstDir = Application.StartupPath;
 
-                LogFile = new FileStream(proInstDir + @"\InstallLog.txt", FileMode.Create, FileAccess.Write);
+                LogFile = new FileStream(Path.Combine(proInstDir, "InstallLog.txt"), FileMode.Create, FileAccess.Write);
                 LogWriter = new StreamWriter(LogFile);
                 Console.WriteLine("程序路径:" + proInstDir);
                 LogWriter.WriteLine("程序路径:" + proInstDir);
@@ -153,13 +151,13 @@ namespace DCOMDoInstall
 
                     File.Delete(fileinfo.FullName);
                 }
-                if (Directory.Exists(proInstDir + @"\_unziptmp"))
+                if (Directory.Exists(Path.Combine(proInstDir, "_unziptmp")))
                 {
-                    Directory.Delete(proInstDir + @"\_unziptmp", true);
+                    Directory.Delete(Path.Combine(proInstDir, "_unziptmp"), true);
                 }
-                if (File.Exists(proInstDir + @"\OnlineUpgrater\OnlineUpgrate.cfg"))
+                if (File.Exists(Path.Combine(proInstDir, "OnlineUpgrater", "OnlineUpgrate.cfg")))
                 {
-                    File.Delete(proInstDir + @"\OnlineUpgrater\OnlineUpgrate.cfg");
+                    File.Delete(Path.Combine(proInstDir, "OnlineUpgrater", "OnlineUpgrate.cfg"));
                 }                
 
                 bool _needmoveFile = false;
@@ -195,14 +193,14 @@ namespace DCOMDoInstall
                     _needmoveFile = true;
                     // Unlike the CLR 2 branch, this branch has no 64-bit check, so a 32-bit
                     // process on CLR 4 unpacks the 64-bit package too.
-                    UnzipFileToTargetDir(proInstDir + @"\NF40For64Bit.zip", 
-                        proInstDir + @"\_unziptmp");
+                    UnzipFileToTargetDir(Path.Combine(proInstDir, "NF40For64Bit.zip"), 
+                        Path.Combine(proInstDir, "_unziptmp"));
                     LogWriter.WriteLine(proInstDir + @"\NF40For64Bit.zip解压完成");
                     
-                    File.Move(proInstDir + @"\OnlineUpgrater\OnlineUpgrate40.cfg",
-                              proInstDir + @"\OnlineUpgrater\OnlineUpgrate.cfg");
-                    File.Delete(proInstDir + @"\OnlineUpgrater\OnlineUpgrate40.cfg");
-                    File.Delete(proInstDir + @"\OnlineUpgrater\OnlineUpgrate20.cfg");
+                    File.Move(Path.Combine(proInstDir, "OnlineUpgrater", "OnlineUpgrate40.cfg"),
+                              Path.Combine(proInstDir, "OnlineUpgrater", "OnlineUpgrate.cfg"));
+                    File.Delete(Path.Combine(proInstDir, "OnlineUpgrater", "OnlineUpgrate40.cfg"));
+                    File.Delete(Path.Combine(proInstDir, "OnlineUpgrater", "OnlineUpgrate20.cfg"));
                 }
                 else
                 {
@@ -215,8 +213,8 @@ namespace DCOMDoInstall
                     // Only top-level files are moved; subfolders inside the package stay in
                     // _unziptmp and are removed with it on the next line. File.Move throws if a
                     // file of the same name is still in the install folder.
-                    MoveSourceDirToTargetDir(proInstDir + @"\_unziptmp", proInstDir);
-                    Directory.Delete(proInstDir + @"\_unziptmp", true);
+                    MoveSourceDirToTargetDir(Path.Combine(proInstDir, "_unziptmp"), proInstDir);
+                    Directory.Delete(Path.Combine(proInstDir, "_unziptmp"), true);
                     Console.WriteLine("删除" + proInstDir + @"\_unziptmp目录");
                     LogWriter.WriteLine("删除" + proInstDir + @"\_unziptmp目录");
                 }

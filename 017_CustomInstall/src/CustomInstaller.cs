@@ -103,18 +103,18 @@ namespace CustomInstall
             string _targetDir = Context.Parameters["targetDir"];
             WshShellClass _shell = new WshShellClass();
             IWshShortcut _appShortCut = _shell.CreateShortcut(Environment.GetFolderPath(Environment.SpecialFolder.DesktopDirectory) + "\\D-COM网关.lnk") as IWshShortcut;
-            _appShortCut.TargetPath = _targetDir + "\\D-COM网关.exe";
+            _appShortCut.TargetPath = Path.Combine(_targetDir, "D-COM网关.exe");
             _appShortCut.WindowStyle = 1;
             _appShortCut.WorkingDirectory = _targetDir;
             _appShortCut.IconLocation = ",0";
             _appShortCut.Save();
 
-            if (!Directory.Exists(Environment.GetFolderPath(Environment.SpecialFolder.Programs) + "\\MISAREN\\D-COM通信网关系统"))
+            if (!Directory.Exists(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Programs), "MISAREN", "D-COM通信网关系统")))
             {
-                Directory.CreateDirectory(Environment.GetFolderPath(Environment.SpecialFolder.Programs) + "\\MISAREN\\D-COM通信网关系统");
+                Directory.CreateDirectory(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Programs), "MISAREN", "D-COM通信网关系统"));
             }
-            IWshShortcut _appShortCut1 = _shell.CreateShortcut(Environment.GetFolderPath(Environment.SpecialFolder.Programs) + "\\MISAREN\\D-COM通信网关系统\\D-COM网关.lnk") as IWshShortcut;
-            _appShortCut1.TargetPath = _targetDir + "\\D-COM网关.exe";
+            IWshShortcut _appShortCut1 = _shell.CreateShortcut(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Programs), "MISAREN", "D-COM通信网关系统", "D-COM网关.lnk")) as IWshShortcut;
+            _appShortCut1.TargetPath = Path.Combine(_targetDir, "D-COM网关.exe");
             _appShortCut1.WindowStyle = 1;
             _appShortCut1.WorkingDirectory = _targetDir;
             _appShortCut1.IconLocation = ",0";
@@ -123,9 +123,9 @@ namespace CustomInstall
             //删除就版本可能出现的快捷方式。
             try
             {
-                File.Delete(Environment.GetFolderPath(Environment.SpecialFolder.Programs) + "\\D-COM\\D-COM.lnk");
-                File.Delete(Environment.GetFolderPath(Environment.SpecialFolder.Programs) + "\\D-COM\\D-COM网关.lnk");
-                Directory.Delete(Environment.GetFolderPath(Environment.SpecialFolder.Programs) + "\\D-COM");
+                File.Delete(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Programs), "D-COM", "D-COM.lnk"));
+                File.Delete(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Programs), "D-COM", "D-COM网关.lnk"));
+                Directory.Delete(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Programs), "D-COM"));
             }
             catch (Exception)
             {
@@ -215,12 +215,12 @@ namespace CustomInstall
                 //删除快捷方式
                 File.Delete(Environment.GetFolderPath(Environment.SpecialFolder.DesktopDirectory) + "\\D-COM.lnk");
                 File.Delete(Environment.GetFolderPath(Environment.SpecialFolder.DesktopDirectory) + "\\D-COM网关.lnk");
-                File.Delete(Environment.GetFolderPath(Environment.SpecialFolder.Programs) + "\\MISAREN\\D-COM通信网关系统\\D-COM.lnk");
-                File.Delete(Environment.GetFolderPath(Environment.SpecialFolder.Programs) + "\\MISAREN\\D-COM通信网关系统\\D-COM网关.lnk");
-                Directory.Delete(Environment.GetFolderPath(Environment.SpecialFolder.Programs) + "\\MISAREN\\D-COM通信网关系统");
+                File.Delete(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Programs), "MISAREN", "D-COM通信网关系统", "D-COM.lnk"));
+                File.Delete(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Programs), "MISAREN", "D-COM通信网关系统", "D-COM网关.lnk"));
+                Directory.Delete(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Programs), "MISAREN", "D-COM通信网关系统"));
                 try
                 {
-                    Directory.Delete(Environment.GetFolderPath(Environment.SpecialFolder.Programs) + "\\MISAREN");
+                    Directory.Delete(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Programs), "MISAREN"));
                 }
                 catch (Exception)
                 { 

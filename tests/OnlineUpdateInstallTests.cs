@@ -224,6 +224,32 @@ namespace DCOM.Tests
             Directory.Delete(installDir, true);
         }
 
+        /// <summary>
+        /// Runs installer steps the way setup does, with targetDir as parameter and current directory, and the
+        /// desktop in targetDir\Desktop.
+        /// </summary>
+        private static void RunInstaller(string _targetDir, Action<CustomInstaller> _steps)
+        {
+            string desktop = Path.Combine(_targetDir, "Desktop");
+            Directory.CreateDirectory(desktop);
+            string savedDir = Environment.CurrentDirectory;
+            string savedDesktop = Environment.GetEnvironmentVariable("XDG_DESKTOP_DIR");
+            Environment.SetEnvironmentVariable("XDG_DESKTOP_DIR", desktop);
+            Environment.CurrentDirectory = _targetDir;
+            try
+            {
+                CustomInstaller installer = new CustomInstaller();
+                // Mono's InstallContext keeps a leading '/' in the parameter name, so the name is given without it.
+                installer.Context = new InstallContext(null, new[] { "targetDir=" + _targetDir });
+                _steps(installer);
+            }
+            finally
+            {
+                Environment.CurrentDirectory = savedDir;
+                Environment.SetEnvironmentVariable("XDG_DESKTOP_DIR", savedDesktop);
+            }
+        }
+
         [Fact]
         public void CommitRenamesTheTmpFilesAndWritesTheShortcuts()
         {
@@ -241,26 +267,12 @@ namespace DCOM.Tests
             File.WriteAllText(Path.Combine(targetDir, "mt.exe"), "#!/bin/sh\nexit 0\n");
             File.WriteAllText(Path.Combine(targetDir, "D-COM网关.manifest"), "<assembly/>");
             Run("chmod", "+x mt.exe", targetDir);
-            string desktop = Path.Combine(targetDir, "Desktop");
-            Directory.CreateDirectory(desktop);
-            string savedDir = Environment.CurrentDirectory;
-            string savedDesktop = Environment.GetEnvironmentVariable("XDG_DESKTOP_DIR");
-            Environment.SetEnvironmentVariable("XDG_DESKTOP_DIR", desktop);
-            Environment.CurrentDirectory = targetDir;
-            try
+            RunInstaller(targetDir, delegate (CustomInstaller _installer)
             {
-                CustomInstaller installer = new CustomInstaller();
-                // Mono's InstallContext keeps a leading '/' in the parameter name, so the name is given without it.
-                installer.Context = new InstallContext(null, new[] { "targetDir=" + targetDir });
                 Hashtable state = new Hashtable();
-                installer.Install(state);
-                installer.Commit(state);
-            }
-            finally
-            {
-                Environment.CurrentDirectory = savedDir;
-                Environment.SetEnvironmentVariable("XDG_DESKTOP_DIR", savedDesktop);
-            }
+                _installer.Install(state);
+                _installer.Commit(state);
+            });
 
             foreach (string file in systemFiles)
             {
@@ -271,9 +283,32 @@ namespace DCOM.Tests
             Assert.False(File.Exists(Path.Combine(targetDir, "mt.exe")));
             Assert.False(File.Exists(Path.Combine(targetDir, "D-COM网关.manifest")));
             string program = Path.Combine(targetDir, "D-COM网关.exe");
-            Assert.Contains(program, File.ReadAllText(Path.Combine(desktop, "D-COM网关.lnk")));
+            Assert.Contains(program, File.ReadAllText(Path.Combine(targetDir, "Desktop", "D-COM网关.lnk")));
             // Mono has no Programs folder (an empty path), so the start-menu link lands under the current directory.
             Assert.Contains(program, File.ReadAllText(Path.Combine(targetDir, "MISAREN", "D-COM通信网关系统", "D-COM网关.lnk")));
+            Directory.Delete(targetDir, true);
+        }
+
+        [Fact]
+        public void UninstallRemovesTheShortcutsAndUpdateMarks()
+        {
+            string targetDir = NewFolder();
+            string startMenu = Path.Combine(targetDir, "MISAREN", "D-COM通信网关系统");
+            Directory.CreateDirectory(startMenu);
+            Directory.CreateDirectory(Path.Combine(targetDir, "Desktop"));
+            Directory.CreateDirectory(Path.Combine(targetDir, "OnlineUpdateFiles"));
+            string[] removed = { Path.Combine(targetDir, "Desktop", "D-COM网关.lnk"), Path.Combine(startMenu, "D-COM网关.lnk"),
+                Path.Combine(targetDir, "OnlineUpdateFiles", "DCOM.20240301.zip.success"), Path.Combine(targetDir, "WanMWrapper.dll") };
+            foreach (string file in removed)
+                File.WriteAllText(file, "x");
+            File.WriteAllText(Path.Combine(targetDir, "OnlineUpdateFiles", "DCOM.20240301.zip"), "package");
+
+            RunInstaller(targetDir, delegate (CustomInstaller _installer) { _installer.Uninstall(new Hashtable()); });
+
+            foreach (string file in removed)
+                Assert.False(File.Exists(file));
+            Assert.False(Directory.Exists(Path.Combine(targetDir, "MISAREN")));
+            Assert.True(File.Exists(Path.Combine(targetDir, "OnlineUpdateFiles", "DCOM.20240301.zip")));
             Directory.Delete(targetDir, true);
         }
     }

@@ -9,9 +9,7 @@ using MISAREN.DCOM.Entity.Compatibility;
 using MISAREN.DCOM.Remoting;
 using MISAREN.DCOM.Common;
 using MISAREN.Log;
-using MISAREN.DCOM.Config;
 using MISAREN.DCOM.ISTConfig;
-using MISAREN.DCOM.SSCConfig;
 using MISAREN.DCOM.XMLStreamUI;
 
 using System.Data.SQLite;

@@ -6,7 +6,6 @@ using MISAREN.Log;
 using MISAREN.DCOM.Entity;
 using MISAREN.DCOM.Remoting;
 using MISAREN.DCOM.Common;
-using MISAREN.DCOM.Config;
 using System.Collections.Generic;
 using System.Net.Sockets;
 

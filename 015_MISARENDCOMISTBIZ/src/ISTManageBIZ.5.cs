@@ -9,13 +9,12 @@ using System.Text;
 using System.Data.SQLite;
 
 using MISAREN.Log;
-using MISAREN.DCOM.Config;
 using MISAREN.DCOM.Common;
 using MISAREN.DCOM.Entity;
 using MISAREN.DCOM.Remoting;
-using MISAREN.DCOM.RemotingService;
 using MISAREN.DCOM.XMLStreamUI;
 using MISAREN.DCOM.ISTConfig;
+using Compatibility = MISAREN.DCOM.Entity.Compatibility;
 
 namespace MISAREN.DCOM.ISTBIZ
 {
@@ -335,7 +334,7 @@ namespace MISAREN.DCOM.ISTBIZ
             bool retFlag = true;
             foreach (int iID in _idList)
             {
-                if (DeleteBizRecOfSQLiteDB(_bizName, iID) != RSERV_ERR_TYPE.NO_ERROR)
+                if (DeleteBizRecOfSQLiteDB(_bizName, iID) != (int)RSERV_ERR_TYPE.NO_ERROR)
                 {
                     retFlag = false;
                 }
@@ -359,7 +358,7 @@ namespace MISAREN.DCOM.ISTBIZ
         /// <returns></returns>
         public RSERV_ERR_TYPE DeleteBizRecord(string _bizName, int _id)
         {
-            if (DeleteBizRecOfSQLiteDB(_bizName, _id) == RSERV_ERR_TYPE.NO_ERROR)
+            if (DeleteBizRecOfSQLiteDB(_bizName, _id) == (int)RSERV_ERR_TYPE.NO_ERROR)
             {
                 string strLoginName = GetISTClientCallerLoginName();
                 logger.PublishMsg(LogLevel.DEBUG, "终端用户" + strLoginName + ":删除了1条" + _bizName + "业务记录(id:" + _id.ToString() + ")");
@@ -378,7 +377,7 @@ namespace MISAREN.DCOM.ISTBIZ
         /// <returns></returns>
         public RSERV_ERR_TYPE DeleteInfoRecord(string _bizName, string _fileIdentifier, int _id)
         {
-            if (DeleteInfoRecOfSQLiteDB(_bizName, _fileIdentifier, _id) == RSERV_ERR_TYPE.NO_ERROR)
+            if (DeleteInfoRecOfSQLiteDB(_bizName, _fileIdentifier, _id) == (int)RSERV_ERR_TYPE.NO_ERROR)
             {
                 return RSERV_ERR_TYPE.NO_ERROR;
             }

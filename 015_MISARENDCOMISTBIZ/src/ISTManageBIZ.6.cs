@@ -9,7 +9,6 @@ using MISAREN.DCOM.Entity;
 using MISAREN.DCOM.Entity.Compatibility;
 using MISAREN.DCOM.XMLStreamUI;
 using MISAREN.DCOM.ISTConfig;
-using ERR = MISAREN.DCOM.Entity.SYS_ERR_TYPE;
 using System.Xml.Serialization;
 using System.Text;
 using System.Data.SQLite;

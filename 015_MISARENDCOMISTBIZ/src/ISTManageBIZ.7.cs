@@ -14,7 +14,6 @@ using MISAREN.DCOM.Remoting;
 using MISAREN.DCOM.Entity;
 using MISAREN.DCOM.Entity.Compatibility;
 using MISAREN.DCOM.Common;
-using MISAREN.DCOM.Config;
 
 using MISAREN.Log;
 

@@ -362,8 +362,8 @@ namespace MISAREN.DCOM.ISTBIZ
             string todayFoldOfDailyData = ConfigInfoXML.GetInstance().TodayFoldOfISTDailyData;
             // Only the backup path is built here. The main file comes from the stored connection
             // string.
-            string DBFileToday_Path = todayFoldOfDailyData + "\\" + _DBFileNamePrefix + "." + TodayString + "." + SQLiteFile_Suffix;
-            string DBFileToday_BakPath = todayFoldOfDailyData + "\\" + _DBFileNamePrefix + "." + TodayString + "." + SQLiteFile_Suffix + "." + Backup_String;
+            string DBFileToday_Path = Path.Combine(todayFoldOfDailyData, _DBFileNamePrefix + "." + TodayString + "." + SQLiteFile_Suffix);
+            string DBFileToday_BakPath = Path.Combine(todayFoldOfDailyData, _DBFileNamePrefix + "." + TodayString + "." + SQLiteFile_Suffix + "." + Backup_String);
             SQLiteConnection conn = null;
             conn = new SQLiteConnection(DBFlNmPrfx2DBConnectString[_DBFileNamePrefix]);
             conn.Open();
@@ -613,9 +613,9 @@ namespace MISAREN.DCOM.ISTBIZ
         private static string InitSQLiteDBFile(string _dbFileNamePrefix)
         {
             string todayFoldOfDailyData = ConfigInfoXML.GetInstance().TodayFoldOfISTDailyData;
-            string DBFile_Path = todayFoldOfDailyData + "\\" + _dbFileNamePrefix + "." + TodayString + "." + SQLiteFile_Suffix;
+            string DBFile_Path = Path.Combine(todayFoldOfDailyData, _dbFileNamePrefix + "." + TodayString + "." + SQLiteFile_Suffix);
             string DBFile_String = "Data Source=" + DBFile_Path;
-            string DBFile_BakPath = todayFoldOfDailyData + "\\" + _dbFileNamePrefix + "." + TodayString + "." + SQLiteFile_Suffix + "." + Backup_String;
+            string DBFile_BakPath = Path.Combine(todayFoldOfDailyData, _dbFileNamePrefix + "." + TodayString + "." + SQLiteFile_Suffix + "." + Backup_String);
             Boolean isDBFile_Exist = true;
             Boolean isDBFileBak_Exist = true;
 

@@ -1530,7 +1530,7 @@ namespace MISAREN.DCOM.Configuration
         }
 
         // 保存文件的目录
-        private string fjyFileDir = Application.StartupPath + "\\ISTDailyData";
+        private string fjyFileDir = Path.Combine(Application.StartupPath, "ISTDailyData");
         public string FJYFileDir
         {
             get { return fjyFileDir; }
@@ -1544,7 +1544,7 @@ namespace MISAREN.DCOM.Configuration
 
         public string XMLFileDir
         {
-            get { return this.fjyFileDir + "\\XML"; }
+            get { return Path.Combine(this.fjyFileDir, "XML"); }
         }
 
         private string updateFileDir = Application.StartupPath + "\\OnlineUpdateFiles";

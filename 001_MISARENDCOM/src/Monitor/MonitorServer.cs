@@ -14,12 +14,12 @@
 //   QueryZJBizRunStatus    -> ZJBizRunStatus;pendingOrderCount;sentOrderCount;successOrderCount;invalidOrderCount;tradeCount
 //   QueryXMLBizRunStatus   -> XMLBizRunStatus; the same five counts; appCount; then appIdr;appType;appSentOrderCount;
 //                             appTradeCount for each connected XML-stream user
-//   QueryFJYBizRunStatus, QuerySSKHBizRunStatus -> Error;error=InvalidOperation (the gateway runs no such business)
+//   QueryFJYBizRunStatus, QuerySSKHBizRunStatus -> InvalidOperation (the gateway runs no such business)
 //   HeartBeat              -> HearBeat
 //   Error                  -> no answer
 //   A field without "=" gives Error;error=MalformedMessage, an empty name InvalidFieldName, a name that is no
-//   MONITOR_FIELD_TYPE UnknowField, a first field other than type NeedMessageType, an unknown type UnknowMessage, and
-//   SetVersion without version MissingField.
+//   MONITOR_FIELD_TYPE UnknowField, a first field other than type NeedMessageType, and SetVersion without version
+//   MissingField; an unknown type is answered UnknownMessage.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -185,7 +185,7 @@ namespace MISAREN.DCOM.Monitor
             MONITOR_COMMAND_TYPE command;
             if (!Enum.TryParse(fields[0].Value, out command) || !Enum.IsDefined(typeof(MONITOR_COMMAND_TYPE), command))
             {
-                return error(MONITOR_FIELD_TYPE.UnknowMessage);
+                return message(MONITOR_RESPONSE_TYPE.UnknownMessage);
             }
 
             ConfigInfoXML config = ConfigInfoXML.GetInstance();
@@ -236,7 +236,7 @@ namespace MISAREN.DCOM.Monitor
                 case MONITOR_COMMAND_TYPE.Error:
                     return null;
                 default:
-                    return message(MONITOR_RESPONSE_TYPE.Error, "error", MONITOR_FIELD_TYPE.InvalidOperation, "text", "D-COM通信网关不办理该业务");
+                    return message(MONITOR_RESPONSE_TYPE.InvalidOperation, "text", "D-COM通信网关不办理该业务");
             }
         }
 

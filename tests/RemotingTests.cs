@@ -33,7 +33,7 @@ namespace DCOM.Tests
 
     public class RemotingTests
     {
-        static readonly Lazy<string> Url = new Lazy<string>(StartServer);
+        internal static readonly Lazy<string> Url = new Lazy<string>(StartServer);
 
         // D-COM.Config as shipped, on a free loopback port, then RemotingServer registered as ctlDCOM does.
         static string StartServer()

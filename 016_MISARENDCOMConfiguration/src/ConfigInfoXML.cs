@@ -1396,7 +1396,7 @@ namespace MISAREN.DCOM.Configuration
             get { return istUploadFileBaseDir + "\\" + DateTime.Now.ToString(ConfigInfoXML.GetInstance().DateTimeFormatShortDate); }
         }
 
-        private string voucherFileDir = Application.StartupPath + "\\ISTDailyData";
+        private string voucherFileDir = Path.Combine(Application.StartupPath, "ISTDailyData");
         public string VoucherFileDir
         {
             get { return voucherFileDir; }

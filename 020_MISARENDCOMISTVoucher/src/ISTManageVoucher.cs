@@ -18,7 +18,6 @@ using System.Security.Cryptography;
 using MISAREN.Log;
 using MISAREN.DCOM.Entity;
 using MISAREN.DCOM.Common;
-using MISAREN.DCOM.Config;
 using MISAREN.DCOM.Remoting;
 using MISAREN.DCOM.ISTConfig;
 using MISAREN.DCOM.ISTUserManagement;
@@ -68,7 +67,7 @@ namespace MISAREN.DCOM.ISTVoucher
         {
             get
             {
-                return ConfigInfoXML.GetInstance().VoucherFileDir + "\\" + "VoucherInfo" + "." + System.DateTime.Now.ToString("yyyy-MM-dd") + ".db3";
+                return Path.Combine(ConfigInfoXML.GetInstance().VoucherFileDir, "VoucherInfo" + "." + System.DateTime.Now.ToString("yyyy-MM-dd") + ".db3");
             }
         }
 
@@ -92,7 +91,7 @@ namespace MISAREN.DCOM.ISTVoucher
         {
             get
             {
-                return ConfigInfoXML.GetInstance().VoucherFileDir + "\\RTGSProcInfo" + "." + System.DateTime.Now.ToString("yyyy-MM-dd") + ".db3";
+                return Path.Combine(ConfigInfoXML.GetInstance().VoucherFileDir, "RTGSProcInfo" + "." + System.DateTime.Now.ToString("yyyy-MM-dd") + ".db3");
             }
         }
 
@@ -516,7 +515,7 @@ namespace MISAREN.DCOM.ISTVoucher
         /// <returns></returns>
         string getVoucherFileNameDB3(DateTime _date)
         {
-            return ConfigInfoXML.GetInstance().VoucherFileDir + "\\" + "VoucherInfo_" + _date.ToString("yyyy-MM-dd") + ".db3";
+            return ConfigInfoXML.GetInstance().VoucherFileDir + "\\" + "VoucherInfo." + _date.ToString("yyyy-MM-dd") + ".db3";
         }
 
         /// <summary>

@@ -1,0 +1,220 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Runtime.Remoting.Messaging;
+using System.Threading.Tasks;
+using MISAREN.DCOM.Entity;
+using MISAREN.DCOM.ISTConfig;
+using MISAREN.DCOM.ISTUserManagement;
+using MISAREN.DCOM.ISTVoucher;
+using MISAREN.DCOM.Remoting;
+using Xunit;
+
+namespace DCOM.Tests
+{
+    public class ISTServiceTests
+    {
+        // The remoting tests' channel (D-COM.Config on a free loopback port), with the IST services registered as ctlDCOM does.
+        static readonly Lazy<string> Url = new Lazy<string>(() =>
+        {
+            string url = RemotingTests.Url.Value;
+            ISTUserCfg.StartupRemotingServer();
+            ISTCfg.StartupRemotingServer();
+            ISTManageVoucher.StartupRemotingServer();
+            return url;
+        });
+
+        // Runs a terminal's calls to one service as the given user, with a time limit.
+        static void AsTerminal<TService>(string userName, string uri, Action<TService> calls)
+        {
+            string url = Url.Value;
+            Task task = Task.Run(() =>
+            {
+                CallContext.SetData("ImplicationParam", new EtyImplicationParam { UserName = userName });
+                calls((TService)Activator.GetObject(typeof(TService), url + uri));
+            });
+            Assert.True(task.Wait(TimeSpan.FromSeconds(60)), "remoting call timed out");
+        }
+
+        static string NewName(string prefix)
+        {
+            return prefix + Guid.NewGuid().ToString("N").Substring(0, 8);
+        }
+
+        [Fact]
+        public void TerminalUserLogsInHeartbeatsAndLogsOut()
+        {
+            AsTerminal<IUserCfg>("admin", "IUserCfg", users =>
+            {
+                EtyISTUserInfo user, online;
+                Assert.Equal(RSERV_ERR_TYPE.PASSWORD_ERROR, users.Login("admin", "wrong", out user));
+                Assert.Equal(RSERV_ERR_TYPE.OK, users.Login("admin", "12345678", out user));
+                Assert.True(user.UserBaseInfo.isAdministrator);
+                Assert.Equal(RSERV_ERR_TYPE.USER_EXISTED, users.Login("admin", "12345678", out user));
+
+                Assert.Equal(RSERV_ERR_TYPE.OK, users.HeartBeat(out online));
+                Assert.Equal("127.0.0.1", online.MachineIP);
+                Assert.Equal(RSERV_ERR_TYPE.OK, users.Logout());
+                Assert.Equal(RSERV_ERR_TYPE.USER_OFFLINE, users.HeartBeat(out online));
+            });
+        }
+
+        [Fact]
+        public void AdministratorAddsAUserAndGivesItARightThatARestartReadsBack()
+        {
+            string name = NewName("op");
+            int userId = 0;
+            AsTerminal<IUserCfg>("admin", "IUserCfg", users =>
+            {
+                EtyISTUserInfo admin;
+                Assert.Equal(RSERV_ERR_TYPE.OK, users.Login("admin", "12345678", out admin));
+                try
+                {
+                    EtyISTUserInfo user = new EtyISTUserInfo();
+                    user.UserBaseInfo.name = name;
+                    user.UserBaseInfo.passWord = "pw";
+                    user.UserBaseInfo.description = "operator";
+                    user.UserBaseInfo.isGroupLeader = true;
+                    Assert.Equal(RSERV_ERR_TYPE.OK, users.Add(user));
+                    Assert.Equal(RSERV_ERR_TYPE.USER_EXISTED, users.Add(user));
+
+                    ArrayList list;
+                    Assert.Equal(RSERV_ERR_TYPE.OK, users.GetUserList(admin.UserBaseInfo.userId, out list));
+                    EtyISTUserInfo added = list.Cast<EtyISTUserInfo>().Single(u => u.UserBaseInfo.name == name);
+                    userId = added.UserBaseInfo.userId;
+                    added.UserRightsList = new List<EtyISTSingleRight> { new EtyISTSingleRight(0, "SendFile", "7", false) };
+                    Assert.Equal(RSERV_ERR_TYPE.OK, users.Update(UpdateField.AUTH_User_Right, added));
+                }
+                finally
+                {
+                    users.Logout();
+                }
+            });
+
+            // A new service object loads UserCfg.dat and AuthCfg.dat again.
+            new ISTUserCfg();
+            AsTerminal<IUserCfg>("admin", "IUserCfg", users =>
+            {
+                EtyISTUserInfo read;
+                Assert.Equal(RSERV_ERR_TYPE.OK, users.GetUserInfo(userId, out read));
+                Assert.Equal(name, read.UserBaseInfo.name);
+                Assert.Contains(read.UserRightsList, r => r.rightNo == "7" && r.rightName == "SendFile");
+            });
+        }
+
+        [Fact]
+        public void AccountAndBankAccountAreAddedListedReadBackAfterARestartAndDeleted()
+        {
+            string jszh = NewName("J"), skyhzh = NewName("S");
+            AsTerminal<IISTCfg>("admin", "IISTCfg", cfg =>
+            {
+                AccountInfo account = new AccountInfo { groupId = 5, jsxw = "001", jszh = jszh, jszhmc = "Settlement", zhlx = 1, bz = "RMB" };
+                Assert.Equal(RSERV_ERR_TYPE.OK, cfg.Add(ISTCfgType.ACCOUNT, account));
+                Assert.Equal(RSERV_ERR_TYPE.FAIL, cfg.Add(ISTCfgType.ACCOUNT, account));
+                BankACInfo bank = new BankACInfo { groupId = 5, yhkhmc = "Payee", skyhmc = "Bank", skyhzh = skyhzh, skyhhh = "123", zhlx = 1, bz = "RMB" };
+                Assert.Equal(RSERV_ERR_TYPE.OK, cfg.Add(ISTCfgType.BANKAC, bank));
+            });
+
+            // A new service object loads ISTCfg.dat again.
+            new ISTCfg();
+            AsTerminal<IISTCfg>("admin", "IISTCfg", cfg =>
+            {
+                ArrayList accounts, banks;
+                Assert.Equal(RSERV_ERR_TYPE.OK, cfg.GetISTCfgList(ISTCfgType.ACCOUNT, 5, out accounts));
+                AccountInfo account = accounts.Cast<AccountInfo>().Single(a => a.jszh == jszh);
+                Assert.Equal("Settlement", account.jszhmc);
+                Assert.Equal(RSERV_ERR_TYPE.OK, cfg.GetISTCfgList(ISTCfgType.BANKAC, 5, out banks));
+                BankACInfo bank = banks.Cast<BankACInfo>().Single(b => b.skyhzh == skyhzh);
+
+                Assert.Equal(RSERV_ERR_TYPE.OK, cfg.Delete(ISTCfgType.ACCOUNT, account.accountId));
+                Assert.Equal(RSERV_ERR_TYPE.OK, cfg.Delete(ISTCfgType.BANKAC, bank.bankACId));
+                cfg.GetISTCfgList(ISTCfgType.ACCOUNT, 5, out accounts);
+                cfg.GetISTCfgList(ISTCfgType.BANKAC, 5, out banks);
+                Assert.DoesNotContain(accounts.Cast<AccountInfo>(), a => a.jszh == jszh);
+                Assert.DoesNotContain(banks.Cast<BankACInfo>(), b => b.skyhzh == skyhzh);
+            });
+        }
+
+        [Fact]
+        public void WorkflowStepsSavedAreReadBack()
+        {
+            AsTerminal<IISTCfg>("admin", "IISTCfg", cfg =>
+            {
+                bool fill, check, auth, send, copyFill, reSend;
+                Assert.Equal(RSERV_ERR_TYPE.OK, cfg.SaveStep(ISTStepCfgType.CLEAR, true, false, true, false, false, true));
+                Assert.Equal(RSERV_ERR_TYPE.OK, cfg.SaveStep(ISTStepCfgType.GGT, false, true, false, true, true, false));
+                Assert.Equal(RSERV_ERR_TYPE.OK, cfg.GetStep(ISTStepCfgType.CLEAR, out fill, out check, out auth, out send, out copyFill, out reSend));
+                Assert.Equal(new[] { true, false, true, false, false, true }, new[] { fill, check, auth, send, copyFill, reSend });
+                Assert.Equal(RSERV_ERR_TYPE.OK, cfg.GetStep(ISTStepCfgType.GGT, out fill, out check, out auth, out send, out copyFill, out reSend));
+                Assert.Equal(new[] { false, true, false, true, true, false }, new[] { fill, check, auth, send, copyFill, reSend });
+            });
+        }
+
+        [Fact]
+        public void VoucherGoesFillCheckAuthSendAndAStepItsStateDoesNotAllowIsRefused()
+        {
+            AsTerminal<IISTCfg>("admin", "IISTCfg", cfg =>
+                Assert.Equal(RSERV_ERR_TYPE.OK, cfg.SaveStep(ISTStepCfgType.VOUCHER, true, true, true, true, true, true)));
+            string jszh = NewName("V");
+            AsTerminal<IVoucher>("admin", "IVoucher", vouchers =>
+            {
+                VoucherInfo voucher = new VoucherInfo { GroupID = 6, jszh = jszh, bz = "RMB", skyhzh = "622", hkje = 1250.5m, zy = "settle", HYDH = "H1", TradeDate = DateTime.Today, ywlb = "01", type = 1, filler = 2, fillerName = "filler" };
+                int id;
+                Assert.Equal(RSERV_ERR_TYPE.OK, vouchers.Fill(voucher, out id));
+
+                // The check step is required, so a filled voucher cannot be authorised yet.
+                Assert.Equal(RSERV_ERR_TYPE.TYPE_INVALID, vouchers.Auth(id, 1));
+                voucher.voucherId = id;
+                voucher.zy = "other";
+                Assert.Equal(RSERV_ERR_TYPE.VOUCHER_CHECK_NOT_MATCHED, vouchers.Check(voucher));
+                voucher.zy = "settle";
+                voucher.checker = 3;
+                Assert.Equal(RSERV_ERR_TYPE.OK, vouchers.Check(voucher));
+                Assert.Equal(RSERV_ERR_TYPE.OK, vouchers.Auth(id, 1));
+
+                // The terminal sends the instruction and records the voucher as sent.
+                VoucherInfo read;
+                Assert.Equal(RSERV_ERR_TYPE.OK, vouchers.GetVoucherInfo(6, id, out read));
+                Assert.Equal(VoucherState.AUTHED, read.state);
+                Assert.Equal("admin", read.autherName);
+                read.state = VoucherState.SENT;
+                read.LSNum = "00000001";
+                Assert.Equal(RSERV_ERR_TYPE.OK, vouchers.Update(read));
+                Assert.Equal(RSERV_ERR_TYPE.TYPE_INVALID, vouchers.UnAuth(id));
+
+                // Today's vouchers are found by date too.
+                List<VoucherInfo> history;
+                Assert.Equal(RSERV_ERR_TYPE.OK, vouchers.GetVoucherList(6, DateTime.Today, DateTime.Today, out history));
+                VoucherInfo sent = history.Single(v => v.jszh == jszh);
+                Assert.Equal(VoucherState.SENT, sent.state);
+                Assert.Equal(3, sent.checker);
+                Assert.Equal("00000001", sent.LSNum);
+            });
+        }
+
+        [Fact]
+        public void ZDGDCashDeductionIsTakenFromTheQuotaAndOneBeyondTheRemainIsRefused()
+        {
+            string account = NewName("Z");
+            AsTerminal<IISTCfg>("admin", "IISTCfg", cfg =>
+            {
+                EtyZDGDConfigInfoItem quota = new EtyZDGDConfigInfoItem { BizType = "ISTTEST", Account = account, Total = "1000", Remain = "1000", ConfigTime = DateTime.Now };
+                Assert.Equal(RSERV_ERR_TYPE.OK, cfg.ZDGD_AddConfigInfoItem("ISTTEST", quota));
+                Assert.Equal(RSERV_ERR_TYPE.DATA_EXIST, cfg.ZDGD_AddConfigInfoItem("ISTTEST", quota));
+
+                EtyZDGDConfigInfoItem item;
+                EtyZDGDProcInfo proc;
+                string recordId = NewName("R");
+                Assert.Equal(RSERV_ERR_TYPE.OK, cfg.ZDGD_SubCash("ISTTEST", recordId, account, 600.25, out item, out proc));
+                Assert.Equal(399.75m, decimal.Parse(item.Remain));
+                Assert.Equal(RSERV_ERR_TYPE.DATA_EXIST, cfg.ZDGD_SubCash("ISTTEST", recordId, account, 1, out item, out proc));
+                Assert.Equal(RSERV_ERR_TYPE.NULL_REMAIN, cfg.ZDGD_SubCash("ISTTEST", NewName("R"), account, 400, out item, out proc));
+
+                Assert.Equal(RSERV_ERR_TYPE.OK, cfg.ZDGD_QueryConfigInfoItem("ISTTEST", account, out item));
+                Assert.Equal(399.75m, decimal.Parse(item.Remain));
+                Assert.Equal(RSERV_ERR_TYPE.OK, cfg.ZDGD_DeleteConfigInfoItem("ISTTEST", account));
+            });
+        }
+    }
+}

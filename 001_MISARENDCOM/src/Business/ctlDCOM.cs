@@ -272,10 +272,10 @@ namespace MISAREN.DCOM.Business
 
                 case SYNC_DCOMMainPC_TYPE.SYNC_DCOMMainPC_DATA_RTGSINFO:
                     {
-                        // The RTGS process list is filled by reference from the "RTGSProcInfo"
+                        // The RTGS process list is filled as an out argument from the "RTGSProcInfo"
                         // table, and the list itself is returned as the data.
                         List<EtyRTGSProcInfoItem> lst = new List<EtyRTGSProcInfoItem>();
-                        ISTManageVoucher.GetRTGSProcInfoListOfSQLiteDB("RTGSProcInfo", ref lst);
+                        ISTManageVoucher.GetRTGSProcInfoListOfSQLiteDB("RTGSProcInfo", out lst);
                         _data = lst;
                         break;
                     }

@@ -15,7 +15,7 @@ namespace MISAREN.DCOM
             _form.MaximizeBox = false;
             _form.MinimizeBox = false;
             _form.ShowInTaskbar = false;
-            _form.StartPosition = FormStartPosition.CenterParent;
+            _form.StartPosition = FormStartPosition.CenterScreen;
             _form.ClientSize = new Size(_width, 12);
         }
 

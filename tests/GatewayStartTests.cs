@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Net;
@@ -34,13 +35,26 @@ namespace DCOM.Tests
             return port;
         }
 
-        /// <summary>ctlDCOM start-up on free loopback ports: D-COM.Config as shipped with its port changed.</summary>
+        /// <summary>
+        /// ctlDCOM start-up from the default configuration on free loopback ports, with D-COM.Config as shipped but for
+        /// its port.
+        /// </summary>
         public int Start(string dir)
         {
+            File.Delete(ConfigInfoXML.ISCPConfigFilePath);
+            File.Delete(ConfigInfoXML.ISCPConfigBackupFilePath);
             ctlDCOM ctl = ctlDCOM.GetInstance();
             ctl.LoadConfig();
             ConfigInfoXML config = ConfigInfoXML.GetInstance();
             GlobalBuffer.GetInstance().IsDCOMMainPC = config.IsDCOMMainPC;
+            // the instruction groups' stores in a folder of this gateway's own (other tests hold the default ones open)
+            Dictionary<string, EtyInstGroupInfo> groups = new Dictionary<string, EtyInstGroupInfo>();
+            foreach (EtyInstGroupInfo group in config.Get_InstGroupInfoConfigValue().Values)
+            {
+                group.GroupPath = Directory.CreateDirectory(Path.Combine(dir, group.GroupName)).FullName;
+                groups[group.GroupPath] = group;
+            }
+            config.Set_InstGroupInfoConfigValue(groups);
             RemotingConfig.RemotingPort = freePort();
             config.MonitorPort = MonitorPort = freePort();
             config.XMLStreamUIPort = XMLStreamPort = freePort();
@@ -93,9 +107,12 @@ namespace DCOM.Tests
             return COMMSTATUS.OFFLINE == GlobalBuffer.GetInstance().CommStatus;
         }
 
+        /// <summary>Quits as the main window does, then drops the configuration it saved so other tests start from the defaults.</summary>
         public void Quit()
         {
             ctlDCOM.GetInstance().OnQuitSys();
+            File.Delete(ConfigInfoXML.ISCPConfigFilePath);
+            File.Delete(ConfigInfoXML.ISCPConfigBackupFilePath);
         }
     }
 
@@ -171,8 +188,8 @@ namespace DCOM.Tests
                     Assert.True(firstLine.Wait(30000), "the stand-in server did not start");
                     string line = firstLine.Result;
                     Assert.StartsWith("ISCPServer listening on 127.0.0.1:", line);
-                    server.OutputDataReceived += delegate { };
-                    server.BeginOutputReadLine();
+                    // the server logs every packet: keep its output drained
+                    System.Threading.Tasks.Task.Run(() => server.StandardOutput.ReadToEnd());
                     Assert.True(gateway.Gateway.Login(int.Parse(line.Substring(line.LastIndexOf(':') + 1)), "dcom01", "pw01"));
                     Assert.True(gateway.Gateway.LogOff());
                 }

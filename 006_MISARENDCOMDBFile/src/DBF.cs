@@ -1088,7 +1088,13 @@ namespace MISAREN.DCOM.DBFile
 				this.Close();
 
 				//刪除原文件，並更改文件名稱為原名
-				File.Copy(tDestFile,this._DBFPath, true); 
+				// Written through a stream that shares the file: under Mono, File.Copy onto a table
+				// another instance still holds open fails and leaves it empty.
+				using (FileStream packedStream = new FileStream(this._DBFPath, FileMode.Truncate, FileAccess.Write, FileShare.ReadWrite))
+				{
+					byte[] packedBytes = File.ReadAllBytes(tDestFile);
+					packedStream.Write(packedBytes, 0, packedBytes.Length);
+				}
 				File.Delete(tDestFile);  
 
 				//設置當前類別的相關屬性

@@ -36,12 +36,13 @@ namespace DCOM.Tests
         }
 
         /// <summary>
-        /// ctlDCOM start-up from the default configuration on free loopback ports, with D-COM.Config as shipped but for
+        /// ctlDCOM start-up from the shipped DCOMConfig.Cfg on free loopback ports, with D-COM.Config as shipped but for
         /// its port.
         /// </summary>
         public int Start(string dir)
         {
-            File.Delete(ConfigInfoXML.ISCPConfigFilePath);
+            Directory.CreateDirectory(DCOMSystemBizFlag.ConfigFileDir);
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Config", "DCOMConfig.Cfg"), ConfigInfoXML.ISCPConfigFilePath, true);
             File.Delete(ConfigInfoXML.ISCPConfigBackupFilePath);
             ctlDCOM ctl = ctlDCOM.GetInstance();
             ctl.LoadConfig();
@@ -87,9 +88,7 @@ namespace DCOM.Tests
         public bool Login(int port, string userName, string password)
         {
             ConfigInfoXML config = ConfigInfoXML.GetInstance();
-            config.CurrentIPAddress = "127.0.0.1";
             config.Port = port;
-            config.UseEKey = false;
             GlobalBuffer.GetInstance().HasRequireLogin = true;
             ctlDCOM.GetInstance().CtlInterface.LoginToISCP(userName, password, "");
             for (int i = 0; i < 300 && COMMSTATUS.CONNECT_OK != GlobalBuffer.GetInstance().CommStatus; i++)

@@ -16,7 +16,10 @@ namespace MISAREN.LockScreen
             Form lockForm = new Form();
             bool unlocked = false;
             lockForm.FormBorderStyle = FormBorderStyle.None;
-            lockForm.WindowState = FormWindowState.Maximized;
+            // 覆盖整个屏幕(不依赖窗口管理器的最大化)
+            lockForm.StartPosition = FormStartPosition.Manual;
+            lockForm.Bounds = Screen.PrimaryScreen.Bounds;
+            lockForm.TopMost = true;
             lockForm.ShowInTaskbar = false;
             lockForm.Text = FormTitle;
 

@@ -8,6 +8,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using misaren.WanM.DotNetWanM;
 using MISAREN.DCOM.Common;
+using MISAREN.DCOM.Configuration;
 using MISAREN.DCOM.Entity.WanM;
 using MISAREN.DCOM.WanM;
 using Xunit;
@@ -180,6 +181,8 @@ namespace DCOM.Tests
         [Fact]
         public void WithoutAnEKeyTheSelectedCertificateFailsTheConnection()
         {
+            ConfigInfoXML.GetInstance().UseEKey = true;
+            ConfigInfoXML.GetInstance().CertMode = 0;
             Assert.Equal(CONNECTION_RESULT.FAIL, this.proxy.Connection("127.0.0.1", this.far.Listener.GetInfo().Port, "0123ABCD", null, false));
             Assert.False(this.far.Accepted.Wait(300));
         }

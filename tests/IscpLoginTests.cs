@@ -272,25 +272,35 @@ namespace DCOM.Tests
         }
 
         [Fact]
-        public void ZJSXInstructionStoredThroughSendInstIsSentAndItsConfirmationCounted()
+        public void ZJSXInstructionsStoredThroughSendInstAreConfirmedAndTheirDownlinksStored()
         {
             Assert.True(login(StandInISCPServer.PASSWORD));
             int okBefore = ManageInstTran.GetInstance().GetISTSXNumOK("00");
+            EtyInstStore store = ManageInstTran.GetInstance().InstStores.Find(s => s.InstName == "IST" && s.GroupName == "00");
+            int xxBefore = store.XXDBF.RecNum;
             EtyISTUserInfo terminal = new EtyISTUserInfo();
             terminal.UserBaseInfo.name = "ist8";
             CallContext.SetData("ClientIPAddress", IPAddress.Loopback);
             GlobalBuffer.GetInstance().AddISTUserLogin(terminal);
             CallContext.SetData("ImplicationParam", new EtyImplicationParam { UserName = "ist8" });
-            ISTSXREC rec = LibraryTests.SxRecord(ManageInstTran.GetInstance().GetAvailableLSNum(DCOM_DB_TYPE.ZJSXK), "008");
-            rec.SXCLBZ = "z";
-            int recno;
-            // A RemotingServer as remoting activation makes one, on the stores of this configuration.
-            Assert.Equal(RSERV_ERR_TYPE.RSERV_ERR_NONE, new RemotingServer().SendInst(DCOM_DB_TYPE.DCOM_DB_ZJSX, rec, out recno));
-
-            EtyInstStore store = ManageInstTran.GetInstance().InstStores.Find(s => s.InstName == "IST" && s.GroupName == "00");
-            waitFor(() => store.SXDBF.GetCLBZ(recno) == WTDBF.OK, "the confirmation");
+            // Two orders, the second after the first is confirmed: the confirmation counts all the group's orders.
+            string[] lsNums = new string[2];
+            for (int i = 0; i < 2; i++)
+            {
+                lsNums[i] = ManageInstTran.GetInstance().GetAvailableLSNum(DCOM_DB_TYPE.ZJSXK);
+                ISTSXREC rec = LibraryTests.SxRecord(lsNums[i], "008");
+                rec.SXCLBZ = "z";
+                int recno;
+                // A RemotingServer as remoting activation makes one, on the stores of this configuration.
+                Assert.Equal(RSERV_ERR_TYPE.RSERV_ERR_NONE, new RemotingServer().SendInst(DCOM_DB_TYPE.DCOM_DB_ZJSX, rec, out recno));
+                waitFor(() => store.SXDBF.GetCLBZ(recno) == WTDBF.OK, "the confirmation");
+            }
             Assert.True(standIn.ServerSaw("<- 102 ", "InstName=IST GroupName=00 count=1"));
-            Assert.Equal(okBefore + 1, ManageInstTran.GetInstance().GetISTSXNumOK("00"));
+            Assert.Equal(okBefore + 2, ManageInstTran.GetInstance().GetISTSXNumOK("00"));
+
+            waitFor(() => store.XXDBF.RecNum == xxBefore + 2, "the downlinks");
+            Assert.Equal(COMMSTATUS.CONNECTED, GlobalBuffer.GetInstance().CommStatus);
+            Assert.Equal(lsNums, Array.ConvertAll(store.XXDBF.GetRecord(xxBefore, 2), r => ((ISTXXREC)r).XXSQLS.Trim()));
         }
 
         private static void sendFrame(NetworkStream _stream, XMLMsgType _type, string _body)
@@ -351,15 +361,17 @@ namespace DCOM.Tests
         }
 
         [Fact]
-        public void LogoffClosesTheLink()
+        public void LogoffSendsTheQuitAndClosesTheLink()
         {
             Assert.True(login(StandInISCPServer.PASSWORD));
             int closedBefore = serverLinesWith(" closed: ");
+            int quitsBefore = serverLinesWith("<- 1 ");
 
             logoff();
 
             Assert.Equal(COMMSTATUS.OFFLINE, GlobalBuffer.GetInstance().CommStatus);
             waitFor(() => serverLinesWith(" closed: ") > closedBefore, "the server sees the link closed");
+            Assert.Equal(quitsBefore + 1, serverLinesWith("<- 1 "));
         }
     }
 }

@@ -7,12 +7,16 @@
 // --port 0 listens on a free port. Once listening it prints "ISCPServer listening on 127.0.0.1:PORT".
 // --account may be given more than once. Each file of --files (top level) is a download task
 // for every user, USERCONFIG.ZIP only on the configuration file request. Uploads are stored
-// into --uploads under their client file name. Every packet received and sent is logged to
-// stdout; it runs until it is killed.
+// into --uploads under their client file name. Orders are confirmed with the running count of
+// records held per user, instruction and group, and answered with downlink records in the layout of
+// the downlink table (006 DBF classes). Every packet received and sent is logged to stdout; it runs
+// until it is killed.
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Text;
 using System.Threading;
+using MISAREN.DCOM.DBFile;
 using MISAREN.DCOM.Entity.WanM;
 using misaren.WanM.DotNetWanM;
 
@@ -41,6 +45,13 @@ namespace ISCPServer
         public string UploadsDir;
         private readonly Dictionary<uint, ServerFileTask> tasks = new Dictionary<uint, ServerFileTask>();
         private uint lastFileID;
+        /// <summary>
+        /// The uplink and downlink table of each DBF instruction kind, by InstName; their columns lay
+        /// out the orders' records and the downlink records built from them.
+        /// </summary>
+        private readonly Dictionary<string, DBF[]> instTables = new Dictionary<string, DBF[]>();
+        /// <summary>Records held per user, InstName and GroupName.</summary>
+        private readonly Dictionary<string, uint> heldOrders = new Dictionary<string, uint>();
         private readonly ManualResetEvent listenerClosed = new ManualResetEvent(false);
 
         public static int Main(string[] args)
@@ -81,6 +92,7 @@ namespace ISCPServer
             }
             Directory.CreateDirectory(server.FilesDir);
             Directory.CreateDirectory(server.UploadsDir);
+            server.openInstTables();
 
             CommContext context = new CommContext();
             CommContextConfig config = new CommContextConfig();
@@ -97,6 +109,66 @@ namespace ISCPServer
             server.listenerClosed.WaitOne();
             context.Destroy();
             return 1;
+        }
+
+        /// <summary>
+        /// Each instruction table is created empty in a temporary folder and opened, which gives it
+        /// its columns, then closed; the folder is removed.
+        /// </summary>
+        private void openInstTables()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "ISCPServer-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            this.instTables["IST"] = new DBF[] { new ISTSXDBF(Path.Combine(dir, "ZJSXK.dbf")), new ISTXXDBF(Path.Combine(dir, "ZJXXK.dbf")) };
+            this.instTables["FJY1"] = new DBF[] { new FJYBSDBF(Path.Combine(dir, "FJYBS.dbf")), new FJYQRDBF(Path.Combine(dir, "FJYQR.dbf")) };
+            this.instTables["SSKH"] = new DBF[] { new SJSKWDBF(Path.Combine(dir, "SJSKW.dbf")), new SJSKBDBF(Path.Combine(dir, "SJSKB.dbf")) };
+            foreach (DBF[] tables in this.instTables.Values)
+            {
+                foreach (DBF table in tables)
+                {
+                    table.Open();
+                    table.Close();
+                }
+            }
+            Directory.Delete(dir, true);
+        }
+
+        /// <summary>
+        /// The downlink record for a record of an order of a DBF instruction kind, both as the record
+        /// image without its flag byte: each column of the downlink table takes the bytes of the
+        /// uplink column of the same name after the two-letter table prefix (the serial number among
+        /// them), the others are spaces.
+        /// </summary>
+        public byte[] DownlinkRecord(string _instName, byte[] _order)
+        {
+            DBF[] tables = this.instTables[_instName];
+            byte[] record = Encoding.ASCII.GetBytes(new string(' ', tables[1].GetRecStructLen()));
+            foreach (FieldInfo xx in tables[1].GetFldInf())
+            {
+                foreach (FieldInfo sx in tables[0].GetFldInf())
+                {
+                    if (sx.Name.Substring(2) == xx.Name.Substring(2))
+                    {
+                        Array.Copy(_order, sx.Offset - 1, record, xx.Offset - 1, Math.Min(sx.Length, xx.Length));
+                    }
+                }
+            }
+            return record;
+        }
+
+        /// <summary>
+        /// The records the server holds of the user's instruction kind and group, once _count is
+        /// added (the records of a 102) or set (a 100's OrderStartRecNo: the records before it are held).
+        /// </summary>
+        public uint HoldOrders(string _user, string _instName, string _groupName, uint _count, bool _add)
+        {
+            string key = _user + "/" + _instName + "/" + _groupName;
+            lock (this.heldOrders)
+            {
+                uint held;
+                this.heldOrders.TryGetValue(key, out held);
+                return this.heldOrders[key] = _add ? held + _count : _count;
+            }
         }
 
         /// <summary>

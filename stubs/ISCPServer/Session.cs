@@ -252,6 +252,7 @@ namespace ISCPServer
             {
                 string groupName = this.ascii(_msg, Encoding.ASCII);
                 uint orderStartRecNo = this.u32(_msg);
+                this.server.HoldOrders(this.user, instName, groupName, orderStartRecNo, false);
                 groups.Append(" " + groupName + "(start " + orderStartRecNo + ", count " + this.u32(_msg) + ")");
             }
             this.received(WanMPackType.INSTINFO, "InstName=" + instName + " groups:" + groups);
@@ -262,8 +263,9 @@ namespace ISCPServer
         }
 
         /// <summary>
-        /// 102: confirmed with 105 (the record count), then answered by a downlink 106 of the same
-        /// instruction and group: for "XML" one reply message per record, else the records echoed.
+        /// 102: confirmed with 105 (the records held of the instruction and group, a running total),
+        /// then answered by a downlink 106 of the same instruction and group: for "XML" one reply
+        /// message per record, else one downlink record per record.
         /// </summary>
         private void recvOrder(Message _msg)
         {
@@ -286,8 +288,9 @@ namespace ISCPServer
             Message confirm = begin(WanMPackType.INSTACKSXDATA);
             confirm.AppendString(instName);
             confirm.AppendString(groupName);
-            confirm.AppendInt(count);
-            this.send(confirm, "InstName=" + instName + " GroupName=" + groupName + " OrderCfmAccount=" + count);
+            uint held = this.server.HoldOrders(this.user, instName, groupName, count, true);
+            confirm.AppendInt(held);
+            this.send(confirm, "InstName=" + instName + " GroupName=" + groupName + " OrderCfmAccount=" + held);
 
             bool xml = string.Compare("XML", instName, true) == 0;
             Message downlink = begin(WanMPackType.INSTXXDATA);
@@ -296,7 +299,7 @@ namespace ISCPServer
             downlink.AppendInt(count);
             for (int i = 0; i < count; i++)
             {
-                byte[] data = xml ? replyXml(records[i]) : records[i];
+                byte[] data = xml ? replyXml(records[i]) : this.server.DownlinkRecord(instName, records[i]);
                 downlink.AppendInt(recNos[i]);
                 downlink.AppendInt((uint)data.Length);
                 downlink.AppendData(data);

@@ -3,7 +3,8 @@
 // [u32 payload length][u8 kind: 0 data, 1 heartbeat, 2 heartbeat answer][u8 priority][payload].
 // A reader thread fills the receive queue and raises OnMessage; a writer thread sends the queued
 // frames, lowest priority number first, sends heartbeats and closes after TimeOut seconds of
-// silence. OnConnectionClose is raised once, by the reader thread, also after a local Close().
+// silence. A local Close() lets the writer send what is queued first (waiting at most
+// CLOSE_WAIT_MS). OnConnectionClose is raised once, by the reader thread, also after a local Close().
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -20,6 +21,8 @@ namespace misaren.WanM.DotNetWanM
         private const byte FRAME_HEARTBEAT_ANSWER = 2;
         /// <summary>Queue of heartbeat frames, sent before every other.</summary>
         private const int HEARTBEAT_QUEUE = int.MinValue;
+        /// <summary>Longest wait of Close() for the queued frames to be sent.</summary>
+        private const int CLOSE_WAIT_MS = 5000;
 
         private readonly object sync = new object();
         private readonly CommContext context;
@@ -33,6 +36,8 @@ namespace misaren.WanM.DotNetWanM
         private string closeInfo;
         private DateTime lastSend;
         private DateTime lastRecv;
+        /// <summary>Set by Close(): the writer closes once the queues are empty.</summary>
+        private bool closing;
 
         internal Connection(CommContext _context, string _peerIp, ushort _port, ConnectionConfig _config)
         {
@@ -53,10 +58,21 @@ namespace misaren.WanM.DotNetWanM
         }
 
         /// <summary>
-        /// Closes the connection and returns at once; OnConnectionClose follows on the reader thread.
+        /// Closes the connection once the queued frames are sent, or after CLOSE_WAIT_MS;
+        /// OnConnectionClose follows on the reader thread.
         /// </summary>
         public void Close()
         {
+            lock (this.sync)
+            {
+                this.closing = true;
+                Monitor.PulseAll(this.sync);
+                DateTime end = DateTime.UtcNow.AddMilliseconds(CLOSE_WAIT_MS);
+                while (this.status == ConnectionStatus.CONNECTION_OK && DateTime.UtcNow < end)
+                {
+                    Monitor.Wait(this.sync, 100);
+                }
+            }
             this.shutdown(ErrorCode.ERROR_OK, "closed by this side");
         }
 
@@ -301,6 +317,11 @@ namespace misaren.WanM.DotNetWanM
                     {
                         while (this.status == ConnectionStatus.CONNECTION_OK && (next = this.dequeue()) == null)
                         {
+                            if (this.closing)
+                            {
+                                this.shutdown(ErrorCode.ERROR_OK, "closed by this side");
+                                return;
+                            }
                             DateTime now = DateTime.UtcNow;
                             if (this.config.TimeOut > 0 && (now - this.lastRecv).TotalSeconds >= this.config.TimeOut)
                             {

@@ -107,6 +107,9 @@ namespace MISAREN.DCOM
             this.ctlInterface = _ctlDCOM.CtlInterface;
             _ctlDCOM.UiInterface = this.uiInterface;
             InitializeComponent();
+            // The message list's window is made here on the UI thread: until a control has one, InvokeRequired is
+            // false, and messages logged by other threads during start-up (the backup's sync thread) ran off-thread.
+            IntPtr messageListHandle = listViewMessage.Handle;
             this.changeConnectIcon(false);
             logger.PublishMsgEvent += new PublishMsgDgt(logger_PublishMsgEvent);
 

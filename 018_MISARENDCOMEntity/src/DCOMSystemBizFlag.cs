@@ -1,5 +1,7 @@
+using System;
 using System.IO;
 using System.Windows.Forms;
+using System.Xml;
 
 namespace MISAREN.DCOM.Entity
 {
@@ -44,10 +46,24 @@ namespace MISAREN.DCOM.Entity
     }
 
     /// <summary>
-    /// .NET Remoting 服务端口（D-COM.Config 中 tcp 通道的端口须与之相同）
+    /// .NET Remoting 服务端口：程序目录下 D-COM.Config 中 tcp 通道的端口（读不到时为 7331），本机的服务与连往主用机的地址共用
     /// </summary>
     public static class RemotingConfig
     {
-        public static int RemotingPort = 7331;
+        public static int RemotingPort = channelPort(Path.Combine(Application.StartupPath, "D-COM.Config"), 7331);
+
+        static int channelPort(string _remotingConfigFile, int _defaultPort)
+        {
+            try
+            {
+                XmlDocument remotingConfig = new XmlDocument();
+                remotingConfig.Load(_remotingConfigFile);
+                return int.Parse(((XmlElement)remotingConfig.SelectSingleNode("//channel[@ref='tcp']")).GetAttribute("port"));
+            }
+            catch (Exception)
+            {
+                return _defaultPort;
+            }
+        }
     }
 }

@@ -9,12 +9,14 @@
 //   SetVersion;version=v   -> Version;version=v, or Error;error=InvalidVersion
 //   QueryDateTime          -> DateTime;date=yyyyMMdd;time=HHmmss
 //   QueryStaticStatus      -> StaticStatus;progVersion;systemType (main or backup machine);certification (login mode);
-//                             userId;serverAddress
+//                             certificationExpireTime (yyyyMMdd, empty while unknown);brokerNo (","-joined);userId;
+//                             serverAddress
 //   QueryRunStatus         -> RunStatus;commStatus=CONNECT_OK|OFFLINE;marketStatus=<market hours from the server>
 //   QueryZJBizRunStatus    -> ZJBizRunStatus;pendingOrderCount;sentOrderCount;successOrderCount;invalidOrderCount;tradeCount
+//   QueryFJYBizRunStatus, QuerySSKHBizRunStatus -> FJYBizRunStatus, SSKHBizRunStatus with the same five counts, over
+//                             the FJY1 and SSKH instruction stores of every group
 //   QueryXMLBizRunStatus   -> XMLBizRunStatus; the same five counts; appCount; then appIdr;appType;appSentOrderCount;
 //                             appTradeCount for each connected XML-stream user
-//   QueryFJYBizRunStatus, QuerySSKHBizRunStatus -> InvalidOperation (the gateway runs no such business)
 //   HeartBeat              -> HearBeat
 //   Error                  -> no answer
 //   A field without "=" gives Error;error=MalformedMessage, an empty name InvalidFieldName, a name that is no
@@ -215,6 +217,8 @@ namespace MISAREN.DCOM.Monitor
                         "progVersion", "20250306",
                         "systemType", GlobalBuffer.GetInstance().IsDCOMMainPC ? "D-COM通信网关主用机器" : "D-COM通信网关备用机器",
                         "certification", !config.UseEKey ? "未使用EKey" : (1 == config.CertMode ? "文件证书" : "EKey"),
+                        "certificationExpireTime", DateTime.MinValue == GlobalBuffer.GetInstance().CertExpireTime ? "" : GlobalBuffer.GetInstance().CertExpireTime.ToString("yyyyMMdd"),
+                        "brokerNo", null == config.Get_BrokerNoConfigValue() ? "" : string.Join(",", config.Get_BrokerNoConfigValue()),
                         "userId", config.DisplayUserName,
                         "serverAddress", config.CurrentIPAddress);
                 case MONITOR_COMMAND_TYPE.QueryRunStatus:
@@ -229,6 +233,10 @@ namespace MISAREN.DCOM.Monitor
                         "successOrderCount", instTran.ISTSXNumOK,
                         "invalidOrderCount", instTran.ISTSXNumBad,
                         "tradeCount", instTran.ISTXXNumTotal);
+                case MONITOR_COMMAND_TYPE.QueryFJYBizRunStatus:
+                    return instBizRunStatus(MONITOR_RESPONSE_TYPE.FJYBizRunStatus, "FJY1");
+                case MONITOR_COMMAND_TYPE.QuerySSKHBizRunStatus:
+                    return instBizRunStatus(MONITOR_RESPONSE_TYPE.SSKHBizRunStatus, "SSKH");
                 case MONITOR_COMMAND_TYPE.QueryXMLBizRunStatus:
                     return xmlBizRunStatus();
                 case MONITOR_COMMAND_TYPE.HeartBeat:
@@ -238,6 +246,31 @@ namespace MISAREN.DCOM.Monitor
                 default:
                     return message(MONITOR_RESPONSE_TYPE.InvalidOperation, "text", "D-COM通信网关不办理该业务");
             }
+        }
+
+        /// <summary>
+        /// 某类指令(ManageInstTran 的指令名)在各分组指令库中的上行与下行记录数之和
+        /// </summary>
+        private static string instBizRunStatus(MONITOR_RESPONSE_TYPE _type, string _instName)
+        {
+            int total = 0, sent = 0, ok = 0, bad = 0, trade = 0;
+            List<EtyInstStore> stores = ManageInstTran.GetInstance().InstStores;
+            lock (stores)
+            {
+                foreach (EtyInstStore store in stores)
+                {
+                    if (store.InstName == _instName)
+                    {
+                        total += store.SXDBF.RecNum;
+                        sent += store.SXDBF.SentRecNum;
+                        ok += store.SXDBF.OKRecNum;
+                        bad += store.SXDBF.BadRecNum;
+                        trade += store.XXDBF.RecNum;
+                    }
+                }
+            }
+            return message(_type, "pendingOrderCount", total - sent, "sentOrderCount", sent,
+                "successOrderCount", ok, "invalidOrderCount", bad, "tradeCount", trade);
         }
 
         private static string xmlBizRunStatus()

@@ -91,6 +91,7 @@ namespace DCOM.Tests
                 process.Kill();
                 process.WaitForExit(10000);
             }
+            Directory.Delete(Dir, true);
         }
     }
 

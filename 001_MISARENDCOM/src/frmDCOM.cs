@@ -48,6 +48,10 @@ namespace MISAREN.DCOM
         private object LogObject = new object();
         private MISAREN.OnlineUpdate.IOnlineUpdate _onlineUpdate = MISAREN.OnlineUpdate.ManageOnlineUpdating.GetIOnlineUpdate();
         private DateTime dispTansTaskLastTime = DateTime.Now;
+        // FileTaskStatus has alias members, so ToString may give any name of a value; the grid shows
+        // the Chinese name each value is declared with first.
+        private static readonly string[] fileTaskStatusNames = Array.ConvertAll(typeof(FileTaskStatus).GetFields(
+            System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Static), field => field.Name);
 
         private string errorReason;
         private static int ServiceTimeBegin = 0;
@@ -694,7 +698,7 @@ namespace MISAREN.DCOM
                 fileNode.Row[2] = ClientFileTaskAdded.CFTInfo.FileLength.ToString("N0");
                 fileNode.Row[3] = ClientFileTaskAdded.CFTInfo.FileTime.ToString("yyyy-MM-dd HH:mm:ss");
                 fileNode.Row[4] = ClientFileTaskAdded.CFTInfo.ProgressString;
-                fileNode.Row[5] = ClientFileTaskAdded.CFTInfo.Status.ToString();
+                fileNode.Row[5] = fileTaskStatusNames[(int)ClientFileTaskAdded.CFTInfo.Status];
                 fileNode.Row[6] = ClientFileTaskAdded.CFTInfo.FilePath;
                 // The node key holds the task itself; the refresh, context menu and progress bar
                 // code find the task through this key.
@@ -1047,9 +1051,9 @@ namespace MISAREN.DCOM
                                 {
                                     row[4] = fileTask.CFTInfo.ProgressString;
                                 }
-                                if (row[5].ToString() != fileTask.CFTInfo.Status.ToString())
+                                if (row[5].ToString() != fileTaskStatusNames[(int)fileTask.CFTInfo.Status])
                                 {
-                                    row[5] = fileTask.CFTInfo.Status.ToString();
+                                    row[5] = fileTaskStatusNames[(int)fileTask.CFTInfo.Status];
                                 }
                                 if (row[6].ToString() != fileTask.CFTInfo.FilePath)
                                 {
@@ -1172,7 +1176,8 @@ namespace MISAREN.DCOM
                 {
                     return;
                 }
-                Process.Start("explorer.exe", "/e,/select," + fileTask.CFTInfo.FilePath);
+                // The file's folder is opened with the desktop's file manager of this host.
+                Process.Start("xdg-open", "\"" + Path.GetDirectoryName(fileTask.CFTInfo.FilePath.Replace('\\', '/')) + "\"");
             }
             catch (System.Exception ex)
             {
@@ -1681,6 +1686,12 @@ namespace MISAREN.DCOM
             // above.
             if (AutoReboot)
             {
+                // The remoting channel is closed first: this process holds its port until it has
+                // exited, and the gateway started here listens on it at once.
+                foreach (System.Runtime.Remoting.Channels.IChannel channel in System.Runtime.Remoting.Channels.ChannelServices.RegisteredChannels)
+                {
+                    System.Runtime.Remoting.Channels.ChannelServices.UnregisterChannel(channel);
+                }
                 Process.Start(Application.ExecutablePath);
             }
         }

@@ -67,7 +67,8 @@ namespace MISAREN.DCOM.FileTranTask
         {
             get
             {
-                string title = "";
+                // A group without a title of its own is shown by its name.
+                string title = GroupName;
 
                 if (GroupName == "PUB" || GroupName == "ATTACH")
                 {

@@ -2996,8 +2996,7 @@ namespace MISAREN.DCOM.FileTranTask
             foreach (string theConfigName in configFileNames)
             {
                 configFilePath
-                    = DCOMSystemBizFlag.ConfigFileDir
-                    + "\\" + theConfigName;
+                    = Path.Combine(DCOMSystemBizFlag.ConfigFileDir, theConfigName);
                 arr.Add(configFilePath);
             }
             foreach (string item in arr)

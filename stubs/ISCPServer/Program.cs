@@ -6,11 +6,14 @@
 //
 // --port 0 listens on a free port. Once listening it prints "ISCPServer listening on 127.0.0.1:PORT".
 // --account may be given more than once. Each file of --files (top level) is a download task
-// for every user, USERCONFIG.ZIP only on the configuration file request. Uploads are stored
+// for every user, USERCONFIG.ZIP only on the configuration file request (in group XZGX, so it lands
+// in the gateway's update folder); each file of --files/manual is a download task the gateway
+// fetches only when asked (IsAutoDownload N). Uploads are stored
 // into --uploads under their client file name. Orders are confirmed with the running count of
 // records held per user, instruction and group, and answered with downlink records in the layout of
 // the downlink table (006 DBF classes). Every packet received and sent is logged to stdout; it runs
-// until it is killed.
+// until it is killed. Each line read from stdin, "COMMANDTYPE TEXT", is pushed as a server message
+// (5, PktDownloadMsg) to every logged-in gateway: 0 shows TEXT, 1 makes the gateway log in again.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -38,6 +41,7 @@ namespace ISCPServer
     public class Program : ICommContextEventHandler, ILogHandler
     {
         public const string USERCONFIG_FILE = "USERCONFIG.ZIP";
+        public const string MANUAL_FOLDER = "manual";
         private const string USAGE = "usage: ISCPServer.exe --port N --account USER:PASSWORD [--account ...] --files DIR --uploads DIR";
 
         public readonly Dictionary<string, string> Accounts = new Dictionary<string, string>();
@@ -53,6 +57,8 @@ namespace ISCPServer
         /// <summary>Records held per user, InstName and GroupName.</summary>
         private readonly Dictionary<string, uint> heldOrders = new Dictionary<string, uint>();
         private readonly ManualResetEvent listenerClosed = new ManualResetEvent(false);
+        /// <summary>The open gateway connections, for the server messages.</summary>
+        public readonly List<Session> Sessions = new List<Session>();
 
         public static int Main(string[] args)
         {
@@ -106,9 +112,34 @@ namespace ISCPServer
                 Console.Error.WriteLine("cannot listen on 127.0.0.1:" + port + ": " + code);
                 return 1;
             }
+            Thread console = new Thread(server.readMessages);
+            console.IsBackground = true;
+            console.Start();
             server.listenerClosed.WaitOne();
             context.Destroy();
             return 1;
+        }
+
+        /// <summary>
+        /// Pushes each stdin line "COMMANDTYPE TEXT" to the logged-in gateways until stdin ends.
+        /// </summary>
+        private void readMessages()
+        {
+            string line;
+            while ((line = Console.ReadLine()) != null)
+            {
+                string[] parts = line.Split(new char[] { ' ' }, 2);
+                ushort commandType;
+                if (!ushort.TryParse(parts[0], out commandType))
+                {
+                    Console.WriteLine("stdin: expected \"COMMANDTYPE TEXT\", got \"" + line + "\"");
+                    continue;
+                }
+                lock (this.Sessions)
+                {
+                    this.Sessions.ForEach(s => s.SendDownloadMsg(commandType, parts.Length > 1 ? parts[1] : ""));
+                }
+            }
         }
 
         /// <summary>
@@ -172,14 +203,20 @@ namespace ISCPServer
         }
 
         /// <summary>
-        /// The download tasks of the files folder as it is now: a file keeps its FileID while its
-        /// name stays, a new file gets the next one. USERCONFIG.ZIP is left out unless asked for.
+        /// The download tasks of the files folder and its manual folder as they are now: a file keeps
+        /// its FileID while its name stays, a new file gets the next one. USERCONFIG.ZIP is left out
+        /// unless asked for.
         /// </summary>
         public List<ServerFileTask> ScanFiles(bool _withUserConfig)
         {
             List<ServerFileTask> found = new List<ServerFileTask>();
-            string[] paths = Directory.GetFiles(this.FilesDir);
-            Array.Sort(paths, StringComparer.Ordinal);
+            string manualDir = Path.Combine(this.FilesDir, MANUAL_FOLDER);
+            List<string> paths = new List<string>(Directory.GetFiles(this.FilesDir));
+            if (Directory.Exists(manualDir))
+            {
+                paths.AddRange(Directory.GetFiles(manualDir));
+            }
+            paths.Sort(StringComparer.Ordinal);
             lock (this.tasks)
             {
                 foreach (string path in paths)
@@ -204,12 +241,12 @@ namespace ISCPServer
                         task.Path = path;
                         task.Info = new FileTaskInfo();
                         task.Info.FileID = ++this.lastFileID;
-                        task.Info.GroupName = "DEFAULT";
+                        task.Info.GroupName = string.Equals(name, USERCONFIG_FILE, StringComparison.OrdinalIgnoreCase) ? "XZGX" : "DEFAULT";
                         task.Info.TypeName = "DEFAULT";
                         task.Info.Sender = "CENTRALHUB";
                         task.Info.ClientFileName = name;
                         task.Info.OverWrittenID = -1;
-                        task.Info.IsAutoDownload = "Y";
+                        task.Info.IsAutoDownload = Path.GetDirectoryName(path) == manualDir ? "N" : "Y";
                         task.Info.Attachment = "";
                         this.tasks.Add(task.Info.FileID, task);
                     }
@@ -289,6 +326,10 @@ namespace ISCPServer
         public void OnConnectionAccepted(Listener listener, Connection connection, out ConnectionConfig connectionConfig)
         {
             Session session = new Session(this, connection);
+            lock (this.Sessions)
+            {
+                this.Sessions.Add(session);
+            }
             connectionConfig = new ConnectionConfig();
             connectionConfig.EventHandler = session;
             connectionConfig.MsgHandler = session;

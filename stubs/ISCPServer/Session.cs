@@ -70,6 +70,10 @@ namespace ISCPServer
         public void OnConnectionClose(Connection connection, ErrorCode errCode, string errInfo)
         {
             Console.WriteLine(this.peer + " closed: " + errInfo);
+            lock (this.server.Sessions)
+            {
+                this.server.Sessions.Remove(this);
+            }
             lock (this.downloads)
             {
                 foreach (Transfer transfer in this.downloads.Values)
@@ -238,6 +242,21 @@ namespace ISCPServer
                     this.received(type, "not answered");
                     break;
             }
+        }
+
+        /// <summary>
+        /// 5: a server message to a logged-in gateway.
+        /// </summary>
+        public void SendDownloadMsg(ushort _commandType, string _text)
+        {
+            if (this.user == "")
+            {
+                return;
+            }
+            Message msg = begin(WanMPackType.LINKDOWNLOADMSG);
+            msg.AppendInt(_commandType);
+            msg.AppendString(_text);
+            this.send(msg, "CommandType=" + _commandType + " Msg=" + _text);
         }
 
         /// <summary>

@@ -211,6 +211,8 @@ namespace MISAREN.DCOM.Business
             // Every XML stream user is disconnected, because their sessions depend on the link
             // that has just closed.
             XMLStreamServer.GetInstance().KickOutAllUser();
+            // While the user still wants to be logged in, the lost link is logged in again.
+            this.onLinkBroken();
         }
 
         private void ctlInterface_SetXMLStrmUIUserInfoEvent(List<EtyXMLSTRMUIUser> _xmlStrmUIUsers)

@@ -260,10 +260,13 @@ namespace MISAREN.DCOM
 
         private void forceUpdate()
         {
+            // The user's wish to be logged in ends first, or the logoff waits for the receive thread for ever.
+            GlobalBuffer.GetInstance().HasRequireLogin = false;
             ctlInterface.LogOffFromISCP(true);
             // The window is disabled before the update runs so the operator cannot act while the
             // program is being replaced.
             this.Enabled = false;
+            closeListeners();
 
             MISAREN.OnlineUpdate.ManageOnlineUpdating.GetIOnlineUpdate().ExecuteUpdate(true);
 
@@ -1577,6 +1580,7 @@ namespace MISAREN.DCOM
                     GlobalBuffer.GetInstance().HasRequireLogin = false;
                     ctlInterface.LogOffFromISCP(true);
                     this.Enabled = false;
+                    closeListeners();
                     ManageOnlineUpdating.GetIOnlineUpdate().ExecuteUpdate(false);
                 }
                 else
@@ -1686,14 +1690,24 @@ namespace MISAREN.DCOM
             // above.
             if (AutoReboot)
             {
-                // The remoting channel is closed first: this process holds its port until it has
-                // exited, and the gateway started here listens on it at once.
-                foreach (System.Runtime.Remoting.Channels.IChannel channel in System.Runtime.Remoting.Channels.ChannelServices.RegisteredChannels)
-                {
-                    System.Runtime.Remoting.Channels.ChannelServices.UnregisterChannel(channel);
-                }
+                closeListeners();
                 Process.Start(Application.ExecutablePath);
             }
+        }
+
+        /// <summary>
+        /// Closes the ports this gateway listens on (remoting, monitor, XML stream) before the program is started
+        /// again: under Mono a process keeps them until it has exited, which takes about a second for each one, and
+        /// the program started listens on them at once.
+        /// </summary>
+        private static void closeListeners()
+        {
+            foreach (System.Runtime.Remoting.Channels.IChannel channel in System.Runtime.Remoting.Channels.ChannelServices.RegisteredChannels)
+            {
+                System.Runtime.Remoting.Channels.ChannelServices.UnregisterChannel(channel);
+            }
+            MonitorServer.GetInstance().Quit();
+            MISAREN.DCOM.XMLStreamUI.XMLStreamServer.GetInstance().Quit();
         }
 
         private void monitorISTUserTimer_Tick(object sender, EventArgs e)

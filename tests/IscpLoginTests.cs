@@ -40,6 +40,7 @@ namespace DCOM.Tests
         public readonly List<string> ServerLines = new List<string>();
         public readonly List<string> Messages = new List<string>();
         public readonly int XMLStreamPort = freePort();
+        public readonly CTLInterface CtlInterface = new CTLInterface();
         private readonly Process server = new Process();
 
         public StandInISCPServer()
@@ -50,6 +51,7 @@ namespace DCOM.Tests
                 "--port 0 --account", USER + ":" + PASSWORD, "--files", FilesDir, "--uploads", UploadsDir));
             server.StartInfo.UseShellExecute = false;
             server.StartInfo.RedirectStandardOutput = true;
+            server.StartInfo.RedirectStandardInput = true;
             server.OutputDataReceived += (sender, e) =>
             {
                 if (e.Data == null)
@@ -89,7 +91,7 @@ namespace DCOM.Tests
             config.Set_XMLSTRMUserInfo(new List<EtyXMLSTRMUIUser> { new EtyXMLSTRMUIUser { UserName = XML_USER, Password = XML_USER + "-pw" } });
             WSMsgList.AddMsg(300, "帐号/密码错！");
 
-            CTLInterface ctlInterface = new CTLInterface();
+            CTLInterface ctlInterface = CtlInterface;
             ctlInterface.DisplayMsgEvent += (msg, level) => { lock (Messages) Messages.Add(msg); };
             UIInterface uiInterface = new UIInterface();
             FileTaskManager.GetInstance().CtlInterface = ctlInterface;
@@ -123,6 +125,15 @@ namespace DCOM.Tests
                 return ServerLines.Exists(line => Array.TrueForAll(_parts, part => line.Contains(part)));
         }
 
+        /// <summary>
+        /// A line to the stand-in's stdin: "COMMANDTYPE TEXT" pushes a server message.
+        /// </summary>
+        public void Push(string _line)
+        {
+            server.StandardInput.WriteLine(_line);
+            server.StandardInput.Flush();
+        }
+
         public void Dispose()
         {
             server.Kill();
@@ -130,7 +141,17 @@ namespace DCOM.Tests
         }
     }
 
-    public class IscpLoginTests : IClassFixture<StandInISCPServer>, IDisposable
+    /// <summary>
+    /// One stand-in for every class of the collection: the gateway's file tasks outlive a class, and a new stand-in
+    /// would hand out their FileIDs again.
+    /// </summary>
+    [CollectionDefinition("StandInISCPServer")]
+    public class StandInISCPServerCollection : ICollectionFixture<StandInISCPServer>
+    {
+    }
+
+    [Collection("StandInISCPServer")]
+    public class IscpLoginTests : IDisposable
     {
         private const int BIG_FILE_LENGTH = 64 * 1024 * 1024;
         private readonly StandInISCPServer standIn;
@@ -156,7 +177,7 @@ namespace DCOM.Tests
             Assert.True(Task.Run(_action).Wait(TimeSpan.FromSeconds(_seconds)), "timed out");
         }
 
-        private static void waitFor(Func<bool> _condition, string _what)
+        internal static void waitFor(Func<bool> _condition, string _what)
         {
             DateTime deadline = DateTime.Now.AddSeconds(60);
             while (!_condition() && DateTime.Now < deadline)
@@ -167,7 +188,7 @@ namespace DCOM.Tests
         /// <summary>
         /// The user's login as frmDCOM starts it; waits for the start-up answers of the central server.
         /// </summary>
-        private bool login(string _password)
+        internal static bool login(string _password)
         {
             bool ok = false;
             GlobalBuffer.GetInstance().HasRequireLogin = true;
@@ -180,7 +201,7 @@ namespace DCOM.Tests
         /// <summary>
         /// The user's logoff as frmDCOM and ctlDCOM.doLogOff run it.
         /// </summary>
-        private static void logoff()
+        internal static void logoff()
         {
             GlobalBuffer.GetInstance().HasRequireLogin = false;
             within(60, () =>

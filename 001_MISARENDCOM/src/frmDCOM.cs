@@ -1180,7 +1180,7 @@ namespace MISAREN.DCOM
                     return;
                 }
                 // The file's folder is opened with the desktop's file manager of this host.
-                Process.Start("xdg-open", "\"" + Path.GetDirectoryName(fileTask.CFTInfo.FilePath.Replace('\\', '/')) + "\"");
+                Process.Start("xdg-open", "\"" + Path.GetDirectoryName(fileTask.CFTInfo.FilePath) + "\"");
             }
             catch (System.Exception ex)
             {

@@ -2996,7 +2996,8 @@ namespace MISAREN.DCOM.FileTranTask
             foreach (string theConfigName in configFileNames)
             {
                 configFilePath
-                    = Path.Combine(DCOMSystemBizFlag.ConfigFileDir, theConfigName);
+                    = DCOMSystemBizFlag.ConfigFileDir
+                    + "\\" + theConfigName;
                 arr.Add(configFilePath);
             }
             foreach (string item in arr)

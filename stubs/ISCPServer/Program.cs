@@ -12,8 +12,8 @@
 // into --uploads under their client file name. Orders are confirmed with the running count of
 // records held per user, instruction and group, and answered with downlink records in the layout of
 // the downlink table (006 DBF classes). Every packet received and sent is logged to stdout; it runs
-// until it is killed. Each line read from stdin, "COMMANDTYPE TEXT", is pushed as a server message
-// (5, PktDownloadMsg) to every logged-in gateway: 0 shows TEXT, 1 makes the gateway log in again.
+// until it is killed. Each line read from a redirected stdin, "COMMANDTYPE TEXT", is pushed as a server
+// message (5, PktDownloadMsg) to every logged-in gateway: 0 shows TEXT, 1 makes the gateway log in again.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -112,9 +112,13 @@ namespace ISCPServer
                 Console.Error.WriteLine("cannot listen on 127.0.0.1:" + port + ": " + code);
                 return 1;
             }
-            Thread console = new Thread(server.readMessages);
-            console.IsBackground = true;
-            console.Start();
+            // A terminal's stdin is left alone: reading it from a background job would stop the server.
+            if (Console.IsInputRedirected)
+            {
+                Thread console = new Thread(server.readMessages);
+                console.IsBackground = true;
+                console.Start();
+            }
             server.listenerClosed.WaitOne();
             context.Destroy();
             return 1;

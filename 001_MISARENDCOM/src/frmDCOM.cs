@@ -1444,6 +1444,11 @@ namespace MISAREN.DCOM
         {
             frmManageConfig form = new frmManageConfig(accountManager, MISAREN.DCOM.Business.ctlDCOM.GetInstance().CtlInterface,this);
             form.ShowDialog();
+            // the configuration was saved: the program exits (frmManageConfig.handleExistProg)
+            if (ForceQuitSystem)
+            {
+                Close();
+            }
             CGlobalDefine.strChmIndex = "参数配置";
         }
 

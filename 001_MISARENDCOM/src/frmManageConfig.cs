@@ -402,10 +402,10 @@ namespace MISAREN.DCOM
         /// </summary>
         private FolderBrowserDialog   selectFolder = new FolderBrowserDialog();
         /// <summary>
-        /// Stays empty until updateData finds a date-format radio button checked. If none is
-        /// checked, the previous value is kept and then written by saveConfigData.
+        /// Holds the stored format until updateData finds a date-format radio button checked. If
+        /// none is checked, the stored value is kept and then written by saveConfigData.
         /// </summary>
-        private string                DateTimeFormatShortDate = "";
+        private string                DateTimeFormatShortDate = ConfigInfoXML.GetInstance().DateTimeFormatShortDate;
         private List<string>          ipAddress = new List<string>();
         /// <summary>
         /// Filled only by updateData, from the ListView item Tags. It stays null until updateData
@@ -1998,7 +1998,7 @@ namespace MISAREN.DCOM
 				EtyInstGroupInfo instGroup = new EtyInstGroupInfo();
 				instGroup.GroupName = rows[index][0] as string;
                 // 对分组配置项中的路径进行规范化，确保不以'/','\\'结束
-                instGroup.GroupPath = Path.GetDirectoryName((rows[index][1] as string).Trim(new char[] { '\\', '/' }) + "\\xx.xx");
+                instGroup.GroupPath = Path.GetDirectoryName(Path.Combine((rows[index][1] as string).TrimEnd(new char[] { '\\', '/' }), "xx.xx"));
 				instGroup.Description = rows[index][4] as string;
                 instGroup.DBF = rows[index][5] as string;
 				instGroup.LSPrefix = EtyLSNumPrefix.ConvertStringToLSValue(rows[index][2] as string);
@@ -2014,8 +2014,8 @@ namespace MISAREN.DCOM
 
             
 			// Same normalisation as the group paths. "E:\biz/" becomes "E:\biz".
-			bizFileDir = Path.GetDirectoryName((c1fgBizFile.Rows[1][0] as string).Trim(new char[] { '\\', '/' }) + "\\xx.xx");
-			announceFileDir = Path.GetDirectoryName((c1fgAnnounce.Rows[1][0] as string).Trim(new char[] { '\\', '/' }) + "\\xx.xx");
+			bizFileDir = Path.GetDirectoryName(Path.Combine((c1fgBizFile.Rows[1][0] as string).TrimEnd(new char[] { '\\', '/' }), "xx.xx"));
+			announceFileDir = Path.GetDirectoryName(Path.Combine((c1fgAnnounce.Rows[1][0] as string).TrimEnd(new char[] { '\\', '/' }), "xx.xx"));
 
 			autoDnldMDTypeFile = this.cbAutoDnldManualMDTypeFile.Checked;
 			// The checkbox wins over the up-down control: when it is checked, 0 is stored
@@ -2049,9 +2049,8 @@ namespace MISAREN.DCOM
 			
 			
 
-			// The normalisation is applied to the text box as typed. It trims separators from both
-			// ends and drops the trailing one.
-			autoUploadFileDir = Path.GetDirectoryName(this.txtAutoUploadFileDir.Text.Trim(new char[] { '\\', '/' }) + "\\xx.xx");
+			// The normalisation is applied to the text box as typed. It drops trailing separators.
+			autoUploadFileDir = Path.GetDirectoryName(Path.Combine(this.txtAutoUploadFileDir.Text.TrimEnd(new char[] { '\\', '/' }), "xx.xx"));
 
 			this.autoBackup = this.cbAutoBackup.Checked;
 			
@@ -2081,12 +2080,12 @@ namespace MISAREN.DCOM
 			
             // All five certificate fields are normalised the same way as the directories, even
             // though SetCertTextBox fills them with file paths. For example, "C:\app\cer\ca.pem"
-            // stays "C:\app\cer\ca.pem", because only the dummy "\xx.xx" is removed.
-            this.caCertPath = Path.GetDirectoryName(this.textBox_CaCertPath.Text.Trim(new char[] { '\\', '/' }) + "\\xx.xx");
-			this.signCertPath = Path.GetDirectoryName(this.textBox_SignCertPath.Text.Trim(new char[] { '\\', '/' }) + "\\xx.xx");
-			this.encCertPath = Path.GetDirectoryName(this.textBox_EncCertPath.Text.Trim(new char[] { '\\', '/' }) + "\\xx.xx");
-			this.signKeyPath = Path.GetDirectoryName(this.textBox_SignKeyPath.Text.Trim(new char[] { '\\', '/' }) + "\\xx.xx");
-			this.encKeyPath = Path.GetDirectoryName(this.textBox_EncKeyPath.Text.Trim(new char[] { '\\', '/' }) + "\\xx.xx");
+            // stays "C:\app\cer\ca.pem", because only the dummy "xx.xx" is removed.
+            this.caCertPath = Path.GetDirectoryName(Path.Combine(this.textBox_CaCertPath.Text.TrimEnd(new char[] { '\\', '/' }), "xx.xx"));
+			this.signCertPath = Path.GetDirectoryName(Path.Combine(this.textBox_SignCertPath.Text.TrimEnd(new char[] { '\\', '/' }), "xx.xx"));
+			this.encCertPath = Path.GetDirectoryName(Path.Combine(this.textBox_EncCertPath.Text.TrimEnd(new char[] { '\\', '/' }), "xx.xx"));
+			this.signKeyPath = Path.GetDirectoryName(Path.Combine(this.textBox_SignKeyPath.Text.TrimEnd(new char[] { '\\', '/' }), "xx.xx"));
+			this.encKeyPath = Path.GetDirectoryName(Path.Combine(this.textBox_EncKeyPath.Text.TrimEnd(new char[] { '\\', '/' }), "xx.xx"));
 
 			// int.Parse throws on empty or non-numeric text. The Validated handlers reset bad
 			// input to "0". MaxLength 8 caps the value at 99,999,999, which fits in an int.
@@ -2133,9 +2132,11 @@ namespace MISAREN.DCOM
 					
 					//设置强制退出系统的标志
 					parentWin.ForceQuitSystem = true;
-					// ForceQuitSystem is set before Close. The main window sees it while closing,
-					// and the whole application exits instead of only this dialog.
-					parentWin.Close();
+					// A window disabled by this modal dialog ignores Close (Mono), so the dialog
+					// closes first, without the unsaved-changes prompt, and the main window closes
+					// when ShowDialog returns with ForceQuitSystem set; the whole application exits.
+					this.isDirty = false;
+					this.Close();
 				}
 			}
 		}

@@ -76,7 +76,7 @@ namespace MISAREN.DCOM
             get { return uiInterface; }
         }
 
-        private void StopSearchLogThread()
+        internal void StopSearchLogThread()
         {
             //审计日志检索线程
             if (SearchLogThread != null)
@@ -1414,11 +1414,34 @@ namespace MISAREN.DCOM
 
         private void 查看日志ToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            // The log opened is today's file, named yyyy-MM-dd.log in the log folder next to the
-            // executable.
-            string strFileDir = System.IO.Path.GetDirectoryName(Application.ExecutablePath) + "/log/" +
-                DateTime.Now.ToString("yyyy-MM-dd") + ".log";
-            Process.Start("notepad.exe", strFileDir);
+            // The log opened is today's file, named yyyy-MM-dd.log in the Log folder next to the
+            // executable, where the Logger writes it.
+            string strFileDir = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(Application.ExecutablePath), "Log",
+                DateTime.Now.ToString("yyyy-MM-dd") + ".log");
+            try
+            {
+                Process.Start("notepad.exe", strFileDir);
+            }
+            catch (Win32Exception)
+            {
+                // 没有记事本(非Windows主机)时，在普通窗口中显示当天日志
+                Form viewer = new Form();
+                viewer.Text = strFileDir;
+                viewer.Size = new Size(800, 600);
+                TextBox txtLog = new TextBox();
+                txtLog.Multiline = true;
+                txtLog.ReadOnly = true;
+                txtLog.ScrollBars = ScrollBars.Both;
+                txtLog.WordWrap = false;
+                txtLog.Dock = DockStyle.Fill;
+                // 日志可能正被写入，按共享读写方式打开
+                using (StreamReader reader = new StreamReader(new FileStream(strFileDir, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
+                {
+                    txtLog.Text = reader.ReadToEnd();
+                }
+                viewer.Controls.Add(txtLog);
+                viewer.Show(this);
+            }
 
             CGlobalDefine.strChmIndex = "查看日志操作";
         }

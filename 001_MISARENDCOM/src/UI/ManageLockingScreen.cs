@@ -13,6 +13,14 @@ namespace MISAREN.LockScreen
 
         public static void LockScreen(string _userName, string _password, Form _owner)
         {
+            CreateLockForm(_userName, _password).ShowDialog(_owner);
+        }
+
+        /// <summary>
+        /// 锁屏窗口：输入的密码与 _password 相同时才能关闭
+        /// </summary>
+        public static Form CreateLockForm(string _userName, string _password)
+        {
             Form lockForm = new Form();
             bool unlocked = false;
             lockForm.FormBorderStyle = FormBorderStyle.None;
@@ -52,12 +60,12 @@ namespace MISAREN.LockScreen
                 }
                 else
                 {
-                    MessageBox.Show(lockForm, "密码错误", FormTitle, MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                    lblTitle.Text = FormTitle + "\r\n\r\n本地用户：" + _userName + "，密码错误，请重新输入";
                     txtPassword.Clear();
                 }
             };
             lockForm.FormClosing += delegate (object sender, FormClosingEventArgs e) { e.Cancel = !unlocked; };
-            lockForm.ShowDialog(_owner);
+            return lockForm;
         }
     }
 }

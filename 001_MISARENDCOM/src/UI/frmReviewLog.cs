@@ -30,7 +30,8 @@ namespace MISAREN.DCOM
             ClientSize = new System.Drawing.Size(ClientSize.Width, lbResult.Bottom + 8);
             Button[] buttons = DialogLayout.AddButtons(this, "检索", "关闭");
             buttons[0].Click += new EventHandler(btSearch_Click);
-            FormClosing += delegate { MainForm.SearchLogThreadStop = true; };
+            // 关闭窗口时停止检索线程并等它结束(其后不再向本窗口添加结果)
+            FormClosing += delegate { MainForm.StopSearchLogThread(); };
         }
 
         private void btSearch_Click(object sender, EventArgs e)

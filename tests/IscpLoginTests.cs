@@ -260,11 +260,12 @@ namespace DCOM.Tests
             File.WriteAllBytes(path, data);
 
             Assert.True(login(StandInISCPServer.PASSWORD));
+            int finished = serverLinesWith("<- 214 ");
             File.WriteAllText(path + ".RDY", "");
             waitFor(() => File.Exists(path + ".OK"), "the .OK flag");
             Assert.False(File.Exists(path + ".RDY"));
             string uploaded = Path.Combine(standIn.UploadsDir, name);
-            waitFor(() => standIn.ServerSaw("<- 214 "), "the upload finished");
+            waitFor(() => serverLinesWith("<- 214 ") > finished, "the upload finished");
             Assert.Equal(data, File.ReadAllBytes(uploaded));
         }
 

@@ -105,6 +105,38 @@ namespace DCOM.Tests
         }
 
         [Fact]
+        public void DownloadedConfigurationIsAppliedAtTheNextStart()
+        {
+            ISTUserCfg.Load();
+            string live = Path.Combine(DCOMSystemBizFlag.ConfigFileDir, "UserCfg.dat");
+            byte[] old = File.ReadAllBytes(live);
+            byte[] data = new byte[300];
+            new Random().NextBytes(data);
+            string zip = Path.Combine(ISTUserCfg.UserConfigFileSourceDir, ISTUserCfg.UserConfigFileName);
+            try
+            {
+                using (ZipOutputStream zipStream = new ZipOutputStream(File.Create(zip)))
+                {
+                    zipStream.PutNextEntry(new ZipEntry("UserCfg.dat"));
+                    zipStream.Write(data, 0, data.Length);
+                }
+
+                ISTUserCfg.UpdateConfigFile();
+
+                Assert.Equal(data, File.ReadAllBytes(live));
+                Assert.Equal(old, File.ReadAllBytes(Path.Combine(DCOMSystemBizFlag.ConfigFileDir, "ConfigBackup", "UserCfg.dat")));
+                Assert.True(File.Exists(zip + ISTUserCfg.UpdatedSuccessSurfix));
+            }
+            finally
+            {
+                File.WriteAllBytes(live, old);
+                File.WriteAllBytes(live + ".bak", old);
+                File.Delete(zip);
+                File.Delete(zip + ISTUserCfg.UpdatedSuccessSurfix);
+            }
+        }
+
+        [Fact]
         public void ManualDownloadFileWaitsUntilStartIsChosen()
         {
             string name = "MAN" + Guid.NewGuid().ToString("N").Substring(0, 8).ToUpper() + ".DAT";

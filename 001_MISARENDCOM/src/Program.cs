@@ -20,6 +20,8 @@ namespace MISAREN.DCOM
             MISAREN.DCOM.Business.ctlDCOM ctl = MISAREN.DCOM.Business.ctlDCOM.GetInstance();
             ctl.LoadConfig();
             MISAREN.DCOM.Common.GlobalBuffer.GetInstance().IsDCOMMainPC = MISAREN.DCOM.Configuration.ConfigInfoXML.GetInstance().IsDCOMMainPC;
+            // 下载配置后重启：先应用下载的USERCONFIG.ZIP，再加载终端配置
+            MISAREN.DCOM.ISTUserManagement.ISTUserCfg.UpdateConfigFile();
 
             frmDCOM form = new frmDCOM(ctl);
             if (0 != form.InitialDCOMForm() || !form.InitOK)

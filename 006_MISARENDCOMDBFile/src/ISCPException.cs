@@ -1,4 +1,5 @@
 using System;
+using System.Runtime.Serialization;
 
 namespace MISAREN.DCOM.DBFile
 {
@@ -7,6 +8,7 @@ namespace MISAREN.DCOM.DBFile
 	/// Reports file and structure errors with a category. The text passed in is kept in ErrMessage
 	/// and is not given to the base class, so Message does not carry it.
 	/// </summary>
+	[Serializable]
 	public class ISCPException:System.Exception
 	{
 		public enum EXCEPTIONTYPE  
@@ -44,6 +46,20 @@ namespace MISAREN.DCOM.DBFile
 			this.errmessage = message;
 		}
 		
+		// Thrown through .NET Remoting to the terminals, so the category and text travel with it.
+		protected ISCPException(SerializationInfo info, StreamingContext context) : base(info, context)
+		{
+			this.type = (EXCEPTIONTYPE)info.GetInt32("type");
+			this.errmessage = info.GetString("errmessage");
+		}
+
+		public override void GetObjectData(SerializationInfo info, StreamingContext context)
+		{
+			base.GetObjectData(info, context);
+			info.AddValue("type", (int)this.type);
+			info.AddValue("errmessage", this.errmessage);
+		}
+
 		public string ErrMessage{get{return this.errmessage;}}
 		public EXCEPTIONTYPE Type{get{return this.type;}}
 	}

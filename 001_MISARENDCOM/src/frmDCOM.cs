@@ -50,7 +50,7 @@ namespace MISAREN.DCOM
         private DateTime dispTansTaskLastTime = DateTime.Now;
         // FileTaskStatus has alias members, so ToString may give any name of a value; the grid shows
         // the Chinese name each value is declared with first.
-        private static readonly string[] fileTaskStatusNames = Array.ConvertAll(typeof(FileTaskStatus).GetFields(
+        internal static readonly string[] fileTaskStatusNames = Array.ConvertAll(typeof(FileTaskStatus).GetFields(
             System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Static), field => field.Name);
 
         private string errorReason;

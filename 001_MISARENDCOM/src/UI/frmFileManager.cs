@@ -31,7 +31,7 @@ namespace MISAREN.DCOM
                 if (task != null)
                 {
                     lvFiles.Items.Add(new ListViewItem(new string[] {
-                        task.CFTInfo.FileName, task.CFTInfo.Side, task.CFTInfo.Status.ToString(), task.CFTInfo.FilePath }));
+                        task.CFTInfo.FileName, task.CFTInfo.Side, frmDCOM.fileTaskStatusNames[(int)task.CFTInfo.Status], task.CFTInfo.FilePath }));
                 }
             }
         }

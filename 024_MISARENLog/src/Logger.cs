@@ -17,7 +17,7 @@ namespace MISAREN.Log
         Info = INFO, info = INFO, normal = INFO, Operation = INFO, INFOR = INFO, INFORM = INFO,
         LOG_INFO = INFO, LOG_INFORMATION = INFO, LOGLEVEL_INFO = INFO, LOGLEVEL_MSG = INFO, PriorityLevel_INFO = INFO,
         Debug = DEBUG, debug = DEBUG, LOGLEVEL_DEBUG = DEBUG,
-        Warn = WARN, warning = WARN, Warning = WARN, WARNING = WARN, notice = WARN, important = WARN,
+        Warn = WARN, warning = WARN, Warning = WARN, notice = WARN, important = WARN,
         LOG_WARN = WARN, LOG_WARNING = WARN, LOGLEVEL_WARN = WARN,
         Error = ERROR, error = ERROR, FATAL = ERROR, Fatal = ERROR, FAULT = ERROR, FATAL_INFO = ERROR,
         LOG_ERROR = ERROR, LOGLEVEL_ERROR = ERROR, PriorityLevel_ERROR = ERROR

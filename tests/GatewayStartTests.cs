@@ -7,7 +7,6 @@ using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using System.Xml;
-using MISAREN.DCOM;
 using MISAREN.DCOM.Business;
 using MISAREN.DCOM.Common;
 using MISAREN.DCOM.Configuration;
@@ -197,21 +196,6 @@ namespace DCOM.Tests
                     server.Kill();
                 }
             }
-        }
-
-        [Fact]
-        public void AccountRefusesAWrongPassword()
-        {
-            string file = Path.Combine(LibraryTests.NewDir(), "LocalUser.dat");
-            // With no accounts yet, the first login makes the account.
-            Assert.True(new Account(file).Login("op1", "secret"));
-
-            Account account = new Account(file);
-            Assert.False(account.Login("op1", "wrong"));
-            Assert.False(account.Login("op2", "secret"));
-            Assert.Null(account.Current);
-            Assert.True(account.Login("op1", "secret"));
-            Assert.Equal("op1", account.Current.name);
         }
     }
 }

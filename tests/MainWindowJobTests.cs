@@ -57,11 +57,23 @@ namespace DCOM.Tests
         }
 
         [Fact]
+        public void TheFirstStartHasTheDefaultAdministratorAndAWrongPasswordIsRefused()
+        {
+            Account account = new Account(Path.Combine(LibraryTests.NewDir(), "LocalUser.dat"));
+            Assert.Equal(new[] { "admin" }, account.UserNames);
+            Assert.False(account.Login("op1", "secret"));
+            Assert.False(account.Login("admin", "wrong"));
+            Assert.Null(account.Current);
+            Assert.True(account.Login("admin", "12345678"));
+            Assert.Equal("admin", account.Current.name);
+        }
+
+        [Fact]
         public void LocalOperatorsAddedChangedAndDeletedAreKeptForTheNextStart()
         {
             string file = Path.Combine(LibraryTests.NewDir(), "LocalUser.dat");
             Account account = new Account(file);
-            Assert.True(account.Login("op1", "secret"));
+            Assert.True(account.Login("admin", "12345678"));
             using (frmManageLocalUser form = new frmManageLocalUser(account))
             {
                 form.Show();
@@ -79,11 +91,11 @@ namespace DCOM.Tests
                 Button(form, "保存").PerformClick();
                 users.SelectedItem = "op3";
                 Button(form, "删除").PerformClick();
-                Assert.Equal(new[] { "op1", "op2" }, users.Items.Cast<string>());
+                Assert.Equal(new[] { "admin", "op2" }, users.Items.Cast<string>());
             }
 
             Account restarted = new Account(file);
-            Assert.Equal(new[] { "op1", "op2" }, restarted.UserNames);
+            Assert.Equal(new[] { "admin", "op2" }, restarted.UserNames);
             Assert.False(restarted.Login("op2", "pw-op2"));
             Assert.False(restarted.Login("op3", "pw-op3"));
             Assert.True(restarted.Login("op2", "new-op2"));

@@ -9,7 +9,7 @@ namespace MISAREN.DCOM
 {
     /// <summary>
     /// 本地操作员帐号，保存在程序目录的 LocalUser.dat：每行"用户名\t密码的SHA-256(十六进制)"。
-    /// 文件中尚无帐号时，第一次登录的用户名和密码成为第一个帐号。
+    /// 文件中尚无帐号时，如IST用户配置一样设置一个带默认口令的管理员 admin/12345678 并创建文件。
     /// </summary>
     public class Account
     {
@@ -40,6 +40,10 @@ namespace MISAREN.DCOM
                     }
                 }
             }
+            if (users.Count == 0)
+            {
+                SetUser("admin", "12345678");
+            }
         }
 
         /// <summary>
@@ -60,10 +64,6 @@ namespace MISAREN.DCOM
         /// </summary>
         public bool Login(string _name, string _password)
         {
-            if (users.Count == 0)
-            {
-                SetUser(_name, _password);
-            }
             string hash;
             if (!users.TryGetValue(_name, out hash) || hash != hashOf(_password))
             {

@@ -54,7 +54,6 @@ namespace MISAREN.DCOM.ISTUserManagement
                 Columns.Add("LastLogin", typeof(DateTime));
                 PrimaryKey = new DataColumn[] { userId };
             }
-            public int Count { get { return Rows.Count; } }
             public UserRow NewUserRow() { return (UserRow)NewRow(); }
             public void AddUserRow(UserRow row) { Rows.Add(row); }
             public void AddUserRow(int UserId, string Name, string Password, string Description, bool IsAdministrator, bool IsGroupLeader, int GroupId, bool Enable, DateTime LastLogin)

@@ -45,7 +45,6 @@ namespace MISAREN.DCOM.ISTVoucher
                 Columns.Add("End", typeof(bool));
                 Columns.Add("TimeStamp", typeof(string));
             }
-            public int Count { get { return Rows.Count; } }
             public RTGSConfigRow NewRTGSConfigRow() { return (RTGSConfigRow)NewRow(); }
             public void AddRTGSConfigRow(RTGSConfigRow row) { Rows.Add(row); }
             protected override DataRow NewRowFromBuilder(DataRowBuilder builder) { return new RTGSConfigRow(builder); }

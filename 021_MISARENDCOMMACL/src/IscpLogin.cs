@@ -61,7 +61,6 @@ namespace MISAREN.DCOM.MACL
 
         public MISAREN.DCOM.FileTranTask.UIInterface UiInterface
         {
-            get { return uiInterface; }
             set { uiInterface = value; }
         }
 
@@ -70,7 +69,6 @@ namespace MISAREN.DCOM.MACL
         /// </summary>
         public Form MainWindow
         {
-            get { return mainWindow; }
             set { mainWindow = value; }
         }
 

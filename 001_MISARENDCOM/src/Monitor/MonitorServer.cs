@@ -214,7 +214,7 @@ namespace MISAREN.DCOM.Monitor
                     return message(MONITOR_RESPONSE_TYPE.DateTime, "date", now.ToString("yyyyMMdd"), "time", now.ToString("HHmmss"));
                 case MONITOR_COMMAND_TYPE.QueryStaticStatus:
                     return message(MONITOR_RESPONSE_TYPE.StaticStatus,
-                        "progVersion", "20250306",
+                        "progVersion", MISAREN.DCOM.MACL.IscpLogin.LOGIN_VERSION,
                         "systemType", GlobalBuffer.GetInstance().IsDCOMMainPC ? "D-COM通信网关主用机器" : "D-COM通信网关备用机器",
                         "certification", !config.UseEKey ? "未使用EKey" : (1 == config.CertMode ? "文件证书" : "EKey"),
                         "certificationExpireTime", DateTime.MinValue == GlobalBuffer.GetInstance().CertExpireTime ? "" : GlobalBuffer.GetInstance().CertExpireTime.ToString("yyyyMMdd"),

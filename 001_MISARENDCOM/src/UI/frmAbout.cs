@@ -12,7 +12,7 @@ namespace MISAREN.DCOM
         {
             DialogLayout.Init(this, "关于", 360);
             Label lblInfo = new Label();
-            lblInfo.Text = "D-COM通信网关\r\n\r\n程序版本日期：20250306\r\n运行方式："
+            lblInfo.Text = "D-COM通信网关\r\n\r\n程序版本日期：" + MISAREN.DCOM.MACL.IscpLogin.LOGIN_VERSION + "\r\n运行方式："
                 + (GlobalBuffer.GetInstance().IsDCOMMainPC ? "主用机器" : "备用机器")
                 + "\r\n主站服务器：" + string.Join(", ", _ctlDCOM.CtlInterface.GetServerAddress().ToArray());
             lblInfo.SetBounds(16, 16, 328, 110);

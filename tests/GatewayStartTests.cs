@@ -25,15 +25,6 @@ namespace DCOM.Tests
     {
         public int MonitorPort, XMLStreamPort;
 
-        static int freePort()
-        {
-            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            return port;
-        }
-
         /// <summary>
         /// ctlDCOM start-up from the shipped DCOMConfig.Cfg on free loopback ports, with D-COM.Config as shipped but for
         /// its port.
@@ -55,9 +46,9 @@ namespace DCOM.Tests
                 groups[group.GroupPath] = group;
             }
             config.Set_InstGroupInfoConfigValue(groups);
-            RemotingConfig.RemotingPort = freePort();
-            config.MonitorPort = MonitorPort = freePort();
-            config.XMLStreamUIPort = XMLStreamPort = freePort();
+            RemotingConfig.RemotingPort = SyncMonitorTests.FreePort();
+            config.MonitorPort = MonitorPort = SyncMonitorTests.FreePort();
+            config.XMLStreamUIPort = XMLStreamPort = SyncMonitorTests.FreePort();
             XmlDocument remoting = new XmlDocument();
             remoting.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "D-COM.Config"));
             ((XmlElement)remoting.SelectSingleNode("//channel[@ref='tcp']")).SetAttribute("port", RemotingConfig.RemotingPort.ToString());
@@ -143,7 +134,7 @@ namespace DCOM.Tests
             gateway = _gateway;
         }
 
-        static string askMonitor(int port, string command)
+        internal static string askMonitor(int port, string command)
         {
             using (TcpClient client = new TcpClient())
             {

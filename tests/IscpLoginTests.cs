@@ -39,7 +39,7 @@ namespace DCOM.Tests
         public readonly string UploadsDir = LibraryTests.NewDir();
         public readonly List<string> ServerLines = new List<string>();
         public readonly List<string> Messages = new List<string>();
-        public readonly int XMLStreamPort = freePort();
+        public readonly int XMLStreamPort = SyncMonitorTests.FreePort();
         public readonly CTLInterface CtlInterface = new CTLInterface();
         private readonly Process server = new Process();
 
@@ -107,15 +107,6 @@ namespace DCOM.Tests
             WanMCommProxy.GetInstance().Init();
         }
 
-        private static int freePort()
-        {
-            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            return port;
-        }
-
         /// <summary>
         /// Whether the stand-in logged a line holding all the parts.
         /// </summary>
@@ -123,6 +114,15 @@ namespace DCOM.Tests
         {
             lock (ServerLines)
                 return ServerLines.Exists(line => Array.TrueForAll(_parts, part => line.Contains(part)));
+        }
+
+        /// <summary>
+        /// How many lines the stand-in logged that hold the text.
+        /// </summary>
+        public int LinesWith(string _text)
+        {
+            lock (ServerLines)
+                return ServerLines.FindAll(line => line.Contains(_text)).Count;
         }
 
         /// <summary>
@@ -214,12 +214,6 @@ namespace DCOM.Tests
             });
         }
 
-        private int serverLinesWith(string _text)
-        {
-            lock (standIn.ServerLines)
-                return standIn.ServerLines.FindAll(line => line.Contains(_text)).Count;
-        }
-
         [Fact]
         public void LoginIsAcceptedAndAWrongPasswordIsRefusedWithItsMessage()
         {
@@ -260,12 +254,12 @@ namespace DCOM.Tests
             File.WriteAllBytes(path, data);
 
             Assert.True(login(StandInISCPServer.PASSWORD));
-            int finished = serverLinesWith("<- 214 ");
+            int finished = standIn.LinesWith("<- 214 ");
             File.WriteAllText(path + ".RDY", "");
             waitFor(() => File.Exists(path + ".OK"), "the .OK flag");
             Assert.False(File.Exists(path + ".RDY"));
             string uploaded = Path.Combine(standIn.UploadsDir, name);
-            waitFor(() => serverLinesWith("<- 214 ") > finished, "the upload finished");
+            waitFor(() => standIn.LinesWith("<- 214 ") > finished, "the upload finished");
             Assert.Equal(data, File.ReadAllBytes(uploaded));
         }
 
@@ -325,14 +319,35 @@ namespace DCOM.Tests
             Assert.Equal(lsNums, Array.ConvertAll(store.XXDBF.GetRecord(xxBefore, 2), r => ((ISTXXREC)r).XXSQLS.Trim()));
         }
 
+        internal static byte[] frame(XMLMsgType type, string body)
+        {
+            byte[] bodyBytes = Encoding.UTF8.GetBytes(body);
+            byte[] data = new byte[XMLStreamServer.HEADER_LEN + bodyBytes.Length];
+            data[0] = (byte)type;
+            Array.Copy(BitConverter.GetBytes(IPAddress.HostToNetworkOrder(bodyBytes.Length)), 0, data, 1, 4);
+            Array.Copy(bodyBytes, 0, data, XMLStreamServer.HEADER_LEN, bodyBytes.Length);
+            return data;
+        }
+
+        internal static byte[] readExactly(NetworkStream stream, int count)
+        {
+            byte[] data = new byte[count];
+            for (int read = 0; read < count; )
+            {
+                int n = stream.Read(data, read, count - read);
+                if (n <= 0)
+                {
+                    throw new EndOfStreamException();
+                }
+                read += n;
+            }
+            return data;
+        }
+
         private static void sendFrame(NetworkStream _stream, XMLMsgType _type, string _body)
         {
-            byte[] body = Encoding.UTF8.GetBytes(_body);
-            byte[] frame = new byte[XMLStreamServer.HEADER_LEN + body.Length];
-            frame[0] = (byte)_type;
-            Array.Copy(BitConverter.GetBytes(IPAddress.HostToNetworkOrder(body.Length)), 0, frame, 1, 4);
-            Array.Copy(body, 0, frame, XMLStreamServer.HEADER_LEN, body.Length);
-            _stream.Write(frame, 0, frame.Length);
+            byte[] data = frame(_type, _body);
+            _stream.Write(data, 0, data.Length);
         }
 
         /// <summary>
@@ -347,19 +362,6 @@ namespace DCOM.Tests
                 if (header[0] == (byte)_type)
                     return body;
             }
-        }
-
-        private static byte[] readExactly(NetworkStream _stream, int _count)
-        {
-            byte[] data = new byte[_count];
-            for (int read = 0; read < _count; )
-            {
-                int n = _stream.Read(data, read, _count - read);
-                if (n <= 0)
-                    throw new EndOfStreamException();
-                read += n;
-            }
-            return data;
         }
 
         [Fact]
@@ -386,14 +388,14 @@ namespace DCOM.Tests
         public void LogoffSendsTheQuitAndClosesTheLink()
         {
             Assert.True(login(StandInISCPServer.PASSWORD));
-            int closedBefore = serverLinesWith(" closed: ");
-            int quitsBefore = serverLinesWith("<- 1 ");
+            int closedBefore = standIn.LinesWith(" closed: ");
+            int quitsBefore = standIn.LinesWith("<- 1 ");
 
             logoff();
 
             Assert.Equal(COMMSTATUS.OFFLINE, GlobalBuffer.GetInstance().CommStatus);
-            waitFor(() => serverLinesWith(" closed: ") > closedBefore, "the server sees the link closed");
-            Assert.Equal(quitsBefore + 1, serverLinesWith("<- 1 "));
+            waitFor(() => standIn.LinesWith(" closed: ") > closedBefore, "the server sees the link closed");
+            Assert.Equal(quitsBefore + 1, standIn.LinesWith("<- 1 "));
         }
     }
 }

@@ -288,15 +288,7 @@ namespace DCOM.Tests
                 Assert.Equal("type=Error;error=NeedMessageType", ask("version=1.00;type=HeartBeat"));
                 Assert.Equal("type=HearBeat", ask("type=HeartBeat"));
             }
-            using (TcpClient client = new TcpClient())
-            {
-                client.ReceiveTimeout = 10000;
-                client.Connect(IPAddress.Loopback, gateways.Backup.MonitorPort);
-                Encoding gb = Encoding.GetEncoding("GB18030");
-                byte[] command = gb.GetBytes("type=QueryStaticStatus\n");
-                client.GetStream().Write(command, 0, command.Length);
-                Assert.Contains(";systemType=D-COM通信网关备用机器;", new StreamReader(client.GetStream(), gb).ReadLine());
-            }
+            Assert.Contains(";systemType=D-COM通信网关备用机器;", GatewayStartTests.askMonitor(gateways.Backup.MonitorPort, "type=QueryStaticStatus"));
         }
     }
 }

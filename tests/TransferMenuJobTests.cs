@@ -49,24 +49,18 @@ namespace DCOM.Tests
             return task;
         }
 
-        private int serverLinesWith(string _text)
-        {
-            lock (standIn.ServerLines)
-                return standIn.ServerLines.FindAll(line => line.Contains(_text)).Count;
-        }
-
         [Fact]
         public void ConfigurationUploadPacksTheConfigurationFilesIntoTheServersUploads()
         {
             // The program's start writes UserCfg.dat when it is missing.
             ISTUserCfg.Load();
             Assert.True(IscpLoginTests.login(StandInISCPServer.PASSWORD));
-            int finished = serverLinesWith("<- 214 ");
+            int finished = standIn.LinesWith("<- 214 ");
 
             Assert.True(FileTaskManager.GetInstance().doSendUserConfigToISCP());
 
             string uploaded = Path.Combine(standIn.UploadsDir, "USERCONFIG.ZIP");
-            IscpLoginTests.waitFor(() => serverLinesWith("<- 214 ") > finished, "the upload");
+            IscpLoginTests.waitFor(() => standIn.LinesWith("<- 214 ") > finished, "the upload");
             using (ZipFile zip = new ZipFile(uploaded))
             using (MemoryStream entry = new MemoryStream())
             {
@@ -198,14 +192,14 @@ namespace DCOM.Tests
         public void ForcedReloginFromTheServerLogsTheGatewayInAgain()
         {
             Assert.True(gateway.Gateway.Login(ConfigInfoXML.GetInstance().Port, StandInISCPServer.USER, StandInISCPServer.PASSWORD));
-            int logins = serverLinesWith("-> 3 LINKACKLOGIN RetCode=0");
-            int quits = serverLinesWith("<- 1 ");
+            int logins = standIn.LinesWith("-> 3 LINKACKLOGIN RetCode=0");
+            int quits = standIn.LinesWith("<- 1 ");
             try
             {
                 standIn.Push("1 relogin");
 
-                IscpLoginTests.waitFor(() => serverLinesWith("-> 3 LINKACKLOGIN RetCode=0") > logins, "the login again");
-                Assert.Equal(quits + 1, serverLinesWith("<- 1 "));
+                IscpLoginTests.waitFor(() => standIn.LinesWith("-> 3 LINKACKLOGIN RetCode=0") > logins, "the login again");
+                Assert.Equal(quits + 1, standIn.LinesWith("<- 1 "));
             }
             finally
             {

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
@@ -18,10 +17,7 @@ namespace DCOM.Tests
 
         private static int startServer()
         {
-            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int freePort = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
+            int freePort = SyncMonitorTests.FreePort();
             ConfigInfoXML.GetInstance().XMLStreamUIPort = freePort;
             List<EtyXMLSTRMUIUser> users = new List<EtyXMLSTRMUIUser>();
             foreach (string name in new[] { "alice", "bob", "carol" })
@@ -36,31 +32,6 @@ namespace DCOM.Tests
             return freePort;
         }
 
-        private static byte[] frame(XMLMsgType type, string body)
-        {
-            byte[] bodyBytes = Encoding.UTF8.GetBytes(body);
-            byte[] data = new byte[XMLStreamServer.HEADER_LEN + bodyBytes.Length];
-            data[0] = (byte)type;
-            Array.Copy(BitConverter.GetBytes(IPAddress.HostToNetworkOrder(bodyBytes.Length)), 0, data, 1, 4);
-            Array.Copy(bodyBytes, 0, data, XMLStreamServer.HEADER_LEN, bodyBytes.Length);
-            return data;
-        }
-
-        private static byte[] readExactly(NetworkStream stream, int count)
-        {
-            byte[] data = new byte[count];
-            for (int read = 0; read < count; )
-            {
-                int n = stream.Read(data, read, count - read);
-                if (n <= 0)
-                {
-                    throw new EndOfStreamException();
-                }
-                read += n;
-            }
-            return data;
-        }
-
         /// <summary>
         /// Connects, sends the credentials and returns the connection with the body of the gateway's answer.
         /// </summary>
@@ -70,11 +41,11 @@ namespace DCOM.Tests
             client.Connect(IPAddress.Loopback, port);
             client.ReceiveTimeout = 5000;
             NetworkStream stream = client.GetStream();
-            byte[] auth = frame(XMLMsgType.SESSIONACK, "<Session><UserName>" + userName + "</UserName><Password>" + password + "</Password></Session>");
+            byte[] auth = IscpLoginTests.frame(XMLMsgType.SESSIONACK, "<Session><UserName>" + userName + "</UserName><Password>" + password + "</Password></Session>");
             stream.Write(auth, 0, auth.Length);
-            byte[] header = readExactly(stream, XMLStreamServer.HEADER_LEN);
+            byte[] header = IscpLoginTests.readExactly(stream, XMLStreamServer.HEADER_LEN);
             Assert.Equal((byte)XMLMsgType.SESSIONACK, header[0]);
-            answer = Encoding.UTF8.GetString(readExactly(stream, IPAddress.NetworkToHostOrder(BitConverter.ToInt32(header, 1))));
+            answer = Encoding.UTF8.GetString(IscpLoginTests.readExactly(stream, IPAddress.NetworkToHostOrder(BitConverter.ToInt32(header, 1))));
             return client;
         }
 
@@ -133,7 +104,7 @@ namespace DCOM.Tests
             {
                 Assert.Equal(authAnswer(AuthResultType.Success), answer);
                 string xml = "<Msg><AppHdr><Rltd>42</Rltd></AppHdr></Msg>";
-                byte[] data = frame(XMLMsgType.BIZDATA, xml);
+                byte[] data = IscpLoginTests.frame(XMLMsgType.BIZDATA, xml);
                 NetworkStream stream = client.GetStream();
                 stream.Write(data, 0, 3);
                 Thread.Sleep(200);

@@ -112,7 +112,7 @@ namespace MISAREN.DCOM
             _ctlDCOM.UiInterface = this.uiInterface;
             InitializeComponent();
             // The message list's window is made here on the UI thread: until a control has one, InvokeRequired is
-            // false, and messages logged by other threads during start-up (the backup's sync thread) ran off-thread.
+            // false, so messages other threads log during start-up (the backup's sync thread) would run off it.
             IntPtr messageListHandle = listViewMessage.Handle;
             this.changeConnectIcon(false);
             logger.PublishMsgEvent += new PublishMsgDgt(logger_PublishMsgEvent);

@@ -7,7 +7,6 @@ using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using System.Xml;
-using MISAREN.DCOM;
 using MISAREN.DCOM.Business;
 using MISAREN.DCOM.Common;
 using MISAREN.DCOM.Configuration;
@@ -25,15 +24,6 @@ namespace DCOM.Tests
     public class Gateway : MarshalByRefObject
     {
         public int MonitorPort, XMLStreamPort;
-
-        static int freePort()
-        {
-            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            return port;
-        }
 
         /// <summary>
         /// ctlDCOM start-up from the shipped DCOMConfig.Cfg on free loopback ports, with D-COM.Config as shipped but for
@@ -56,9 +46,9 @@ namespace DCOM.Tests
                 groups[group.GroupPath] = group;
             }
             config.Set_InstGroupInfoConfigValue(groups);
-            RemotingConfig.RemotingPort = freePort();
-            config.MonitorPort = MonitorPort = freePort();
-            config.XMLStreamUIPort = XMLStreamPort = freePort();
+            RemotingConfig.RemotingPort = SyncMonitorTests.FreePort();
+            config.MonitorPort = MonitorPort = SyncMonitorTests.FreePort();
+            config.XMLStreamUIPort = XMLStreamPort = SyncMonitorTests.FreePort();
             XmlDocument remoting = new XmlDocument();
             remoting.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "D-COM.Config"));
             ((XmlElement)remoting.SelectSingleNode("//channel[@ref='tcp']")).SetAttribute("port", RemotingConfig.RemotingPort.ToString());
@@ -144,7 +134,7 @@ namespace DCOM.Tests
             gateway = _gateway;
         }
 
-        static string askMonitor(int port, string command)
+        internal static string askMonitor(int port, string command)
         {
             using (TcpClient client = new TcpClient())
             {
@@ -197,21 +187,6 @@ namespace DCOM.Tests
                     server.Kill();
                 }
             }
-        }
-
-        [Fact]
-        public void AccountRefusesAWrongPassword()
-        {
-            string file = Path.Combine(LibraryTests.NewDir(), "LocalUser.dat");
-            // With no accounts yet, the first login makes the account.
-            Assert.True(new Account(file).Login("op1", "secret"));
-
-            Account account = new Account(file);
-            Assert.False(account.Login("op1", "wrong"));
-            Assert.False(account.Login("op2", "secret"));
-            Assert.Null(account.Current);
-            Assert.True(account.Login("op1", "secret"));
-            Assert.Equal("op1", account.Current.name);
         }
     }
 }

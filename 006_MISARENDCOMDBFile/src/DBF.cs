@@ -295,7 +295,7 @@ namespace MISAREN.DCOM.DBFile
 					recnum_reader = new BinaryReader(_DBFReaderStream);
 
 					//Create a new file
-					_Fields = _FieldMustExist;
+					_Fields = new ArrayList(_FieldMustExist);
 
 					// The last field ends the record, so the fields must be listed in offset
 					// order. Example: last field at offset 11 with length 5 gives RecLen 16.

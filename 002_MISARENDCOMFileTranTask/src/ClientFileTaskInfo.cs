@@ -212,6 +212,9 @@ namespace MISAREN.DCOM.FileTranTask
 			else
             {
                 innerFilePath = CombineInDir(ConfigInfoXML.SendFileDir, myFileTask.ClientFileName);
+                // The client file name goes up upper-cased, while the copy in Send keeps the case of its source.
+                if (!File.Exists(innerFilePath))
+                    innerFilePath = Array.Find(Directory.GetFiles(ConfigInfoXML.SendFileDir), f => 0 == string.Compare(Path.GetFileName(f), myFileTask.ClientFileName, true)) ?? innerFilePath;
                 return innerFilePath;
             }
         }

@@ -248,7 +248,8 @@ namespace DCOM.Tests
         [Fact]
         public void ReadyFileInTheAutoUploadDirectoryReachesTheServerAndItsFlagBecomesOK()
         {
-            string name = "UP" + Guid.NewGuid().ToString("N").Substring(0, 8).ToUpper() + ".TXT";
+            // A lower-case name: the request and the server's copy carry it upper-cased.
+            string name = "up" + Guid.NewGuid().ToString("N").Substring(0, 8) + ".txt";
             string path = Path.Combine(ConfigInfoXML.GetInstance().AutoUploadFileDir, name);
             byte[] data = Encoding.ASCII.GetBytes(new string('x', 50000));
             File.WriteAllBytes(path, data);
@@ -258,7 +259,7 @@ namespace DCOM.Tests
             File.WriteAllText(path + ".RDY", "");
             waitFor(() => File.Exists(path + ".OK"), "the .OK flag");
             Assert.False(File.Exists(path + ".RDY"));
-            string uploaded = Path.Combine(standIn.UploadsDir, name);
+            string uploaded = Path.Combine(standIn.UploadsDir, name.ToUpper());
             waitFor(() => standIn.LinesWith("<- 214 ") > finished, "the upload finished");
             Assert.Equal(data, File.ReadAllBytes(uploaded));
         }
@@ -317,6 +318,15 @@ namespace DCOM.Tests
             waitFor(() => store.XXDBF.RecNum == xxBefore + 2, "the downlinks");
             Assert.Equal(COMMSTATUS.CONNECTED, GlobalBuffer.GetInstance().CommStatus);
             Assert.Equal(lsNums, Array.ConvertAll(store.XXDBF.GetRecord(xxBefore, 2), r => ((ISTXXREC)r).XXSQLS.Trim()));
+        }
+
+        [Fact]
+        public void ZJSXInstructionsStoredAfterTheFirstStartsBackupOfNewInstructionFilesGoUpWhole()
+        {
+            // The stand-in's instruction files are new, as on a first start, whose daily backup empties them.
+            ConfigInfoXML.GetInstance().BackupTime = DateTime.MinValue;
+            ManageInstTran.GetInstance().AutoBackupDBF();
+            ZJSXInstructionsStoredThroughSendInstAreConfirmedAndTheirDownlinksStored();
         }
 
         internal static byte[] frame(XMLMsgType type, string body)

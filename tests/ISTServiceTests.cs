@@ -216,5 +216,28 @@ namespace DCOM.Tests
                 Assert.Equal(RSERV_ERR_TYPE.OK, cfg.ZDGD_DeleteConfigInfoItem("ISTTEST", account));
             });
         }
+
+        [Fact]
+        public void ZDGDRecordsStayReadableAfterTheVoucherStoresDailyInit()
+        {
+            string account = NewName("Z"), recordId = NewName("R");
+            AsTerminal<IISTCfg>("admin", "IISTCfg", cfg =>
+            {
+                EtyZDGDConfigInfoItem item;
+                EtyZDGDProcInfo proc;
+                Assert.Equal(RSERV_ERR_TYPE.OK, cfg.ZDGD_AddConfigInfoItem("ISTTEST", new EtyZDGDConfigInfoItem { BizType = "ISTTEST", Account = account, Total = "100", Remain = "100", ConfigTime = DateTime.Now }));
+                Assert.Equal(RSERV_ERR_TYPE.OK, cfg.ZDGD_SubCash("ISTTEST", recordId, account, 10, out item, out proc));
+            });
+
+            // The voucher store's start-up and midnight init scans its own folder.
+            ISTManageVoucher.DailyInit();
+            AsTerminal<IISTCfg>("admin", "IISTCfg", cfg =>
+            {
+                List<EtyZDGDProcInfo> procs;
+                Assert.Equal(RSERV_ERR_TYPE.OK, cfg.ZDGD_QueryProcInfoList("ISTTEST", out procs));
+                Assert.Contains(procs, p => p.RecordID == recordId);
+                cfg.ZDGD_DeleteConfigInfoItem("ISTTEST", account);
+            });
+        }
     }
 }

@@ -23,7 +23,7 @@ namespace MISAREN.DCOM.Entity
         /// </summary>
         public static string BizProcInfoFullFileName
         {
-            get { return Path.Combine(Path.Combine(Application.StartupPath, "ISTDailyData"), "ZDGDProcInfo." + DateTime.Now.ToString("yyyy-MM-dd") + ".db3"); }
+            get { return Path.Combine(Application.StartupPath, "ISTDailyData", "ZDGD", "ZDGDProcInfo." + DateTime.Now.ToString("yyyy-MM-dd") + ".db3"); }
         }
 
         public const string RegexPattern_ConfigTableName = @"^_ZDGD_[a-zA-Z0-9\-]+_Config$";

@@ -232,6 +232,13 @@ namespace DCOM.Tests
         }
 
         [Fact]
+        public void TerminalsAreToldTheLoggedInServerUser()
+        {
+            Assert.True(login(StandInISCPServer.PASSWORD));
+            Assert.Equal(StandInISCPServer.USER, new RemotingServer().GetISCPLoginUserName());
+        }
+
+        [Fact]
         public void FileInTheServersFolderArrivesWholeInTheBusinessDirectory()
         {
             string name = "BIZ" + Guid.NewGuid().ToString("N").Substring(0, 8).ToUpper() + ".DBF";

@@ -123,6 +123,7 @@ namespace MISAREN.DCOM.MACL
 
             globalBuffer.ChangeLoggedToIscpUser(_userName);
             config.UserName = _userName;
+            config.DisplayUserName = _userName;
             globalBuffer.ChangeLoginToISCPServerPassword(_passWord);
             globalBuffer.ChangeCurrentCert(_thumbprint);
             globalBuffer.ChangeLogin2ISCPPort(port);

@@ -103,6 +103,17 @@ namespace DCOM.Tests
             File.Delete(ConfigInfoXML.ISCPConfigFilePath);
             File.Delete(ConfigInfoXML.ISCPConfigBackupFilePath);
         }
+
+        /// <summary>Quits as Quit does; returns how many connection-icon changes reached the UI within a second from a thread other than the quitting one.</summary>
+        public int QuitCountingIconChangesFromOtherThreads()
+        {
+            int others = 0;
+            Thread quitting = Thread.CurrentThread;
+            ctlDCOM.GetInstance().UiInterface.ChangeCommunicationStateIconEvent += state => { if (Thread.CurrentThread != quitting) Interlocked.Increment(ref others); };
+            Quit();
+            Thread.Sleep(1000);
+            return others;
+        }
     }
 
     public class GatewayFixture : IDisposable

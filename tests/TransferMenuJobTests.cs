@@ -206,5 +206,21 @@ namespace DCOM.Tests
                 Assert.True(gateway.Gateway.LogOff());
             }
         }
+
+        [Fact]
+        public void QuitWhileLoggedInReportsTheLinkOnlyFromTheQuittingThread()
+        {
+            // a gateway of its own, as the quit ends it; the link's close thread would reach the main window after it is gone
+            GatewayFixture own = new GatewayFixture();
+            try
+            {
+                Assert.True(own.Gateway.Login(ConfigInfoXML.GetInstance().Port, StandInISCPServer.USER, StandInISCPServer.PASSWORD));
+                Assert.Equal(0, own.Gateway.QuitCountingIconChangesFromOtherThreads());
+            }
+            finally
+            {
+                AppDomain.Unload(own.Domain);
+            }
+        }
     }
 }

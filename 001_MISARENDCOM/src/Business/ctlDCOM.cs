@@ -839,13 +839,15 @@ namespace MISAREN.DCOM.Business
 
         /// <summary>
         /// Saves the config first, then clears HasRequireLogin so that closing the connection does
-        /// not re-enable login. Next it logs off synchronously, and only then tears down the
-        /// servers.
+        /// not re-enable login. The link's close handler is unhooked, as its report would reach the
+        /// main window on the link's thread after the window is gone. Next it logs off
+        /// synchronously, and only then tears down the servers.
         /// </summary>
         public void OnQuitSys()
         {
             this.config.Save();
             GlobalBuffer.GetInstance().HasRequireLogin = false;
+            WanMCommProxy.GetInstance().ConnectionCloseEvent -= this.ctlDCOM_ConnectionCloseEvent;
             this.onLogOffFromISCP(true);
             this.onSysQuit();
         }

@@ -246,6 +246,24 @@ namespace DCOM.Tests
         }
 
         [Fact]
+        public void UpdatePackageInTheServersFolderArrivesInTheUpdateFolder()
+        {
+            string name = "UPD" + Guid.NewGuid().ToString("N").Substring(0, 8).ToUpper() + ".20240301.zip.force";
+            File.WriteAllBytes(Path.Combine(standIn.FilesDir, name), new byte[3000]);
+            string local = Path.Combine(System.Windows.Forms.Application.StartupPath, "OnlineUpdateFiles", name);
+            try
+            {
+                Assert.True(login(StandInISCPServer.PASSWORD));
+                waitFor(() => File.Exists(local) && new FileInfo(local).Length == 3000, "download of " + local);
+            }
+            finally
+            {
+                File.Delete(Path.Combine(standIn.FilesDir, name));
+                File.Delete(local);
+            }
+        }
+
+        [Fact]
         public void ReadyFileInTheAutoUploadDirectoryReachesTheServerAndItsFlagBecomesOK()
         {
             string name = "UP" + Guid.NewGuid().ToString("N").Substring(0, 8).ToUpper() + ".TXT";

@@ -7,7 +7,8 @@
 // --port 0 listens on a free port. Once listening it prints "ISCPServer listening on 127.0.0.1:PORT".
 // --account may be given more than once. Each file of --files (top level) is a download task
 // for every user, USERCONFIG.ZIP only on the configuration file request (in group XZGX, so it lands
-// in the gateway's update folder); each file of --files/manual is a download task the gateway
+// in the gateway's update folder, as does an update package NAME.yyyyMMdd.zip, with or without
+// .force); each file of --files/manual is a download task the gateway
 // fetches only when asked (IsAutoDownload N). Uploads are stored
 // into --uploads under their client file name. Orders are confirmed with the running count of
 // records held per user, instruction and group, and answered with downlink records in the layout of
@@ -18,6 +19,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Threading;
 using MISAREN.DCOM.DBFile;
 using MISAREN.DCOM.Entity.WanM;
@@ -245,7 +247,8 @@ namespace ISCPServer
                         task.Path = path;
                         task.Info = new FileTaskInfo();
                         task.Info.FileID = ++this.lastFileID;
-                        task.Info.GroupName = string.Equals(name, USERCONFIG_FILE, StringComparison.OrdinalIgnoreCase) ? "XZGX" : "DEFAULT";
+                        task.Info.GroupName = string.Equals(name, USERCONFIG_FILE, StringComparison.OrdinalIgnoreCase)
+                            || Regex.IsMatch(name, @"^[^.]+\.\d{8}\.zip(\.force)?$", RegexOptions.IgnoreCase) ? "XZGX" : "DEFAULT";
                         task.Info.TypeName = "DEFAULT";
                         task.Info.Sender = "CENTRALHUB";
                         task.Info.ClientFileName = name;

@@ -199,6 +199,20 @@ namespace DCOM.Tests
         }
 
         [Fact]
+        public void UpgraderMarksAPackageThatFailsToUnzip()
+        {
+            string programDir = NewFolder();
+            LayOutProgramFolder(programDir, "20240101", "DCOM.20000101.zip");
+            string package = Path.Combine(programDir, "OnlineUpdateFiles", "DCOM.20240301.zip.force");
+            File.WriteAllText(package, "PK broken");
+
+            Run(CopyExe("OnlineUpgrade.exe", programDir), "-f", programDir);
+
+            Assert.True(File.Exists(package + ".fail"));
+            Directory.Delete(programDir, true);
+        }
+
+        [Fact]
         public void DoInstallUnpacksTheNet40FilesIntoTheInstallFolder()
         {
             string installDir = NewFolder();

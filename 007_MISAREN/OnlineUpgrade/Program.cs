@@ -24,8 +24,18 @@ namespace MISAREN.OnlineUpgrade
             ManageUpgrating upgrating = ManageUpgrating.GetInstance();
             // The program asks the user before a voluntary update and nobody before a forced one, so "-f" is only logged.
             upgrating.Logger.PublishMsg(LogLevel.Info, true, "OnlineUpgrade " + string.Join(" ", args));
-            if (0 != upgrating.Init() || !upgrating.IsNeedUpdatingAgainstTarget())
+            try
+            {
+                if (0 != upgrating.Init() || !upgrating.IsNeedUpdatingAgainstTarget())
+                    return;
+            }
+            catch (Exception e)
+            {
+                // A package that cannot be unzipped ends as a failed copy does.
+                upgrating.markUpdateFileStatus(upgrating.getTargetUpdateFileName(), false);
+                restartTarget(false, e.Message);
                 return;
+            }
             upgrating.CompleteUpdateEvent += restartTarget;
             upgrating.UpgrateTarget();
         }

@@ -254,7 +254,7 @@ namespace MISAREN.OnlineUpgrade
         /// <summary>
         /// 映射从客户端系统指定文件夹下监测的更新文件
         /// </summary>
-        private string getTargetUpdateFileName()
+        internal string getTargetUpdateFileName()
         {
             String filePathRelative = onlineUpgrateConfigFile.TargetUpgrateFileName;
             String filePath = onlineUpgrateConfigFile.UpdateFilesPos;
@@ -641,7 +641,7 @@ namespace MISAREN.OnlineUpgrade
         /// </summary>
         /// <param name="_filePatternName">更新升级文件的文件名</param>
         /// <param name="_sucessOrFail">更新状态,1,成功;0,失败</param>
-        private void markUpdateFileStatus(string _filePatternName, bool _sucessOrFail)
+        internal void markUpdateFileStatus(string _filePatternName, bool _sucessOrFail)
         {
             bool isValid = false;
             if (false == UpdateConfig.UpdateFileIsExist(ref _filePatternName, out isValid))

@@ -239,17 +239,17 @@ namespace DCOM.Tests
         }
 
         /// <summary>
-        /// Runs installer steps the way setup does, with targetDir as parameter and current directory, and the
-        /// desktop in targetDir\Desktop.
+        /// Runs installer steps the way setup does, with targetDir as parameter and current directory (or
+        /// _currentDir), and the desktop in targetDir\Desktop.
         /// </summary>
-        private static void RunInstaller(string _targetDir, Action<CustomInstaller> _steps)
+        private static void RunInstaller(string _targetDir, Action<CustomInstaller> _steps, string _currentDir = null)
         {
             string desktop = Path.Combine(_targetDir, "Desktop");
             Directory.CreateDirectory(desktop);
             string savedDir = Environment.CurrentDirectory;
             string savedDesktop = Environment.GetEnvironmentVariable("XDG_DESKTOP_DIR");
             Environment.SetEnvironmentVariable("XDG_DESKTOP_DIR", desktop);
-            Environment.CurrentDirectory = _targetDir;
+            Environment.CurrentDirectory = _currentDir ?? _targetDir;
             try
             {
                 CustomInstaller installer = new CustomInstaller();
@@ -264,23 +264,32 @@ namespace DCOM.Tests
             }
         }
 
+        private static readonly string[] systemFiles = { "Config/AuthList.dat", "Config/ISTStepCfg.cfg", "Config/VersionInfo.cfg",
+            "Help/D-COM网关用户手册.chm", "OnlineUpdateFiles/common.xsd", "OnlineUpdateFiles/MsgHdr.xsd", "OnlineUpgrater/OnlineUpgrate.cfg",
+            "OnlineUpgrater/VersionInfo.cfg", "D-COM.config" };
+
+        /// <summary>
+        /// What setup leaves in targetDir for Commit: the system files as *.tmp, WanMWrapper.64, mt.exe and the manifest.
+        /// </summary>
+        private static void LayOutSetupFiles(string _targetDir)
+        {
+            foreach (string file in systemFiles)
+            {
+                Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(_targetDir, file)));
+                File.WriteAllText(Path.Combine(_targetDir, file + ".tmp"), file);
+            }
+            File.WriteAllText(Path.Combine(_targetDir, "WanMWrapper.64"), "wrapper");
+            // The manifest tool the setup leaves beside the program; here a script that does nothing.
+            File.WriteAllText(Path.Combine(_targetDir, "mt.exe"), "#!/bin/sh\nexit 0\n");
+            File.WriteAllText(Path.Combine(_targetDir, "D-COM网关.manifest"), "<assembly/>");
+            Run("chmod", "+x mt.exe", _targetDir);
+        }
+
         [Fact]
         public void CommitRenamesTheTmpFilesAndWritesTheShortcuts()
         {
             string targetDir = NewFolder();
-            string[] systemFiles = { "Config/AuthList.dat", "Config/ISTStepCfg.cfg", "Config/VersionInfo.cfg", "Help/D-COM网关用户手册.chm",
-                "OnlineUpdateFiles/common.xsd", "OnlineUpdateFiles/MsgHdr.xsd", "OnlineUpgrater/OnlineUpgrate.cfg",
-                "OnlineUpgrater/VersionInfo.cfg", "D-COM.config" };
-            foreach (string file in systemFiles)
-            {
-                Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(targetDir, file)));
-                File.WriteAllText(Path.Combine(targetDir, file + ".tmp"), file);
-            }
-            File.WriteAllText(Path.Combine(targetDir, "WanMWrapper.64"), "wrapper");
-            // The manifest tool the setup leaves beside the program; here a script that does nothing.
-            File.WriteAllText(Path.Combine(targetDir, "mt.exe"), "#!/bin/sh\nexit 0\n");
-            File.WriteAllText(Path.Combine(targetDir, "D-COM网关.manifest"), "<assembly/>");
-            Run("chmod", "+x mt.exe", targetDir);
+            LayOutSetupFiles(targetDir);
             RunInstaller(targetDir, delegate (CustomInstaller _installer)
             {
                 Hashtable state = new Hashtable();
@@ -324,6 +333,30 @@ namespace DCOM.Tests
             Assert.False(Directory.Exists(Path.Combine(targetDir, "MISAREN")));
             Assert.True(File.Exists(Path.Combine(targetDir, "OnlineUpdateFiles", "DCOM.20240301.zip")));
             Directory.Delete(targetDir, true);
+        }
+
+        [Fact]
+        public void UninstallFromTheSetupFolderRemovesWhatCommitWrote()
+        {
+            string targetDir = NewFolder();
+            string setupDir = NewFolder();
+            LayOutSetupFiles(targetDir);
+            string mark = Path.Combine(targetDir, "OnlineUpdateFiles", "DCOM.20240301.zip.success");
+            File.WriteAllText(mark, "x");
+            RunInstaller(targetDir, delegate (CustomInstaller _installer)
+            {
+                Hashtable state = new Hashtable();
+                _installer.Install(state);
+                _installer.Commit(state);
+                _installer.Uninstall(state);
+            }, setupDir);
+
+            Assert.False(Directory.Exists(Path.Combine(setupDir, "MISAREN")));
+            Assert.False(File.Exists(mark));
+            Assert.False(File.Exists(Path.Combine(targetDir, "Install.log")));
+            Assert.False(File.Exists(Path.Combine(targetDir, "WanMWrapper.dll")));
+            Directory.Delete(targetDir, true);
+            Directory.Delete(setupDir, true);
         }
     }
 }

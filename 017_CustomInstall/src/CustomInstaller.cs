@@ -206,8 +206,6 @@ namespace CustomInstall
             base.Uninstall(savedState);
             string _targetDir = Context.Parameters["targetDir"];
             string _currDir = Environment.CurrentDirectory;
-            //重设程序执行目录。
-            Environment.CurrentDirectory = _targetDir;
             ConfigInfoXML cxml = ConfigInfoXML.GetInstance();
 
             try
@@ -226,6 +224,8 @@ namespace CustomInstall
                 { 
                 }
 
+                //重设程序执行目录。
+                Environment.CurrentDirectory = _targetDir;
                 string[] _files = Directory.GetFiles("OnlineUpdateFiles");
                 foreach (string _file in _files)
                 {

@@ -95,6 +95,8 @@ namespace DCOM.Tests
             File.Delete(ConfigInfoXML.ISCPConfigBackupFilePath);
             ctlDCOM ctl = ctlDCOM.GetInstance();
             ctl.LoadConfig();
+            // The installed program folder holds the auto-upload folder, which the 其他配置 page checks.
+            Directory.CreateDirectory(ConfigInfoXML.GetInstance().AutoUploadFileDir);
             main = new frmDCOM(ctl);
         }
 

@@ -79,9 +79,9 @@ namespace DCOM.Tests
         [Fact]
         public void UnderAStepThatRequiresCheckAuthOfAFilledRecordIsRefused()
         {
-            Assert.Equal(RSERV_ERR_TYPE.OK, new ISTCfg().SaveStep(ISTStepCfgType.FJY, true, true, true, true, false, false));
             AsTerminal(biz =>
             {
+                Assert.Equal(RSERV_ERR_TYPE.OK, new ISTCfg().SaveStep(ISTStepCfgType.FJY, true, true, true, true, false, false));
                 EtyInfoRecord rec = AddPay(biz, Guid.NewGuid().ToString("N").Substring(0, 10));
                 Assert.Equal(RSERV_ERR_TYPE.INVALID_OPERATION, biz.Auth("FJY", "PAY", rec, 1));
 

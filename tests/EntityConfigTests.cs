@@ -73,6 +73,9 @@ namespace DCOM.Tests
             Assert.Equal(7099, config.Port);
             Assert.Equal(new List<string> { "DEFAULT", "G1" }, config.Get_MyGroupConfigValue());
             Assert.Single(config.Get_XMLSTRMUIUserInfo());
+            // Back to the defaults, whose folders the shared remoting server of later classes opens.
+            DeleteConfigFiles();
+            config.LoadEx(ref err);
         }
 
         [Fact]

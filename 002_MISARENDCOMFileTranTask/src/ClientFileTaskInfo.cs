@@ -322,7 +322,8 @@ namespace MISAREN.DCOM.FileTranTask
                             try
                             {
                                 File.Delete(InnerFilePath);
-                                File.Delete(InnerFilePath + ".mid");
+                                if (!File.Exists(InnerFilePath + ".mid") || new System.IO.FileInfo(InnerFilePath + ".mid").Length != FileLength)
+                                    File.Delete(InnerFilePath + ".mid");
                                 GlobalBuffer.GetInstance().Logger.PublishMsg(Log.LogLevel.INFO, "删除旧的已经下载到DCOM的文件(包括.mid临时中间文件)：" + InnerFilePath);
                             }
                             catch (Exception e) 
@@ -347,7 +348,7 @@ namespace MISAREN.DCOM.FileTranTask
 
                             // The writer must be flushed and closed before the timestamp is set
                             // and the file moved. Otherwise the Move fails on the open handle, and
-                            // the error is swallowed.
+                            // the download is not reported complete.
                             if (null != DownloadedFileStrm)
                             {
                                 DownloadedBinWrter.Flush();
@@ -368,7 +369,7 @@ namespace MISAREN.DCOM.FileTranTask
                                 GlobalBuffer.GetInstance().Logger.PublishMsg(Log.LogLevel.INFO, "文件下载完成，去掉.mid文件名后缀：" + InnerFilePath);
                             }
                             catch (Exception e) 
-                            { }
+                            { return false; }
                             return true;//说明下载完成
                         }
 

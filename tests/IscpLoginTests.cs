@@ -253,6 +253,28 @@ namespace DCOM.Tests
         }
 
         [Fact]
+        public void TodaysBusinessFileListAskedWithTheTimeOfDayHoldsTheDownloadedFile()
+        {
+            string name = "BIZ" + Guid.NewGuid().ToString("N").Substring(0, 8).ToUpper() + ".DBF";
+            string serverFile = Path.Combine(standIn.FilesDir, name);
+            File.WriteAllBytes(serverFile, new byte[1000]);
+            try
+            {
+                Assert.True(login(StandInISCPServer.PASSWORD));
+                waitFor(() =>
+                {
+                    Dictionary<string, ISCPFileInfo> files;
+                    FileTaskManager.GetInstance().GetBizFileList(DateTime.Now, out files);
+                    return files.ContainsKey(name) && FileTaskStatus.COMPLETE == files[name].FileStatus;
+                }, "today's list with " + name);
+            }
+            finally
+            {
+                File.Delete(serverFile);
+            }
+        }
+
+        [Fact]
         public void UpdatePackageInTheServersFolderArrivesInTheUpdateFolder()
         {
             string name = "UPD" + Guid.NewGuid().ToString("N").Substring(0, 8).ToUpper() + ".20240301.zip.force";

@@ -1227,10 +1227,8 @@ namespace MISAREN.DCOM.FileTranTask
         /// <returns>YES:今天 NO：非今天</returns>
         private bool isTodayTime(DateTime _date)
         {
-            // The compare is against midnight today, so only a value whose time part is exactly
-            // 00:00:00 of today counts. Today at 00:00 gives true; today at 09:00 gives false and
-            // is then handled as a history day.
-            int diffDateCnff = System.DateTime.Compare(_date, System.DateTime.Today);
+            // Only the date part is compared with today, so any time of day today gives true.
+            int diffDateCnff = System.DateTime.Compare(_date.Date, System.DateTime.Today);
 
             // 非今天
             if (diffDateCnff != 0)
@@ -2164,12 +2162,16 @@ namespace MISAREN.DCOM.FileTranTask
                 File.Copy(fileName, savedFileName, true);
 
                 bool sendts = this.DoStartSendFileReq(savedFileName, "DEFAULT", "DEFAULT", autuUploadFiles[i], DCOMSystemBizFlag.QUERYID_DCOM, ref strbErrMessage, _realPubMsgEvent, ref RunningPosition);
-                // Leftover .TX and .OK flags from an earlier round are removed first. File.Move
+                // Leftover .TX, .OK and .FAIL flags from an earlier round are removed first. File.Move
                 // throws when the target exists, so without this a second upload of the same name
                 // could not be marked .TX.
                 if (File.Exists(fileName + ".TX"))
                 {
                     File.Delete(fileName + ".TX");
+                }
+                if (File.Exists(fileName + ".FAIL"))
+                {
+                    File.Delete(fileName + ".FAIL");
                 }
                 if (File.Exists(fileName + ".OK"))
                 {
@@ -3314,13 +3316,16 @@ namespace MISAREN.DCOM.FileTranTask
         /// <returns></returns>
         private bool hasSentBeginTranFileDataReq(ClientFileTask _source)
         {
-            // Iterates without locking; SendBeginTranFileDataReq calls it while holding the lock
-            // on this list.
-            foreach (ClientFileTask ctf in sentBeginFileTaskReqs)
+            // Iterates under the lock on this list; SendBeginTranFileDataReq already holds it,
+            // which Monitor allows on the same thread.
+            lock (sentBeginFileTaskReqs)
             {
-                if (_source.CFTInfo.FileId == ctf.CFTInfo.FileId)
+                foreach (ClientFileTask ctf in sentBeginFileTaskReqs)
                 {
-                    return true;
+                    if (_source.CFTInfo.FileId == ctf.CFTInfo.FileId)
+                    {
+                        return true;
+                    }
                 }
             }
             return false;
@@ -3395,11 +3400,13 @@ namespace MISAREN.DCOM.FileTranTask
                                 && false == (bool)_item.CFTInfo.HasSentFileTaskStopReq
                                 && FileTaskStatus.COMPLETE != _item.CFTInfo.Status) // 没有发送开始传输文件请求、没有发送结束传输文件请求、文件状态不为已完成的情况下由进行的操作
                             {
-                                // The task enters the sent buffer right after; FileTaskIsTx
-                                // reports exactly this.
-                                this.doSendBeginTranFileDataReq(_item, _realPubMsgEvent, ref RunningPosition);
-                                // 加入开始传输的文件请求列表,用来区分哪些是发送了哪些没发送开始传输文件请求
-                                this.updateSentBeginFileTaskReqsBuffer(_item, true);
+                                // The task enters the sent buffer only when the send worked;
+                                // FileTaskIsTx reports exactly this.
+                                if (this.doSendBeginTranFileDataReq(_item, _realPubMsgEvent, ref RunningPosition))
+                                {
+                                    // 加入开始传输的文件请求列表,用来区分哪些是发送了哪些没发送开始传输文件请求
+                                    this.updateSentBeginFileTaskReqsBuffer(_item, true);
+                                }
                             }
                         }
                     }
@@ -3774,8 +3781,11 @@ namespace MISAREN.DCOM.FileTranTask
         {
             // Passing -1 for both IDs makes the removal match by name alone, so every task with
             // this ClientFileName goes, in either direction. Returns true when one of them was in
-            // transfer. No list lock is taken here.
-            return this.removeOldSameFileTask(_fileFileTask.CFTInfo.ClientFileName, -1, -1, _queryID);
+            // transfer. The list lock is held during the removal.
+            lock (this.clientFileTaskList)
+            {
+                return this.removeOldSameFileTask(_fileFileTask.CFTInfo.ClientFileName, -1, -1, _queryID);
+            }
         }
 
         /// <summary>

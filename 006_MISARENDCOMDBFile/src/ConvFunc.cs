@@ -69,8 +69,8 @@ namespace MISAREN.DCOM.DBFile
             systime.wHour = Convert.ToUInt16(strtime.Substring(8, 2));  
             systime.wMinute = Convert.ToUInt16(strtime.Substring(10, 2));  
             systime.wSecond = Convert.ToUInt16(strtime.Substring(12, 2));  
-            // The result of the native call is ignored, so this method always returns true.
-            SetLocalTime(ref systime);  
+            // Returns the result of the native call.
+            ret = SetLocalTime(ref systime);  
             return ret;
         }
     }

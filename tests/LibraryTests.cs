@@ -81,6 +81,17 @@ namespace DCOM.Tests
         }
 
         [Fact]
+        public void DbfFieldSetToMultiByteTextLeavesTheNextFieldWhole()
+        {
+            string path = WriteSxFile(NewDir(), "001");
+            ISTSXDBF dbf = new ISTSXDBF(path);
+            Assert.True(dbf.Open());
+            Assert.True(dbf.SetFieldValue(0, "SXHBDH", "中"));
+            Assert.Equal("001", ((ISTSXREC)dbf.GetRecord(0, 1)[0]).SXSKHH);
+            dbf.Close();
+        }
+
+        [Fact]
         public void IsfMessagesAreReadBackByIndexAndMsgId()
         {
             string path = Path.Combine(NewDir(), "XMLSX.isf");

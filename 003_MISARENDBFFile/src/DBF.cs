@@ -184,8 +184,8 @@ namespace MISAREN.DBFFile
                 writer.Seek(HeaderLen + RecLen*recno + fi.Offset, SeekOrigin.Begin);
                 writer.Write(src);
                 // Pads the rest of the field with zero bytes. The pad size is taken from the
-                // string's character count, not from the encoded byte count.
-                writer.Write(new byte[(fi.Length - FieldValue.Length)]); //补足空位
+                // encoded byte count, not from the string's character count.
+                writer.Write(new byte[(fi.Length - src.Length)]); //补足空位
             }
             catch (ObjectDisposedException ex)
             {

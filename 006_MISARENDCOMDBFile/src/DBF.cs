@@ -155,7 +155,7 @@ namespace MISAREN.DCOM.DBFile
 				writer.BaseStream.Position = HeaderLen + RecLen*recno + fs.Offset;
 				writer.Write(byteVal);
 
-				byte[] blank = new byte[fs.Length-FieldValue.Length];
+				byte[] blank = new byte[fs.Length-byteVal.Length];
 
 				writer.Write(blank);
 			}

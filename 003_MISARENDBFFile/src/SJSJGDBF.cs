@@ -27,7 +27,7 @@ namespace MISAREN.DBFFile
 			this._FieldMustExist.Add(new FieldInfo("JGQSLS", DBF.DBF_CHAR, 81,12,0));
 			this._FieldMustExist.Add(new FieldInfo("JGCJSL", DBF.DBF_DECIMAL, 93,12,0));
 			this._FieldMustExist.Add(new FieldInfo("JGQSSL", DBF.DBF_DECIMAL, 105,12,0));
-			this._FieldMustExist.Add(new FieldInfo("JSJSSL", DBF.DBF_DECIMAL, 117,12,0));
+			this._FieldMustExist.Add(new FieldInfo("JGJSSL", DBF.DBF_DECIMAL, 117,12,0));
 			// Prices are 15 wide with 9 decimals. Amounts below use 2 decimals, and the widths of
 			// 12, 17 and 18 bound how large an amount can be.
 			this._FieldMustExist.Add(new FieldInfo("JGCJJG", DBF.DBF_DECIMAL, 129,15,9));

@@ -15,7 +15,7 @@ namespace MISAREN.DBFFile
 		{
 			AddField("YWDM");			
 			AddField("YWSM");					
-			AddField("YWBS");			
+			AddField("YWBZ");			
 		}
 
         public string YWDM
@@ -30,8 +30,8 @@ namespace MISAREN.DBFFile
         }
         public string YWBS
         {
-            get { return GetValueAsString("YWBS"); }
-            set { SetValue("YWBS", value); }
+            get { return GetValueAsString("YWBZ"); }
+            set { SetValue("YWBZ", value); }
         }	
 
 	}

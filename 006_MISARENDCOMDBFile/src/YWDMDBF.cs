@@ -14,7 +14,6 @@ namespace MISAREN.DCOM.DBFile
             // Offsets start at 1: 1 + 4 = 5, then 5 + 40 = 45.
             _FieldMustExist.Add(new FieldInfo("YWDM", /*'C'*/67, 1,4,0));
             _FieldMustExist.Add(new FieldInfo("YWSM", /*'C'*/67, 5,40, 0));
-            // This required column is YWBZ, while YWDMREC registers YWBS.
             _FieldMustExist.Add(new FieldInfo("YWBZ", /*'C'*/67, 45,2, 0));
 
 

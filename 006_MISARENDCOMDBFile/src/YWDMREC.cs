@@ -8,18 +8,15 @@ namespace MISAREN.DCOM.DBFile
 	[Serializable()]
 	public class YWDMREC:Record
 	{
-        /// <summary>
-        /// YWBS is registered here, while YWDMDBF's required-column list names YWBZ.
-        /// </summary>
         public YWDMREC()
         {
             AddField("YWDM");
             AddField("YWSM");
-            AddField("YWBS");
+            AddField("YWBZ");
         }
 
         /// <summary>
-        /// The property names and string keys must match the names registered in the constructor.
+        /// The string keys must match the names registered in the constructor.
         /// </summary>
         public string YWDM
         {
@@ -47,11 +44,11 @@ namespace MISAREN.DCOM.DBFile
         {
             get
             {
-                return this.GetValueAsString("YWBS");
+                return this.GetValueAsString("YWBZ");
             }
             set
             {
-                this.SetValue("YWBS", value);
+                this.SetValue("YWBZ", value);
             }
         }
 	}

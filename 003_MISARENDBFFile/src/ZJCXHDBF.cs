@@ -37,6 +37,7 @@ namespace MISAREN.DBFFile
 			AddField("XHJYSJ");			
 			AddField("XHJYLS");			
 			AddField("XHZJBZ");
+			AddField("XHTXXZ");
 			AddField("XHBYZD");
 		}
 
@@ -141,6 +142,11 @@ namespace MISAREN.DBFFile
 			get{return GetValueAsString("XHZJBZ");}
 			set{SetValue("XHZJBZ",value);}
 		}
+		public string XHTXXZ
+		{
+			get{return GetValueAsString("XHTXXZ");}
+			set{SetValue("XHTXXZ",value);}
+		}
 		public string XHBYZD
 		{
 			get{return GetValueAsString("XHBYZD");}
@@ -180,7 +186,6 @@ namespace MISAREN.DBFFile
 			_FieldMustExist.Add(new FieldInfo("XHJYSJ", (byte)'C', 272,   8   , 0));
 			_FieldMustExist.Add(new FieldInfo("XHJYLS", (byte)'N', 280,   8,  0));	
 			_FieldMustExist.Add(new FieldInfo("XHZJBZ", (byte)'C', 288,   2,  0));
-			// XHTXXZ is required in the file but has no property on ZJCXHREC.
 			_FieldMustExist.Add(new FieldInfo("XHTXXZ", (byte)'C', 290,   16,  0));
 			// The last field starts at 306 with width 6, so a row's data covers columns 1 to 311.
 			_FieldMustExist.Add(new FieldInfo("XHBYZD", (byte)'C', 306,   6,  0));                 

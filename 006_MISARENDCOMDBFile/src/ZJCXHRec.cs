@@ -39,7 +39,7 @@ namespace MISAREN.DCOM.DBFile
             AddField("XHJYSJ");
             AddField("XHJYLS");
             AddField("XHZJBZ");
-            // XHTXXZ is a required column in ZJCXHDBF but is not registered in this record.
+            AddField("XHTXXZ");
             AddField("XHBYZD");
         }
 
@@ -257,6 +257,17 @@ namespace MISAREN.DCOM.DBFile
             set
             {
                 this.SetValue("XHZJBZ", value);
+            }
+        }
+        public string XHTXXZ
+        {
+            get
+            {
+                return this.GetValueAsString("XHTXXZ");
+            }
+            set
+            {
+                this.SetValue("XHTXXZ", value);
             }
         }
         public string XHBYZD

@@ -219,8 +219,8 @@ namespace MISAREN.OnlineUpgrade
         private bool theInstanceIsLastVersion()
         {
             bool theInstanceIsLastVersion = false;
-            string path = Application.StartupPath + "\\OnlineUpgrater";
-            if ("lastvertemp" == (path.Substring(path.LastIndexOf('\\') + 1, path.Length - path.LastIndexOf('\\') - 1)).ToLower())
+            string path = Application.StartupPath;
+            if ("lastvertemp" == Path.GetFileName(path).ToLower())
                 theInstanceIsLastVersion = true;
             return theInstanceIsLastVersion;
         }
@@ -690,7 +690,7 @@ namespace MISAREN.OnlineUpgrade
             logger.PublishMsg(LogLevel.Info, true, "exitUpgrateSelf,begin.");
 
             // 加上版本号,则使用该版本号更新的在线更新器工作的文件夹
-            string updateExe = Application.StartupPath + "\\OnlineUpgrater";
+            string updateExe = Application.StartupPath;
             updateExe = updateExe.Substring(0, updateExe.Length - "lastvertemp".Length - 1);
             updateExe = updateExe  + "\\OnlineUpgrade.exe";
 
@@ -770,11 +770,11 @@ namespace MISAREN.OnlineUpgrade
             // 2、执行在线升级器系统文件升级
             string updateFileName = getOnlineUpdateFileName();
 
-            string targetDir = Application.StartupPath + "\\OnlineUpgrater";
+            string targetDir = Application.StartupPath;
             targetDir = targetDir.Substring(0, targetDir.Length - "lastvertemp".Length - 1);
 
             string backUpDir = targetDir + "\\backuptemp";
-            string sourceDir = Application.StartupPath + "\\OnlineUpgrater";
+            string sourceDir = Application.StartupPath;
             int total = 0;
             string failReason = "";
 

@@ -161,7 +161,9 @@ namespace MISAREN.DCOM.ControlerInterface
                 // the caller never waits for them and never sees their exceptions. The first
                 // argument is the completion callback (none). EventArgs.Empty is passed only as
                 // the async state object, not as an event argument.
-                this.DownloadAuthListFileOKEvent.BeginInvoke(null, EventArgs.Empty);
+                DownloadAuthListFileOKDgt handlers = this.DownloadAuthListFileOKEvent;
+                Action runHandlers = () => handlers();
+                runHandlers.BeginInvoke(null, EventArgs.Empty);
             }
         }
 
@@ -171,7 +173,9 @@ namespace MISAREN.DCOM.ControlerInterface
             {
                 // Same asynchronous dispatch as DownloadAuthListFileOK: this returns before the
                 // handlers have run.
-                this.DownloadConfigFileOKEvent.BeginInvoke(null, EventArgs.Empty);
+                DownloadConfigFileOKDgt handlers = this.DownloadConfigFileOKEvent;
+                Action runHandlers = () => handlers();
+                runHandlers.BeginInvoke(null, EventArgs.Empty);
             }
         }
 

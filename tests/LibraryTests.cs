@@ -123,6 +123,43 @@ namespace DCOM.Tests
         }
 
         [Fact]
+        public void IsfRltdSearchFindsMessagesWithoutDeclaration()
+        {
+            string path = Path.Combine(NewDir(), "XMLXX.isf");
+            ISFFile isf = new ISFFile();
+            Assert.Equal(0, isf.Open(path));
+            ISFMessage msg = new ISFMessage();
+            msg.Buffer = Encoding.UTF8.GetBytes("<Msg><AppHdr><Rltd>SX1</Rltd></AppHdr></Msg>");
+            msg.Header.Len = (uint)msg.Buffer.Length;
+            msg.Header.MsgID = "XX1";
+            Assert.Equal(0, isf.PutMsg(ref msg));
+            Assert.Equal(0, isf.IndexOfMsgByMsgIDOfRltdTag("SX1", 0));
+            Assert.Equal(0, isf.GenerateIndexDict()["SX1"]);
+            isf.CloseFile();
+        }
+
+        [Fact]
+        public void IsfOpenedAgainAfterAFailedCheckFailsAgain()
+        {
+            string path = Path.Combine(NewDir(), "XMLSX.isf");
+            ISFFile isf = new ISFFile();
+            Assert.Equal(0, isf.Open(path));
+            ISFMessage msg = new ISFMessage();
+            msg.Buffer = Encoding.UTF8.GetBytes("<Msg>0</Msg>");
+            msg.Header.Len = (uint)msg.Buffer.Length;
+            msg.Header.MsgID = "ID0";
+            Assert.Equal(0, isf.PutMsg(ref msg));
+            isf.CloseFile();
+            using (FileStream data = new FileStream(path + ".dat", FileMode.Open))
+                data.SetLength(data.Length - 1);
+
+            isf = new ISFFile();
+            Assert.Equal(-9, isf.Open(path));
+            Assert.Equal(-9, isf.Open(path));
+            isf.CloseFile();
+        }
+
+        [Fact]
         public void SeveralFilesZippedIntoOneUnzipWhole()
         {
             string dir = NewDir();

@@ -334,6 +334,8 @@ namespace MISAREN.ISF
                         return -1;
                         }
                 }
+            }
+            {
 
                 UInt64 flen = 0;
                 flen = (UInt64)indexFile.Length;
@@ -748,11 +750,10 @@ namespace MISAREN.ISF
             {
                 if (0 == this.GetMsg((ulong)i, out msg))
                 {
-                    // Bodies are decoded as UTF-8 XML. ChildNodes[1] assumes a declaration or
-                    // other node comes before the root element.
+                    // Bodies are decoded as UTF-8 XML. The search starts from the root element.
                     recvMsgStr = System.Text.Encoding.GetEncoding("UTF-8").GetString(msg.Buffer);
                     xd.LoadXml(recvMsgStr);
-                    msgNode = xd.ChildNodes[1];
+                    msgNode = xd.DocumentElement;
                     // The search matches the first text child of the Rltd element under AppHdr.
                     // Messages without that element are skipped.
                     if (msgNode.SelectSingleNode("//Msg//AppHdr//Rltd") != null && msgNode.SelectSingleNode("//Msg//AppHdr//Rltd").ChildNodes.Count > 0)
@@ -792,7 +793,7 @@ namespace MISAREN.ISF
                 {
                     recvMsgStr = System.Text.Encoding.GetEncoding("UTF-8").GetString(msg.Buffer);
                     xd.LoadXml(recvMsgStr);
-                    msgNode = xd.ChildNodes[1];
+                    msgNode = xd.DocumentElement;
                     if (msgNode.SelectSingleNode("//Msg//AppHdr//Rltd") != null && msgNode.SelectSingleNode("//Msg//AppHdr//Rltd").ChildNodes.Count > 0)
                     {
                         tmpRltdStr = msgNode.SelectSingleNode("//Msg//AppHdr//Rltd").ChildNodes[0].Value;

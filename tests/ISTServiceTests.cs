@@ -1,9 +1,13 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Runtime.Remoting.Messaging;
+using System.Security.Cryptography;
+using System.Text;
 using System.Threading.Tasks;
+using MISAREN.DCOM.Configuration;
 using MISAREN.DCOM.Entity;
 using MISAREN.DCOM.ISTConfig;
 using MISAREN.DCOM.ISTUserManagement;
@@ -238,6 +242,33 @@ namespace DCOM.Tests
                 Assert.Contains(procs, p => p.RecordID == recordId);
                 cfg.ZDGD_DeleteConfigInfoItem("ISTTEST", account);
             });
+        }
+
+        [Fact]
+        public void AnUpdatedAuthListThatDoesNotParseLeavesTheRightsInForce()
+        {
+            new ISTUserCfg();
+            int rights = ISTUserCfg.GetUserDataSet().AuthList.Count;
+            Assert.True(rights > 0);
+            string latest = ConfigInfoXML.GetInstance().UpdateFileDir + "\\AuthList.dat";
+            try
+            {
+                using (CryptoStream file = new CryptoStream(File.Create(latest), GlobalCrypt.getEncryptor(), CryptoStreamMode.Write))
+                {
+                    byte[] xml = Encoding.UTF8.GetBytes("<DocumentElement><AuthList><AuthCode>0211</AuthCode>");
+                    file.Write(xml, 0, xml.Length);
+                }
+
+                ISTUserCfg.UpdateAuthList();
+
+                Assert.Equal(rights, ISTUserCfg.GetUserDataSet().AuthList.Count);
+            }
+            finally
+            {
+                File.Delete(latest);
+                foreach (string backup in Directory.GetFiles(ConfigInfoXML.GetInstance().UpdateFileDir, "Auth*.dat.*"))
+                    File.Delete(backup);
+            }
         }
     }
 }

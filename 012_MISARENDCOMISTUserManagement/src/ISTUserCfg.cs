@@ -1562,6 +1562,9 @@ namespace MISAREN.DCOM.ISTUserManagement
                     catch (XmlException e)
                     {
                         fsAuthList.Close();
+                        userDataSet.AuthList.Clear();
+                        userDataSet.AuthList.Merge(oldUserDataSet.AuthList);
+                        userDataSet.AuthList.AcceptChanges();
                         logger.PublishMsg(LogLevel.error, true, "加载 " + LatestAuthListFilePath + " 失败，原因：" + e.Message + "(" + e.GetType().ToString() + "类型异常),位置:" + e.StackTrace);
                         logger.PublishMsg(LogLevel.error, true, "更新权限列表失败。");
                         return;
@@ -1644,7 +1647,6 @@ namespace MISAREN.DCOM.ISTUserManagement
             if (upgrateResult == false)
             {
                 MessageBox.Show("更新配置文件失败，请前往日志文件中查看具体详情。");
-                return;
             }
             handleUpgrateResult(upgrateResult, filePatternName, updateFileCount, targetFileDir, targetFileTmpDir, backupFileDir);//更新完成后的更新结果处理统改变更新标志，失败则回滚
             if (Directory.Exists(targetFileTmpDir))//删除解压后的压缩包

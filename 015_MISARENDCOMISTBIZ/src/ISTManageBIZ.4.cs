@@ -226,14 +226,19 @@ namespace MISAREN.DCOM.ISTBIZ
             }
         }
 
+        private static readonly object newIdLock = new object();
+
         private static int GetNewId(string _bizName)
         {
+            lock (newIdLock)
+            {
             if (0 == String.Compare(_bizName, FJY_BizName,true))
                 return ISTManageBIZ.MaxFJYID++;
             else if (0 == String.Compare(_bizName, GGT_BizName, true))
                 return ISTManageBIZ.MaxGGTID++;
             else
                 return -1;
+            }
         }
         #endregion
 
@@ -281,11 +286,15 @@ namespace MISAREN.DCOM.ISTBIZ
                 }
 
                 SQLiteConnection writeSQLConn = OpenSQLiteConnection(fileNamePrefix);
+                SQLiteCommand myCommand = null;
+                SQLiteTransaction myTransaction = null;
+                try
+                {
                 string sql = "";
-                SQLiteCommand myCommand = new SQLiteCommand();
+                myCommand = new SQLiteCommand();
                 myCommand.Connection = writeSQLConn;
 
-                SQLiteTransaction myTransaction = writeSQLConn.BeginTransaction();
+                myTransaction = writeSQLConn.BeginTransaction();
                 myCommand.Transaction = myTransaction;
                 MISAREN.DCOM.Entity.Compatibility.GGTInfo ggtInfo = _ggtInfo;
                 SQLiteParameter oldDataSqlParam = new SQLiteParameter("@OldData", DbType.Binary);
@@ -307,11 +316,15 @@ namespace MISAREN.DCOM.ISTBIZ
                 myCommand.ExecuteNonQuery();
 
                 myTransaction.Commit();
-                myTransaction.Dispose();
+                }
+                finally
+                {
+                    if (null != myTransaction) myTransaction.Dispose();
 
-                //释放资源
-                myCommand.Dispose();
-                writeSQLConn.Dispose();
+                    //释放资源
+                    if (null != myCommand) myCommand.Dispose();
+                    writeSQLConn.Dispose();
+                }
 
                 GlobalBuffer.GetInstance().XmlUpdateTime[_bizName] = System.DateTime.Now;
             }
@@ -354,11 +367,15 @@ namespace MISAREN.DCOM.ISTBIZ
                 }
 
                 SQLiteConnection writeSQLConn = OpenSQLiteConnection(fileNamePrefix);
+                SQLiteCommand myCommand = null;
+                SQLiteTransaction myTransaction = null;
+                try
+                {
                 string sql = "";
-                SQLiteCommand myCommand = new SQLiteCommand();
+                myCommand = new SQLiteCommand();
                 myCommand.Connection = writeSQLConn;
 
-                SQLiteTransaction myTransaction = writeSQLConn.BeginTransaction();
+                myTransaction = writeSQLConn.BeginTransaction();
                 myCommand.Transaction = myTransaction;
                 MISAREN.DCOM.Entity.Compatibility.GGTInfo ggtInfo = _ggtInfo;
                 _bizRecID = ISTManageBIZ.GetNewId(_bizName);
@@ -381,11 +398,15 @@ namespace MISAREN.DCOM.ISTBIZ
                 myCommand.ExecuteNonQuery();
 
                 myTransaction.Commit();
-                myTransaction.Dispose();
+                }
+                finally
+                {
+                    if (null != myTransaction) myTransaction.Dispose();
 
-                //释放资源
-                myCommand.Dispose();
-                writeSQLConn.Dispose();
+                    //释放资源
+                    if (null != myCommand) myCommand.Dispose();
+                    writeSQLConn.Dispose();
+                }
 
                 GlobalBuffer.GetInstance().XmlUpdateTime[_bizName] = System.DateTime.Now;
             }
@@ -452,11 +473,15 @@ namespace MISAREN.DCOM.ISTBIZ
                 }
 
                 SQLiteConnection writeSQLConn = OpenSQLiteConnection(fileNamePrefix);
+                SQLiteCommand myCommand = null;
+                SQLiteTransaction myTransaction = null;
+                try
+                {
                 string sql = "";
-                SQLiteCommand myCommand = new SQLiteCommand();
+                myCommand = new SQLiteCommand();
                 myCommand.Connection = writeSQLConn;
 
-                SQLiteTransaction myTransaction = writeSQLConn.BeginTransaction();
+                myTransaction = writeSQLConn.BeginTransaction();
                 myCommand.Transaction = myTransaction;
                 
                 _infoRecID = ISTManageBIZ.GetNewId(_bizName);
@@ -476,11 +501,15 @@ namespace MISAREN.DCOM.ISTBIZ
                 myCommand.ExecuteNonQuery();
 
                 myTransaction.Commit();
-                myTransaction.Dispose();
+                }
+                finally
+                {
+                    if (null != myTransaction) myTransaction.Dispose();
 
-                //释放资源
-                myCommand.Dispose();
-                writeSQLConn.Dispose();
+                    //释放资源
+                    if (null != myCommand) myCommand.Dispose();
+                    writeSQLConn.Dispose();
+                }
                 GlobalBuffer.GetInstance().XmlUpdateTime[_bizName] = System.DateTime.Now;
             }
             catch (Exception exp)
@@ -521,11 +550,15 @@ namespace MISAREN.DCOM.ISTBIZ
                 }
 
                 SQLiteConnection writeSQLConn = OpenSQLiteConnection(fileNamePrefix);
+                SQLiteCommand myCommand = null;
+                SQLiteTransaction myTransaction = null;
+                try
+                {
                 string sql = "";
-                SQLiteCommand myCommand = new SQLiteCommand();
+                myCommand = new SQLiteCommand();
                 myCommand.Connection = writeSQLConn;
 
-                SQLiteTransaction myTransaction = writeSQLConn.BeginTransaction();
+                myTransaction = writeSQLConn.BeginTransaction();
                 myCommand.Transaction = myTransaction;
                 MISAREN.DCOM.Entity.Compatibility.FJYInfo fjyInfo = _fjyInfo;
                 _bizRecID = ISTManageBIZ.GetNewId(_bizName);
@@ -548,11 +581,15 @@ namespace MISAREN.DCOM.ISTBIZ
                 myCommand.ExecuteNonQuery();
 
                 myTransaction.Commit();
-                myTransaction.Dispose();
+                }
+                finally
+                {
+                    if (null != myTransaction) myTransaction.Dispose();
 
-                //释放资源
-                myCommand.Dispose();
-                writeSQLConn.Dispose();
+                    //释放资源
+                    if (null != myCommand) myCommand.Dispose();
+                    writeSQLConn.Dispose();
+                }
 
                 GlobalBuffer.GetInstance().XmlUpdateTime[_bizName] = System.DateTime.Now;
             }
@@ -592,11 +629,15 @@ namespace MISAREN.DCOM.ISTBIZ
                 }
 
                 SQLiteConnection writeSQLConn = OpenSQLiteConnection(fileNamePrefix);
+                SQLiteCommand myCommand = null;
+                SQLiteTransaction myTransaction = null;
+                try
+                {
                 string sql = "";
-                SQLiteCommand myCommand = new SQLiteCommand();
+                myCommand = new SQLiteCommand();
                 myCommand.Connection = writeSQLConn;
 
-                SQLiteTransaction myTransaction = writeSQLConn.BeginTransaction();
+                myTransaction = writeSQLConn.BeginTransaction();
                 myCommand.Transaction = myTransaction;
                 MISAREN.DCOM.Entity.Compatibility.FJYInfo fjyInfo = _fjyInfo;
                 SQLiteParameter oldDataSqlParam = new SQLiteParameter("@OldData", DbType.Binary);
@@ -618,11 +659,15 @@ namespace MISAREN.DCOM.ISTBIZ
                 myCommand.ExecuteNonQuery();
 
                 myTransaction.Commit();
-                myTransaction.Dispose();
+                }
+                finally
+                {
+                    if (null != myTransaction) myTransaction.Dispose();
 
-                //释放资源
-                myCommand.Dispose();
-                writeSQLConn.Dispose();
+                    //释放资源
+                    if (null != myCommand) myCommand.Dispose();
+                    writeSQLConn.Dispose();
+                }
 
                 GlobalBuffer.GetInstance().XmlUpdateTime[_bizName] = System.DateTime.Now;
             }

@@ -30,6 +30,9 @@ namespace MISAREN.DCOM.ISTBIZ
             if (_bizRecordList.Count <= 0)
                 return RSERV_ERR_TYPE.NO_ERROR;
 
+            SQLiteConnection conn = null;
+            SQLiteCommand myCommand = null;
+            SQLiteTransaction serTra = null;
             try
             {
                 string connString = "";
@@ -57,11 +60,11 @@ namespace MISAREN.DCOM.ISTBIZ
                 }
 
                 // 打开数据库连接
-                SQLiteConnection conn = OpenSQLiteConnection(dbFileNamePrefix);
+                conn = OpenSQLiteConnection(dbFileNamePrefix);
                 string strSQL = "";
-                SQLiteCommand myCommand = new SQLiteCommand();
+                myCommand = new SQLiteCommand();
                 myCommand.Connection = conn;
-                SQLiteTransaction serTra = conn.BeginTransaction();
+                serTra = conn.BeginTransaction();
                 myCommand.Transaction = serTra;
 
                 foreach (EtyBizRecord bizRecord in _bizRecordList)
@@ -102,6 +105,9 @@ namespace MISAREN.DCOM.ISTBIZ
             catch (Exception err)
             {
                 logger.PublishMsg(LogLevel.ERROR, true, "AddBizRecordList2DB失败,原因:" + err.Message + ",类型:" + err.GetType().ToString() + ",位置:" + err.StackTrace);
+                if (serTra != null) serTra.Dispose();
+                if (myCommand != null) myCommand.Dispose();
+                if (conn != null) conn.Dispose();
                 return RSERV_ERR_TYPE.DATABASE_ERROR;
             }
 
@@ -119,6 +125,9 @@ namespace MISAREN.DCOM.ISTBIZ
             if (_bizRecordList.Count <= 0)
                 return RSERV_ERR_TYPE.NO_ERROR;
 
+            SQLiteConnection conn = null;
+            SQLiteCommand myCommand = null;
+            SQLiteTransaction serTra = null;
             try
             {
                 Compatibility.GGTInfo ggtinfo = HelpTool.DeserializeBinary<Compatibility.GGTInfo>(_bizRecordList[0].Data);
@@ -147,12 +156,12 @@ namespace MISAREN.DCOM.ISTBIZ
                 }
 
                 // 打开数据库连接
-                SQLiteConnection conn = OpenSQLiteConnection(dbFileNamePrefix);
+                conn = OpenSQLiteConnection(dbFileNamePrefix);
                 string strSQL = "";
                 int iNewId = -1;
-                SQLiteCommand myCommand = new SQLiteCommand();
+                myCommand = new SQLiteCommand();
                 myCommand.Connection = conn;
-                SQLiteTransaction serTra = conn.BeginTransaction();
+                serTra = conn.BeginTransaction();
                 myCommand.Transaction = serTra;
 
                 foreach (EtyBizRecord bizRecord in _bizRecordList)
@@ -195,6 +204,9 @@ namespace MISAREN.DCOM.ISTBIZ
             catch (Exception err)
             {
                 logger.PublishMsg(LogLevel.ERROR, true, "AddBizRecordList2DB失败,原因:" + err.Message + ",类型:" + err.GetType().ToString() + ",位置:" + err.StackTrace);
+                if (serTra != null) serTra.Dispose();
+                if (myCommand != null) myCommand.Dispose();
+                if (conn != null) conn.Dispose();
                 return RSERV_ERR_TYPE.DATABASE_ERROR;
             }
 
@@ -396,6 +408,9 @@ namespace MISAREN.DCOM.ISTBIZ
             if (_infoRecordList.Count <= 0)
                 return RSERV_ERR_TYPE.NO_ERROR;
 
+            SQLiteConnection conn = null;
+            SQLiteCommand myCommand = null;
+            SQLiteTransaction serTra = null;
             try
             {
                 string connString = "";
@@ -423,12 +438,12 @@ namespace MISAREN.DCOM.ISTBIZ
                 }
 
                 // 打开数据库连接
-                SQLiteConnection conn = OpenSQLiteConnection(dbFileNamePrefix);
+                conn = OpenSQLiteConnection(dbFileNamePrefix);
                 string strSQL = "";
                 int iNewId = -1;
-                SQLiteCommand myCommand = new SQLiteCommand();
+                myCommand = new SQLiteCommand();
                 myCommand.Connection = conn;
-                SQLiteTransaction serTra = conn.BeginTransaction();
+                serTra = conn.BeginTransaction();
                 myCommand.Transaction = serTra;
 
                 foreach (EtyInfoRecord infoRecord in _infoRecordList)
@@ -479,6 +494,9 @@ namespace MISAREN.DCOM.ISTBIZ
             catch (Exception err)
             {
                 logger.PublishMsg(LogLevel.ERROR, true, "AddBizRecordList2DB失败,原因:" + err.Message + ",类型:" + err.GetType().ToString() + ",位置:" + err.StackTrace);
+                if (serTra != null) serTra.Dispose();
+                if (myCommand != null) myCommand.Dispose();
+                if (conn != null) conn.Dispose();
                 return RSERV_ERR_TYPE.DATABASE_ERROR;
             }
 
@@ -495,6 +513,9 @@ namespace MISAREN.DCOM.ISTBIZ
             if (_infoRecordList.Count <= 0)
                 return RSERV_ERR_TYPE.NO_ERROR;
 
+            SQLiteConnection conn = null;
+            SQLiteCommand myCommand = null;
+            SQLiteTransaction serTra = null;
             try
             {
                 string connString = "";
@@ -522,11 +543,11 @@ namespace MISAREN.DCOM.ISTBIZ
                 }
 
                 // 打开数据库连接
-                SQLiteConnection conn = OpenSQLiteConnection(dbFileNamePrefix);
+                conn = OpenSQLiteConnection(dbFileNamePrefix);
                 string strSQL = "";
-                SQLiteCommand myCommand = new SQLiteCommand();
+                myCommand = new SQLiteCommand();
                 myCommand.Connection = conn;
-                SQLiteTransaction serTra = conn.BeginTransaction();
+                serTra = conn.BeginTransaction();
                 myCommand.Transaction = serTra;
 
                 foreach (EtyInfoRecord infoRecord in _infoRecordList)
@@ -575,6 +596,9 @@ namespace MISAREN.DCOM.ISTBIZ
             catch (Exception err)
             {
                 logger.PublishMsg(LogLevel.ERROR, true, "AddBizRecordList2DB失败,原因:" + err.Message + ",类型:" + err.GetType().ToString() + ",位置:" + err.StackTrace);
+                if (serTra != null) serTra.Dispose();
+                if (myCommand != null) myCommand.Dispose();
+                if (conn != null) conn.Dispose();
                 return RSERV_ERR_TYPE.DATABASE_ERROR;
             }
 
@@ -591,6 +615,9 @@ namespace MISAREN.DCOM.ISTBIZ
             if (_bizRecordList.Count <= 0)
                 return RSERV_ERR_TYPE.NO_ERROR;
 
+            SQLiteConnection conn = null;
+            SQLiteCommand myCommand = null;
+            SQLiteTransaction serTra = null;
             try
             {
                 Compatibility.FJYInfo fjyinfo = HelpTool.DeserializeBinary<Compatibility.FJYInfo>(_bizRecordList[0].Data);
@@ -619,11 +646,11 @@ namespace MISAREN.DCOM.ISTBIZ
                 }
 
                 // 打开数据库连接
-                SQLiteConnection conn = OpenSQLiteConnection(dbFileNamePrefix);
+                conn = OpenSQLiteConnection(dbFileNamePrefix);
                 string strSQL = "";
-                SQLiteCommand myCommand = new SQLiteCommand();
+                myCommand = new SQLiteCommand();
                 myCommand.Connection = conn;
-                SQLiteTransaction serTra = conn.BeginTransaction();
+                serTra = conn.BeginTransaction();
                 myCommand.Transaction = serTra;
 
                 foreach (EtyBizRecord bizRecord in _bizRecordList)
@@ -664,6 +691,9 @@ namespace MISAREN.DCOM.ISTBIZ
             catch (Exception err)
             {
                 logger.PublishMsg(LogLevel.ERROR, true, "AddBizRecordList2DB失败,原因:" + err.Message + ",类型:" + err.GetType().ToString() + ",位置:" + err.StackTrace);
+                if (serTra != null) serTra.Dispose();
+                if (myCommand != null) myCommand.Dispose();
+                if (conn != null) conn.Dispose();
                 return RSERV_ERR_TYPE.DATABASE_ERROR;
             }
 
@@ -681,6 +711,9 @@ namespace MISAREN.DCOM.ISTBIZ
             if (_bizRecordList.Count <= 0)
                 return RSERV_ERR_TYPE.NO_ERROR;
 
+            SQLiteConnection conn = null;
+            SQLiteCommand myCommand = null;
+            SQLiteTransaction serTra = null;
             try
             {
                 Compatibility.FJYInfo fjyinfo = HelpTool.DeserializeBinary<Compatibility.FJYInfo>(_bizRecordList[0].Data);
@@ -709,12 +742,12 @@ namespace MISAREN.DCOM.ISTBIZ
                 }
 
                 // 打开数据库连接
-                SQLiteConnection conn = OpenSQLiteConnection(dbFileNamePrefix);
+                conn = OpenSQLiteConnection(dbFileNamePrefix);
                 string strSQL = "";
                 int iNewId = -1;
-                SQLiteCommand myCommand = new SQLiteCommand();
+                myCommand = new SQLiteCommand();
                 myCommand.Connection = conn;
-                SQLiteTransaction serTra = conn.BeginTransaction();
+                serTra = conn.BeginTransaction();
                 myCommand.Transaction = serTra;
 
                 foreach (EtyBizRecord bizRecord in _bizRecordList)
@@ -757,6 +790,9 @@ namespace MISAREN.DCOM.ISTBIZ
             catch (Exception err)
             {
                 logger.PublishMsg(LogLevel.ERROR, true, "AddBizRecordList2DB失败,原因:" + err.Message + ",类型:" + err.GetType().ToString() + ",位置:" + err.StackTrace);
+                if (serTra != null) serTra.Dispose();
+                if (myCommand != null) myCommand.Dispose();
+                if (conn != null) conn.Dispose();
                 return RSERV_ERR_TYPE.DATABASE_ERROR;
             }
 

@@ -558,6 +558,9 @@ namespace MISAREN.DCOM.ISTBIZ
 
         private int UpdateGGTBizRecListOfSQLiteDB(string _bizName, List<EtyBizRecord> _bizRecordList)
         {
+            SQLiteConnection conn = null;
+            SQLiteCommand sqlCommand = null;
+            SQLiteTransaction transaction = null;
             try
             {
                 //反序列化得到业务数据
@@ -589,12 +592,12 @@ namespace MISAREN.DCOM.ISTBIZ
                     }
                 }
 
-                SQLiteConnection conn = OpenSQLiteConnection(dBFileNamePrefix);
+                conn = OpenSQLiteConnection(dBFileNamePrefix);
                 string strSql = "";
 
-                SQLiteCommand sqlCommand = new SQLiteCommand();
+                sqlCommand = new SQLiteCommand();
                 sqlCommand.Connection = conn;
-                SQLiteTransaction transaction = conn.BeginTransaction();
+                transaction = conn.BeginTransaction();
                 sqlCommand.Transaction = transaction;
                 foreach (EtyBizRecord _bizRecord in _bizRecordList)
                 {
@@ -650,6 +653,9 @@ namespace MISAREN.DCOM.ISTBIZ
             }
             catch (Exception ex)
             {
+                if (null != transaction) transaction.Dispose();
+                if (null != sqlCommand) sqlCommand.Dispose();
+                if (null != conn) conn.Dispose();
                 logger.PublishMsg(LogLevel.ERROR, true, "更新数据库记录列表失败,原因:" + ex.Message + ",类型:" + ex.GetType().ToString() + ",位置:" + ex.StackTrace);
                 return -1;
             }

@@ -67,6 +67,9 @@ namespace MISAREN.DCOM.ISTBIZ
         /// <returns></returns>
         private int UpdateInfoRecListOfSQLiteDB(string _bizName, string _bizType, List<EtyInfoRecord> _infoRecordList)
         {
+            SQLiteConnection conn = null;
+            SQLiteCommand cmd = null;
+            SQLiteTransaction trans = null;
             try
             {
                 string dbConnectionString = "";
@@ -89,11 +92,11 @@ namespace MISAREN.DCOM.ISTBIZ
                     }
                 }
 
-                SQLiteConnection conn = OpenSQLiteConnection(fileNamePrefix);
+                conn = OpenSQLiteConnection(fileNamePrefix);
                 string sql = "";
-                SQLiteCommand cmd = new SQLiteCommand();
+                cmd = new SQLiteCommand();
                 cmd.Connection = conn;
-                SQLiteTransaction trans = conn.BeginTransaction();
+                trans = conn.BeginTransaction();
                 cmd.Transaction = trans;
 
                 //将所有结果数据记录插入具有ID的记录
@@ -143,6 +146,9 @@ namespace MISAREN.DCOM.ISTBIZ
             }
             catch (Exception exp)
             {
+                if (null != trans) trans.Dispose();
+                if (null != cmd) cmd.Dispose();
+                if (null != conn) conn.Dispose();
                 logger.PublishMsg(LogLevel.FATAL, true, "更新数据库记录列表失败,原因:" + exp.Message + ",类型:" + exp.GetType().ToString() + ",位置:" + exp.StackTrace);
                 return -1;
             }
@@ -156,6 +162,9 @@ namespace MISAREN.DCOM.ISTBIZ
         /// <returns></returns>
         private int UpdateFJYBizRecListOfSQLiteDB(string _bizName, List<EtyBizRecord> _bizRecordList)
         {
+            SQLiteConnection conn = null;
+            SQLiteCommand cmd = null;
+            SQLiteTransaction trans = null;
             try
             {
                 //构建FJYInfo的临时变量，为了得到一个信息记录文件的BizType
@@ -182,11 +191,11 @@ namespace MISAREN.DCOM.ISTBIZ
                     }
                 }
 
-                SQLiteConnection conn = OpenSQLiteConnection(fileNamePrefix);
+                conn = OpenSQLiteConnection(fileNamePrefix);
                 string sql = "";
-                SQLiteCommand cmd = new SQLiteCommand();
+                cmd = new SQLiteCommand();
                 cmd.Connection = conn;
-                SQLiteTransaction trans = conn.BeginTransaction();
+                trans = conn.BeginTransaction();
                 cmd.Transaction = trans;
 
                 //遍历信息记录列表，构造sql，执行入库操作
@@ -246,6 +255,9 @@ namespace MISAREN.DCOM.ISTBIZ
             }
             catch (Exception exp)
             {
+                if (null != trans) trans.Dispose();
+                if (null != cmd) cmd.Dispose();
+                if (null != conn) conn.Dispose();
                 logger.PublishMsg(LogLevel.FATAL, true, "更新数据库记录列表失败,原因:" + exp.Message + ",类型:" + exp.GetType().ToString() + ",位置:" + exp.StackTrace);
                 return -1;
             }
@@ -260,6 +272,9 @@ namespace MISAREN.DCOM.ISTBIZ
         /// <returns></returns>
         private int UpdateInfoRecOfSQLiteDB(string _bizName, string _bizType, EtyInfoRecord _infoRecord)
         {
+            SQLiteConnection conn = null;
+            SQLiteCommand cmd = null;
+            SQLiteTransaction trans = null;
             try
             {
                 string dbConnectionString = "";
@@ -282,11 +297,11 @@ namespace MISAREN.DCOM.ISTBIZ
                     }
                 }
 
-                SQLiteConnection conn = OpenSQLiteConnection(fileNamePrefix);
+                conn = OpenSQLiteConnection(fileNamePrefix);
                 string sql = "";
-                SQLiteCommand cmd = new SQLiteCommand();
+                cmd = new SQLiteCommand();
                 cmd.Connection = conn;
-                SQLiteTransaction trans = conn.BeginTransaction();
+                trans = conn.BeginTransaction();
                 cmd.Transaction = trans;
 
                 AddDataCheckFieldBYZDSQLParameters(_infoRecord, ref cmd);
@@ -321,6 +336,9 @@ namespace MISAREN.DCOM.ISTBIZ
             }
             catch (Exception exp)
             {
+                if (null != trans) trans.Dispose();
+                if (null != cmd) cmd.Dispose();
+                if (null != conn) conn.Dispose();
                 logger.PublishMsg(LogLevel.FATAL, true, "更新数据库记录失败,原因:" + exp.Message + ",类型:" + exp.GetType().ToString() + ",位置:" + exp.StackTrace);
                 return -1;
             }
@@ -334,6 +352,9 @@ namespace MISAREN.DCOM.ISTBIZ
         /// <returns></returns>
         private int UpdateGGTBizRecOfSQLiteDB(string _bizName, EtyBizRecord _bizRecord)
         {
+            SQLiteConnection conn = null;
+            SQLiteCommand cmd = null;
+            SQLiteTransaction trans = null;
             try
             {
                 //构建GGTOrder的临时变量，为了得到一个信息记录文件的BizType
@@ -359,16 +380,16 @@ namespace MISAREN.DCOM.ISTBIZ
                     }
                 }
 
-                SQLiteConnection conn = OpenSQLiteConnection(fileNamePrefix);
+                conn = OpenSQLiteConnection(fileNamePrefix);
 
                 SQLiteParameter paramOldData = new SQLiteParameter("@OldData", System.Data.DbType.Binary);
                 paramOldData.SourceColumn = "OldData";
                 paramOldData.Value = _bizRecord.Data;
 
                 string sql = "";
-                SQLiteCommand cmd = new SQLiteCommand();
+                cmd = new SQLiteCommand();
                 cmd.Connection = conn;
-                SQLiteTransaction trans = conn.BeginTransaction();
+                trans = conn.BeginTransaction();
                 cmd.Transaction = trans;
 
                     sql = "update " + tableName + " set ClientOrderID=" + "@ClientOrderID" + "," + "GroupID=" + ggtInfo.GroupId + "," + "BizTp=" + "@BizTp" + "," + "InstrTp=" + "@InstrTp" + "," + "State=" + (short)ggtInfo.State + "," + "ResultCode=" + "@ResultCode" + "," + "OldData" + "=@OldData" + "  where id=" + _bizRecord.ID;
@@ -410,6 +431,9 @@ namespace MISAREN.DCOM.ISTBIZ
             }
             catch (Exception exp)
             {
+                if (null != trans) trans.Dispose();
+                if (null != cmd) cmd.Dispose();
+                if (null != conn) conn.Dispose();
                 logger.PublishMsg(LogLevel.FATAL, true, "更新数据库记录失败,原因:" + exp.Message + ",类型:" + exp.GetType().ToString() + ",位置:" + exp.StackTrace);
                 return -1;
             }
@@ -423,6 +447,9 @@ namespace MISAREN.DCOM.ISTBIZ
         /// <returns></returns>
         private int UpdateFJYBizRecOfSQLiteDB(string _bizName, EtyBizRecord _bizRecord)
         {
+            SQLiteConnection conn = null;
+            SQLiteCommand cmd = null;
+            SQLiteTransaction trans = null;
             try
             {
                 //构建FJYInfo的临时变量，为了得到一个信息记录文件的BizType
@@ -448,16 +475,16 @@ namespace MISAREN.DCOM.ISTBIZ
                     }
                 }
 
-                SQLiteConnection conn = OpenSQLiteConnection(fileNamePrefix);
+                conn = OpenSQLiteConnection(fileNamePrefix);
 
                 SQLiteParameter paramOldData = new SQLiteParameter("@OldData", System.Data.DbType.Binary);
                 paramOldData.SourceColumn = "OldData";
                 paramOldData.Value = _bizRecord.Data;
 
                 string sql = "";
-                SQLiteCommand cmd = new SQLiteCommand();
+                cmd = new SQLiteCommand();
                 cmd.Connection = conn;
-                SQLiteTransaction trans = conn.BeginTransaction();
+                trans = conn.BeginTransaction();
                 cmd.Transaction = trans;
 
                 sql = "update " + tableName + " set ClientOrderID=" + "@ClientOrderID" + "," + "GroupID=" + fjyInfo.GroupId + "," + "BizTp=" + "@BizTp" + "," + "InstrTp=" + "@InstrTp" + "," + "State=" + (short)fjyInfo.State + "," + "ResultCode=" + "@ResultCode" + "," + "OldData" + "=@OldData" + "  where id=" + _bizRecord.ID;
@@ -498,6 +525,9 @@ namespace MISAREN.DCOM.ISTBIZ
             }
             catch (Exception exp)
             {
+                if (null != trans) trans.Dispose();
+                if (null != cmd) cmd.Dispose();
+                if (null != conn) conn.Dispose();
                 logger.PublishMsg(LogLevel.FATAL, true, "更新数据库记录失败,原因:" + exp.Message + ",类型:" + exp.GetType().ToString() + ",位置:" + exp.StackTrace);
                 return -1;
             }

@@ -169,7 +169,7 @@ namespace MISAREN.DCOM.ISTBIZ
                         continue;
                     }
                     BizDataSet bizFile = Load(DatFilePath);
-                    if (MigrateXSDRecordsToSQLiteDB(bizFile, BizName) == true)
+                    if (bizFile != null && MigrateXSDRecordsToSQLiteDB(bizFile, BizName) == true)
                     {
                         // A name is recorded only when migration succeeds, so a failed primary
                         // still lets its backup be tried next.
@@ -269,8 +269,8 @@ namespace MISAREN.DCOM.ISTBIZ
                 {
                     AddBizRecList2SQLiteDB(BizName, bizRecordList);
                 }
-                // This is reached only when bizDataSet is not null. Load always returns a data
-                // set, so the call that follows that path has one.
+                // This is reached only when bizDataSet is not null. Load returns null for a file
+                // it cannot parse and the caller skips that case, so the call that follows has one.
                 bizDataSet.Clear();
                 return true;
             }
@@ -920,7 +920,7 @@ namespace MISAREN.DCOM.ISTBIZ
                 fileStream.Close();
                 logger.PublishMsg(LogLevel.LOG_ERROR, true, "加载XML数据文件(" + _fileName + ")失败，原因:" + e.Message + "(" + e.GetType().ToString() + "类型异常),位置:" + e.StackTrace);
                 bizDataSet.Clear();
-                return bizDataSet;
+                return null;
             }
         }
 

@@ -2290,7 +2290,7 @@ namespace MISAREN.DCOM.Configuration
             {
                 string groupPath = CI_InstGroupInfo_PATH + "//" + xnGroup.Name;
                 EtyInstGroupInfo groupInfo = new EtyInstGroupInfo();
-                groupInfo.DBF = "ZJSXK.dbf;ZJXXK.dbf";
+                groupInfo.DBF = getConfigValue(groupPath + "//DBF");
                 groupInfo.Description = getConfigValue(groupPath + "//Description");
                 groupInfo.GroupName = getConfigValue(groupPath + "//GroupName");
                 groupInfo.GroupPath = getConfigValue(groupPath + "//GroupPath");

@@ -98,7 +98,6 @@ namespace MISAREN.DCOM
             InstGroupValue.LSPrefix = EtyLSNumPrefix.ConvertStringToLSValue(cbLSPrefix.SelectedItem as string);
             InstGroupValue.IsCheckInst = cbCheckInst.Checked;
             InstGroupValue.Description = txtDescription.Text.Trim();
-            // 与配置加载时各分组的数据库相同
             InstGroupValue.DBF = "ZJSXK.dbf;ZJXXK.dbf";
             SelectedResult = true;
             DialogResult = DialogResult.OK;

@@ -8,6 +8,7 @@ namespace MISAREN.DCOM.Entity.CustomException
     /// The protected serialization constructor keeps the exception serializable, so it can cross
     /// remoting boundaries.
     /// </summary>
+    [Serializable]
     public class InvalidProtocolException : ApplicationException
     {
         public InvalidProtocolException() 

@@ -270,5 +270,19 @@ namespace DCOM.Tests
                     File.Delete(backup);
             }
         }
+
+        [Fact]
+        public void OperatorRightsLookedUpByListAreReportedFound()
+        {
+            string user = NewName("op");
+            int accountId = new Random().Next(100000, 900000);
+            AsTerminal<IISTCfg>("admin", "IISTCfg", cfg =>
+            {
+                Assert.Equal(RSERV_ERR_TYPE.OK, cfg.AddOperatorRight(ISTCfgType.OperatorInquire, new OperatorInquireInfo { username = user, accountId = accountId, groupId = 7, jsxw = "001", jszh = NewName("J"), jszhmc = "Settlement", zhlx = 1, bz = "RMB" }));
+                List<object> infos;
+                Assert.Equal(RSERV_ERR_TYPE.OK, cfg.GetISTCfgOperatorInfoList(ISTCfgType.OperatorInquire, user, 7, new List<int> { accountId }, out infos));
+                Assert.Equal(accountId, ((OperatorInquireInfo)infos.Single()).accountId);
+            });
+        }
     }
 }

@@ -629,8 +629,10 @@ namespace MISAREN.DCOM.ISTConfig
                         cfgInfoList.Add(obj);
                     }
                     break;
+                default:
+                    return RSERV_ERR_TYPE.RSERV_ERR_NOTFOUNDRECORD;
             }
-            return RSERV_ERR_TYPE.RSERV_ERR_NOTFOUNDRECORD;
+            return RSERV_ERR_TYPE.RSERV_ERR_SUCCESS;
         }
 
         /// <summary>

@@ -284,5 +284,26 @@ namespace DCOM.Tests
                 Assert.Equal(accountId, ((OperatorInquireInfo)infos.Single()).accountId);
             });
         }
+
+        [Fact]
+        public void GroupDeleteOfTwoAccountsRemovesTheRightsOfBothForGood()
+        {
+            string user = NewName("op");
+            int first = new Random().Next(100000, 900000), second = first + 1;
+            AsTerminal<IISTCfg>("admin", "IISTCfg", cfg =>
+            {
+                foreach (int id in new[] { first, second })
+                    Assert.Equal(RSERV_ERR_TYPE.OK, cfg.AddOperatorRight(ISTCfgType.OperatorInquire, new OperatorInquireInfo { username = user, accountId = id, groupId = 7, jsxw = "001", jszh = NewName("J"), jszhmc = "Settlement", zhlx = 1, bz = "RMB" }));
+                Assert.Equal(RSERV_ERR_TYPE.OK, cfg.DeleteOperatorRightList(ISTCfgType.Group, user, new List<int> { first, second }));
+            });
+
+            new ISTCfg();
+            AsTerminal<IISTCfg>("admin", "IISTCfg", cfg =>
+            {
+                ArrayList rights;
+                Assert.Equal(RSERV_ERR_TYPE.OK, cfg.GetISTCfgOperatorList(ISTCfgType.OperatorInquire, user, 7, out rights));
+                Assert.Empty(rights);
+            });
+        }
     }
 }

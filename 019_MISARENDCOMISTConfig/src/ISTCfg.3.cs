@@ -686,7 +686,7 @@ namespace MISAREN.DCOM.ISTConfig
                                 {
 
                                     ISTCfgOperatorDataSet.OperatorInquireRow accountRow = (ISTCfgOperatorDataSet.OperatorInquireRow)cfgOperatorDataSet.OperatorInquire.Rows[i];
-                                    if (accountRow.accountId == accountId)
+                                    if (accountRow.RowState != System.Data.DataRowState.Deleted && accountRow.accountId == accountId)
                                     {
                                         logger.PublishMsg(LogLevel.debug, "删除用户:" + accountRow.username + "对资金账户：账号" + accountRow.jszh + "；ID" + accountRow.accountId + "；Group" + accountRow.groupId + "查询权限");
                                         accountRow.Delete();
@@ -697,7 +697,7 @@ namespace MISAREN.DCOM.ISTConfig
                                 {
 
                                     ISTCfgOperatorDataSet.OperatorVoucherRow fundRow = (ISTCfgOperatorDataSet.OperatorVoucherRow)cfgOperatorDataSet.OperatorVoucher.Rows[i];
-                                    if (fundRow.accountId == accountId)
+                                    if (fundRow.RowState != System.Data.DataRowState.Deleted && fundRow.accountId == accountId)
                                     {
                                         logger.PublishMsg(LogLevel.debug, "删除用户:" + fundRow.username + "对资金划拨账户：账号" + fundRow.accountId + "//" + fundRow.bankACId + "；ID" + fundRow.fundMapId + "；Group" + fundRow.groupId + "查询权限");
                                         fundRow.Delete();
@@ -708,7 +708,7 @@ namespace MISAREN.DCOM.ISTConfig
                                 {
 
                                     ISTCfgOperatorDataSet.OperatorRTGSRow fundRow = (ISTCfgOperatorDataSet.OperatorRTGSRow)cfgOperatorDataSet.OperatorRTGS.Rows[i];
-                                    if (fundRow.accountId == accountId)
+                                    if (fundRow.RowState != System.Data.DataRowState.Deleted && fundRow.accountId == accountId)
                                     {
                                         logger.PublishMsg(LogLevel.debug, "删除用户:" + fundRow.username + "对RTGS资金账户：账号" + fundRow.jszh + "；ID" + fundRow.accountId + "；Group" + fundRow.groupId + "勾单权限");
                                         fundRow.Delete();

@@ -305,5 +305,25 @@ namespace DCOM.Tests
                 Assert.Empty(rights);
             });
         }
+
+        [Fact]
+        public void BankAccountRightDeletedStaysDeletedAfterARestart()
+        {
+            string user = NewName("op");
+            int bankACId = new Random().Next(100000, 900000);
+            AsTerminal<IISTCfg>("admin", "IISTCfg", cfg =>
+            {
+                Assert.Equal(RSERV_ERR_TYPE.OK, cfg.AddOperatorRight(ISTCfgType.OperatorVoucher, new OperatorVoucherInfo { username = user, fundMapId = bankACId, groupId = 7, accountId = bankACId, bankACId = bankACId, type = 1 }));
+                Assert.Equal(RSERV_ERR_TYPE.OK, cfg.DeleteOperatorRight(ISTCfgType.ISTCfgPublicBankAccountPrPs, bankACId));
+            });
+
+            new ISTCfg();
+            AsTerminal<IISTCfg>("admin", "IISTCfg", cfg =>
+            {
+                ArrayList rights;
+                Assert.Equal(RSERV_ERR_TYPE.OK, cfg.GetISTCfgOperatorList(ISTCfgType.OperatorVoucher, user, 7, out rights));
+                Assert.Empty(rights);
+            });
+        }
     }
 }

@@ -131,6 +131,8 @@ namespace MISAREN.DCOM.ISTConfig
                 {
                     cfgOperatorDataSet.OperatorVoucher.RemoveOperatorVoucherRow((ISTCfgOperatorDataSet.OperatorVoucherRow)bankPrList[i]);
                 }
+                cfgOperatorDataSet.OperatorVoucher.AcceptChanges();
+                this.SaveOperator();
             }
             return RSERV_ERR_TYPE.Success;
         }

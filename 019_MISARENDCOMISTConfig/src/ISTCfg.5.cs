@@ -720,9 +720,19 @@ namespace MISAREN.DCOM.ISTConfig
                     //如果可用额度充足
                     //开始执行资金勾进(根据配置信息对剩余可用金额减去相应金额)
                     SubCashInZDGDConfigDB(_subCash, ref _zdgdCfgInfoItem);
-                    if (!WriteSubCashLog2ZDGDProcInfoDB(_id, _subCash, clientIP, userName, _zdgdCfgInfoItem, out _zdgdProcInfo))
+                    try
                     {
-                        return RSERV_ERR_TYPE.RSERV_ERR_ZDGD_UNKNOWN_ERROR;
+                        if (!WriteSubCashLog2ZDGDProcInfoDB(_id, _subCash, clientIP, userName, _zdgdCfgInfoItem, out _zdgdProcInfo))
+                        {
+                            SubCashInZDGDConfigDB(-_subCash, ref _zdgdCfgInfoItem);
+                            return RSERV_ERR_TYPE.RSERV_ERR_ZDGD_UNKNOWN_ERROR;
+                        }
+                    }
+                    catch
+                    {
+                        //写日志失败时恢复扣减前的可用额度
+                        SubCashInZDGDConfigDB(-_subCash, ref _zdgdCfgInfoItem);
+                        throw;
                     }
                     logger.PublishMsg(LogLevel.PriorityLevel_INFO, true,
                         "终端用户" + userName + @"(" + clientIP + @")"

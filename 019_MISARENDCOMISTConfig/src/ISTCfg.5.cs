@@ -801,12 +801,12 @@ namespace MISAREN.DCOM.ISTConfig
         {
             try
             {
-                SQLiteCommand cmd = new SQLiteCommand();
-
-                SQLiteConnection connect = OpenSQLiteConnection(EtyZDGDDataStoreInfo.BizCfgFullFileName);
+                using (SQLiteCommand cmd = new SQLiteCommand())
+                using (SQLiteConnection connect = OpenSQLiteConnection(EtyZDGDDataStoreInfo.BizCfgFullFileName))
+                using (SQLiteTransaction transaction = connect.BeginTransaction())
+                {
                 cmd.Connection = connect;
                 //开始事务保存数据
-                SQLiteTransaction transaction = connect.BeginTransaction();
                 cmd.Transaction = transaction;
                 cmd.Parameters.AddWithValue("@Remain", _remain);
                 cmd.Parameters.AddWithValue("@Account", _account);
@@ -834,6 +834,7 @@ namespace MISAREN.DCOM.ISTConfig
                 transaction.Dispose();
                 connect.Dispose();
                 cmd.Dispose();
+                }
 
                 // The global update time is set only after a successful commit, so readers that
                 // watch it see the change only once it is durable in both copies.
@@ -857,12 +858,12 @@ namespace MISAREN.DCOM.ISTConfig
         {
             try
             {
-                SQLiteCommand cmd = new SQLiteCommand();
-
-                SQLiteConnection connect = OpenSQLiteConnection(EtyZDGDDataStoreInfo.BizCfgFullFileName);
+                using (SQLiteCommand cmd = new SQLiteCommand())
+                using (SQLiteConnection connect = OpenSQLiteConnection(EtyZDGDDataStoreInfo.BizCfgFullFileName))
+                using (SQLiteTransaction transaction = connect.BeginTransaction())
+                {
                 cmd.Connection = connect;
                 //开始事务保存数据
-                SQLiteTransaction transaction = connect.BeginTransaction();
                 cmd.Transaction = transaction; 
                 cmd.Parameters.AddWithValue("@Remain", _remain);
                 cmd.Parameters.AddWithValue("@Account", _account);
@@ -892,6 +893,7 @@ namespace MISAREN.DCOM.ISTConfig
                 transaction.Dispose();
                 connect.Dispose();
                 cmd.Dispose();
+                }
 
                 // Set only after commit, for the same reason as in the reset method.
                 GlobalBuffer.GetInstance().ZDGDCfgDataUpdateTime = DateTime.Now;

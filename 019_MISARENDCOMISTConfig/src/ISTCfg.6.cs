@@ -33,13 +33,14 @@ namespace MISAREN.DCOM.ISTConfig
                 //减去可用的自动勾单额度，并直接更新全局状态变量中的对应值
                 _zdgdCfgInfoItem.Remain = (decimal.Parse(_zdgdCfgInfoItem.Remain) - Convert.ToDecimal(_subCash)).ToString();
                 //第1行：连接数据库使用的SQLite访问库相关对象
-                SQLiteCommand dbWriteCmd = new SQLiteCommand();
-                SQLiteConnection dbWriteConn = ISTCfg.OpenSQLiteConnection(EtyZDGDDataStoreInfo.BizCfgFullFileName);
+                using (SQLiteCommand dbWriteCmd = new SQLiteCommand())
+                using (SQLiteConnection dbWriteConn = ISTCfg.OpenSQLiteConnection(EtyZDGDDataStoreInfo.BizCfgFullFileName))
+                using (SQLiteTransaction sqlTran = dbWriteConn.BeginTransaction())
+                {
                 dbWriteCmd.Connection = dbWriteConn;
                 // The main table and the "bk." table are written in one transaction on one
                 // connection. Either both copies get the new Remain or, if nothing is committed,
                 // neither does.
-                SQLiteTransaction sqlTran = dbWriteConn.BeginTransaction();
                 dbWriteCmd.Transaction = sqlTran;
                 // The @Account parameter is added once and reused by both UPDATE statements,
                 // because only CommandText changes between them.
@@ -66,6 +67,7 @@ namespace MISAREN.DCOM.ISTConfig
                 sqlTran.Dispose();
                 dbWriteConn.Dispose();
                 dbWriteCmd.Dispose();
+                }
 
                 //更新全局缓存中的配置信息"更新时间"
                 GlobalBuffer.GetInstance().ZDGDCfgDataUpdateTime = DateTime.Now;
@@ -92,11 +94,12 @@ namespace MISAREN.DCOM.ISTConfig
                 //将流程结束标记EndFlag设置为true
                 _zdgdCfgInfoItem.EndFlag = true;
                 //第1行：连接数据库使用的SQLite访问库相关对象
-                SQLiteCommand dbWriteCmd = new SQLiteCommand();
+                using (SQLiteCommand dbWriteCmd = new SQLiteCommand())
+                using (SQLiteConnection dbWriteConn = ISTCfg.OpenSQLiteConnection(EtyZDGDDataStoreInfo.BizCfgFullFileName))
+                using (SQLiteTransaction sqlTran = dbWriteConn.BeginTransaction())
+                {
                 // The same transaction keeps the main and backup EndFlag values in step.
-                SQLiteConnection dbWriteConn = ISTCfg.OpenSQLiteConnection(EtyZDGDDataStoreInfo.BizCfgFullFileName);
                 dbWriteCmd.Connection = dbWriteConn;
-                SQLiteTransaction sqlTran = dbWriteConn.BeginTransaction();
                 dbWriteCmd.Transaction = sqlTran;
                 dbWriteCmd.Parameters.AddWithValue("@Account", _zdgdCfgInfoItem.Account);
                 //第2行：更新业务连接数据库中的数值
@@ -118,6 +121,7 @@ namespace MISAREN.DCOM.ISTConfig
                 sqlTran.Dispose();
                 dbWriteConn.Dispose();
                 dbWriteCmd.Dispose();
+                }
             }
             catch (Exception exp)
             {
@@ -284,10 +288,11 @@ namespace MISAREN.DCOM.ISTConfig
             try
             {
                 //第1行：连接数据库使用的SQLite访问库相关对象
-                SQLiteCommand dbWriteCmd = new SQLiteCommand();
-                SQLiteConnection dbWriteConn = OpenSQLiteConnection(EtyZDGDDataStoreInfo.BizCfgFullFileName);
+                using (SQLiteCommand dbWriteCmd = new SQLiteCommand())
+                using (SQLiteConnection dbWriteConn = OpenSQLiteConnection(EtyZDGDDataStoreInfo.BizCfgFullFileName))
+                using (SQLiteTransaction sqlTran = dbWriteConn.BeginTransaction())
+                {
                 dbWriteCmd.Connection = dbWriteConn;
-                SQLiteTransaction sqlTran = dbWriteConn.BeginTransaction();
                 dbWriteCmd.Transaction = sqlTran;
                 //第2行：插入必要的数据
                 foreach (EtyZDGDConfigInfoDetail enmZDGDCfgInfo in _zdgdCfgItemList)
@@ -327,6 +332,7 @@ namespace MISAREN.DCOM.ISTConfig
                 sqlTran.Dispose();
                 dbWriteConn.Dispose();
                 dbWriteCmd.Dispose();
+                }
                 //更新全局缓存中的配置信息"更新时间"
                 GlobalBuffer.GetInstance().ZDGDCfgDataUpdateTime = DateTime.Now;
             }
@@ -346,10 +352,11 @@ namespace MISAREN.DCOM.ISTConfig
             try
             {
                 //第1行：连接数据库使用的SQLite访问库相关对象
-                SQLiteCommand dbWriteCmd = new SQLiteCommand();
-                SQLiteConnection dbWriteConn = ISTCfg.OpenSQLiteConnection(EtyZDGDDataStoreInfo.BizCfgFullFileName);
+                using (SQLiteCommand dbWriteCmd = new SQLiteCommand())
+                using (SQLiteConnection dbWriteConn = ISTCfg.OpenSQLiteConnection(EtyZDGDDataStoreInfo.BizCfgFullFileName))
+                using (SQLiteTransaction sqlTran = dbWriteConn.BeginTransaction())
+                {
                 dbWriteCmd.Connection = dbWriteConn;
-                SQLiteTransaction sqlTran = dbWriteConn.BeginTransaction();
                 dbWriteCmd.Transaction = sqlTran;
                 //第2行：插入必要的数据
                 foreach (EtyZDGDConfigInfoItem enmZDGDCfgInfo in _zdgdCfgItemList)
@@ -385,6 +392,7 @@ namespace MISAREN.DCOM.ISTConfig
                 sqlTran.Dispose();
                 dbWriteConn.Dispose();
                 dbWriteCmd.Dispose();
+                }
                 //更新全局缓存中的配置信息"更新时间"
                 GlobalBuffer.GetInstance().ZDGDCfgDataUpdateTime = DateTime.Now;
             }
@@ -402,10 +410,11 @@ namespace MISAREN.DCOM.ISTConfig
             try
             {
                 //第1行：连接数据库使用的SQLite访问库相关对象
-                SQLiteCommand dbWriteCmd = new SQLiteCommand();
-                SQLiteConnection dbWriteConn = ISTCfg.OpenSQLiteConnection(EtyZDGDDataStoreInfo.BizCfgFullFileName);
+                using (SQLiteCommand dbWriteCmd = new SQLiteCommand())
+                using (SQLiteConnection dbWriteConn = ISTCfg.OpenSQLiteConnection(EtyZDGDDataStoreInfo.BizCfgFullFileName))
+                using (SQLiteTransaction sqlTran = dbWriteConn.BeginTransaction())
+                {
                 dbWriteCmd.Connection = dbWriteConn;
-                SQLiteTransaction sqlTran = dbWriteConn.BeginTransaction();
                 dbWriteCmd.Transaction = sqlTran;
                 // The parameters are bound once, and both INSERT statements reuse them.
                 dbWriteCmd.Parameters.AddWithValue("@Account", _zdgdCfgItem.Account);
@@ -437,6 +446,7 @@ namespace MISAREN.DCOM.ISTConfig
                 sqlTran.Dispose();
                 dbWriteConn.Dispose();
                 dbWriteCmd.Dispose();
+                }
                 //更新全局缓存中的配置信息"更新时间"
                 GlobalBuffer.GetInstance().ZDGDCfgDataUpdateTime = DateTime.Now;
             }

@@ -31,12 +31,13 @@ namespace MISAREN.DCOM.ISTConfig
             // and rethrown, so the public caller decides the return code.
             try
             {
-                SQLiteCommand command = new SQLiteCommand();
-                SQLiteConnection conn = OpenSQLiteConnection(EtyZDGDDataStoreInfo.BizCfgFullFileName);
+                using (SQLiteCommand command = new SQLiteCommand())
+                using (SQLiteConnection conn = OpenSQLiteConnection(EtyZDGDDataStoreInfo.BizCfgFullFileName))
+                using (SQLiteTransaction trans = conn.BeginTransaction())
+                {
                 command.Connection = conn;
                 // Both UPDATEs run in this transaction. If either one throws, Commit is never
                 // reached and neither table changes.
-                SQLiteTransaction trans = conn.BeginTransaction();
                 command.Transaction = trans;
 
                 // Total and Remain are bound as given. An account with no row matches nothing, so
@@ -74,6 +75,7 @@ namespace MISAREN.DCOM.ISTConfig
                 conn.Dispose();
                 trans.Dispose();
                 command.Dispose();
+                }
 
                 // The update time is stamped only after a commit, so it never marks a change that
                 // was rolled back.
@@ -152,10 +154,11 @@ namespace MISAREN.DCOM.ISTConfig
             // An account with no row deletes nothing and still returns true.
             try
             {
-                SQLiteCommand command = new SQLiteCommand();
-                SQLiteConnection conn = OpenSQLiteConnection(EtyZDGDDataStoreInfo.BizCfgFullFileName);
+                using (SQLiteCommand command = new SQLiteCommand())
+                using (SQLiteConnection conn = OpenSQLiteConnection(EtyZDGDDataStoreInfo.BizCfgFullFileName))
+                using (SQLiteTransaction trans = conn.BeginTransaction())
+                {
                 command.Connection = conn;
-                SQLiteTransaction trans = conn.BeginTransaction();
                 command.Transaction = trans;
 
                 command.Parameters.AddWithValue("@Account", _account);
@@ -172,6 +175,7 @@ namespace MISAREN.DCOM.ISTConfig
                 trans.Dispose();
                 conn.Dispose();
                 command.Dispose();
+                }
 
                 // Stamped only after a successful commit.
                 GlobalBuffer.GetInstance().ZDGDCfgDataUpdateTime = DateTime.Now;
@@ -409,10 +413,11 @@ namespace MISAREN.DCOM.ISTConfig
         {
             try
             {
-                SQLiteCommand command = new SQLiteCommand();
-                SQLiteConnection conn = OpenSQLiteConnection(EtyZDGDDataStoreInfo.BizProcInfoFullFileName);
+                using (SQLiteCommand command = new SQLiteCommand())
+                using (SQLiteConnection conn = OpenSQLiteConnection(EtyZDGDDataStoreInfo.BizProcInfoFullFileName))
+                using (SQLiteTransaction trans = conn.BeginTransaction())
+                {
                 command.Connection = conn;
-                SQLiteTransaction trans = conn.BeginTransaction();
                 command.Transaction = trans;
 
 
@@ -429,6 +434,7 @@ namespace MISAREN.DCOM.ISTConfig
                 trans.Dispose();
                 conn.Dispose();
                 command.Dispose();
+                }
 
                 GlobalBuffer.GetInstance().ZDGDCfgDataUpdateTime = DateTime.Now;
             }
@@ -449,10 +455,11 @@ namespace MISAREN.DCOM.ISTConfig
         {
             try
             {
-                SQLiteCommand command = new SQLiteCommand();
-                SQLiteConnection conn = OpenSQLiteConnection(EtyZDGDDataStoreInfo.BizCfgFullFileName);
+                using (SQLiteCommand command = new SQLiteCommand())
+                using (SQLiteConnection conn = OpenSQLiteConnection(EtyZDGDDataStoreInfo.BizCfgFullFileName))
+                using (SQLiteTransaction trans = conn.BeginTransaction())
+                {
                 command.Connection = conn;
-                SQLiteTransaction trans = conn.BeginTransaction();
                 command.Transaction = trans;
 
 
@@ -467,6 +474,7 @@ namespace MISAREN.DCOM.ISTConfig
                 trans.Dispose();
                 conn.Dispose();
                 command.Dispose();
+                }
 
                 GlobalBuffer.GetInstance().ZDGDCfgDataUpdateTime = DateTime.Now;
             }
@@ -487,10 +495,11 @@ namespace MISAREN.DCOM.ISTConfig
         {
             try
             {
-                SQLiteCommand command = new SQLiteCommand();
-                SQLiteConnection conn = OpenSQLiteConnection(EtyZDGDDataStoreInfo.BizCfgFullFileName);
+                using (SQLiteCommand command = new SQLiteCommand())
+                using (SQLiteConnection conn = OpenSQLiteConnection(EtyZDGDDataStoreInfo.BizCfgFullFileName))
+                using (SQLiteTransaction trans = conn.BeginTransaction())
+                {
                 command.Connection = conn;
-                SQLiteTransaction trans = conn.BeginTransaction();
                 command.Transaction = trans;
 
 
@@ -507,6 +516,7 @@ namespace MISAREN.DCOM.ISTConfig
                 trans.Dispose();
                 conn.Dispose();
                 command.Dispose();
+                }
 
                 GlobalBuffer.GetInstance().ZDGDCfgDataUpdateTime = DateTime.Now;
             }

@@ -49,14 +49,14 @@ namespace MISAREN.DCOM.ISTConfig
             try
             {
                 //增加数据
-                SQLiteCommand command = new SQLiteCommand();
-                SQLiteConnection conn = OpenSQLiteConnection(EtyZDGDDataStoreInfo.BizProcInfoFullFileName);
-                command.Connection = conn;
-
                 // Both the main and the backup inserts for every record run in one transaction. An
                 // exception before Commit means nothing from this batch is committed, so the two
                 // tables stay in step.
-                SQLiteTransaction tran = conn.BeginTransaction();
+                using (SQLiteCommand command = new SQLiteCommand())
+                using (SQLiteConnection conn = OpenSQLiteConnection(EtyZDGDDataStoreInfo.BizProcInfoFullFileName))
+                using (SQLiteTransaction tran = conn.BeginTransaction())
+                {
+                command.Connection = conn;
                 command.Transaction = tran;
 
                 // An empty list still opens and commits an empty transaction and bumps the update
@@ -88,6 +88,7 @@ namespace MISAREN.DCOM.ISTConfig
                 tran.Dispose();
                 conn.Dispose();
                 command.Dispose();
+                }
 
                 // This is set only after a successful commit. It marks the configuration data as
                 // changed.
@@ -117,11 +118,11 @@ namespace MISAREN.DCOM.ISTConfig
             try
             {
                 //增加数据
-                SQLiteCommand command = new SQLiteCommand();
-                SQLiteConnection conn = OpenSQLiteConnection(EtyZDGDDataStoreInfo.BizProcInfoFullFileName);
+                using (SQLiteCommand command = new SQLiteCommand())
+                using (SQLiteConnection conn = OpenSQLiteConnection(EtyZDGDDataStoreInfo.BizProcInfoFullFileName))
+                using (SQLiteTransaction tran = conn.BeginTransaction())
+                {
                 command.Connection = conn;
-
-                SQLiteTransaction tran = conn.BeginTransaction();
                 command.Transaction = tran;
 
                 SetZDGDProcInfoParameters(command, _zdgdProcInfo);
@@ -143,6 +144,7 @@ namespace MISAREN.DCOM.ISTConfig
                 tran.Dispose();
                 conn.Dispose();
                 command.Dispose();
+                }
 
                 GlobalBuffer.GetInstance().ZDGDCfgDataUpdateTime = DateTime.Now;
             }
@@ -410,11 +412,11 @@ namespace MISAREN.DCOM.ISTConfig
             try
             {
                 //增加数据
-                SQLiteCommand command = new SQLiteCommand();
-                SQLiteConnection conn = OpenSQLiteConnection(EtyZDGDDataStoreInfo.BizCfgFullFileName);
+                using (SQLiteCommand command = new SQLiteCommand())
+                using (SQLiteConnection conn = OpenSQLiteConnection(EtyZDGDDataStoreInfo.BizCfgFullFileName))
+                using (SQLiteTransaction tran = conn.BeginTransaction())
+                {
                 command.Connection = conn;
-
-                SQLiteTransaction tran = conn.BeginTransaction();
                 command.Transaction = tran;
 
                 SetZDGDCashAccountRightParameters(command, _newRightInfo);
@@ -438,6 +440,7 @@ namespace MISAREN.DCOM.ISTConfig
                 tran.Dispose();
                 conn.Dispose();
                 command.Dispose();
+                }
 
                 // The update time is set only after the commit succeeds.
                 GlobalBuffer.GetInstance().ZDGDCfgDataUpdateTime = DateTime.Now;
@@ -532,11 +535,11 @@ namespace MISAREN.DCOM.ISTConfig
             // This returns true or throws. The main and backup updates commit together.
             try
             {
-                SQLiteCommand command = new SQLiteCommand();
-                SQLiteConnection conn = OpenSQLiteConnection(EtyZDGDDataStoreInfo.BizCfgFullFileName);
+                using (SQLiteCommand command = new SQLiteCommand())
+                using (SQLiteConnection conn = OpenSQLiteConnection(EtyZDGDDataStoreInfo.BizCfgFullFileName))
+                using (SQLiteTransaction tran = conn.BeginTransaction())
+                {
                 command.Connection = conn;
-
-                SQLiteTransaction tran = conn.BeginTransaction();
                 command.Transaction = tran;
 
                 SetZDGDCashAccountRightParameters(command, _NewRightInfo);
@@ -579,6 +582,7 @@ namespace MISAREN.DCOM.ISTConfig
                 conn.Dispose();
                 tran.Dispose();
                 command.Dispose();
+                }
 
                 GlobalBuffer.GetInstance().ZDGDCfgDataUpdateTime = DateTime.Now;
             }
@@ -662,11 +666,11 @@ namespace MISAREN.DCOM.ISTConfig
             // This returns true or throws. Deleting a row that does not exist is not an error.
             try
             {
-                SQLiteCommand command = new SQLiteCommand();
-                SQLiteConnection conn = OpenSQLiteConnection(EtyZDGDDataStoreInfo.BizCfgFullFileName);
+                using (SQLiteCommand command = new SQLiteCommand())
+                using (SQLiteConnection conn = OpenSQLiteConnection(EtyZDGDDataStoreInfo.BizCfgFullFileName))
+                using (SQLiteTransaction tran = conn.BeginTransaction())
+                {
                 command.Connection = conn;
-
-                SQLiteTransaction tran = conn.BeginTransaction();
                 command.Transaction = tran;
 
                 command.Parameters.AddWithValue("@AccountID", Convert.ToString((object)_accountID));
@@ -689,6 +693,7 @@ namespace MISAREN.DCOM.ISTConfig
                 tran.Dispose();
                 conn.Dispose();
                 command.Dispose();
+                }
 
                 GlobalBuffer.GetInstance().ZDGDCfgDataUpdateTime = DateTime.Now;
             }

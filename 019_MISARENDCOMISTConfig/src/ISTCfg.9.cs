@@ -255,14 +255,17 @@ namespace MISAREN.DCOM.ISTConfig
         {
             // The connection opened here carries the transaction used for both the main and the
             // backup tables.
+            SQLiteCommand sqliteCommand = null;
+            SQLiteConnection cfgSqliteConnection = null;
+            SQLiteTransaction sqlTransaction = null;
             try
             {
-                SQLiteCommand sqliteCommand = new SQLiteCommand();
-                SQLiteConnection cfgSqliteConnection = OpenSQLiteConnection(EtyZDGDDataStoreInfo.BizCfgFullFileName);
+                sqliteCommand = new SQLiteCommand();
+                cfgSqliteConnection = OpenSQLiteConnection(EtyZDGDDataStoreInfo.BizCfgFullFileName);
                 sqliteCommand.Connection = cfgSqliteConnection;
                 // Both the main insert and the "bk." insert for every item run inside this one
                 // transaction. Nothing is committed until the whole list has been written.
-                SQLiteTransaction sqlTransaction = cfgSqliteConnection.BeginTransaction();
+                sqlTransaction = cfgSqliteConnection.BeginTransaction();
                 sqliteCommand.Transaction = sqlTransaction;
 
                 foreach (EtyZDGDCashAccountRight cashAccountRightObj in _newRightInfoList)
@@ -310,6 +313,10 @@ namespace MISAREN.DCOM.ISTConfig
             catch (Exception ex)
             {
                 logger.PublishMsg(LogLevel.Error, "添加" + _bizType + "业务总计" + _newRightInfoList.Count + "条勾单权限信息时失败，原因:" + ex.Message + ",类型:" + ex.GetType().ToString() + ",位置:" + ex.StackTrace + "");
+                // Disposing an uncommitted transaction rolls it back.
+                if (sqlTransaction != null) sqlTransaction.Dispose();
+                if (cfgSqliteConnection != null) cfgSqliteConnection.Dispose();
+                if (sqliteCommand != null) sqliteCommand.Dispose();
                 // After logging, the exception is rethrown so the public add method reports an
                 // internal error. Otherwise it would log success.
                 throw ex;

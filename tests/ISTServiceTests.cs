@@ -325,5 +325,27 @@ namespace DCOM.Tests
                 Assert.Empty(rights);
             });
         }
+
+        [Fact]
+        public void OperatorRightsAreKeptWhenALoadRebuildsTheMissingRTGSRights()
+        {
+            string user = NewName("op");
+            int accountId = new Random().Next(100000, 900000);
+            AsTerminal<IISTCfg>("admin", "IISTCfg", cfg =>
+                Assert.Equal(RSERV_ERR_TYPE.OK, cfg.AddOperatorRight(ISTCfgType.OperatorInquire, new OperatorInquireInfo { username = user, accountId = accountId, groupId = 7, jsxw = "001", jszh = NewName("J"), jszhmc = "Settlement", zhlx = 1, bz = "RMB" })));
+
+            // The permission file is saved without RTGS rows, as one written before RTGS rights existed.
+            ISTCfg service = new ISTCfg();
+            foreach (int id in ISTCfg.GetCfgDataSet().ISTCfgOptDS.Tables["OperatorRTGS"].Rows.Cast<System.Data.DataRow>().Select(r => (int)r["accountId"]).Distinct().ToList())
+                service.DeleteOperatorRTGS(id);
+
+            new ISTCfg();
+            AsTerminal<IISTCfg>("admin", "IISTCfg", cfg =>
+            {
+                ArrayList rights;
+                Assert.Equal(RSERV_ERR_TYPE.OK, cfg.GetISTCfgOperatorList(ISTCfgType.OperatorInquire, user, 7, out rights));
+                Assert.Equal(accountId, rights.Cast<OperatorInquireInfo>().Single().accountId);
+            });
+        }
     }
 }

@@ -140,6 +140,7 @@ namespace MISAREN.DCOM.ISTConfig
                     // Backup path: reached only when the primary could not be read.
                     if (!isSuccess)
                     {
+                        cfgDataSet.Clear();
                         finfo = new FileInfo(FilePath + ".bak");
                         if (!finfo.Exists)
                         {
@@ -215,9 +216,14 @@ namespace MISAREN.DCOM.ISTConfig
                             // The rebuilt data is written to both primary and backup before the
                             // in-memory set is cleared.
                             SaveOperator();
-                            // After this clear the in-memory set stays empty until the next Load,
-                            // because the file is not re-read here.
+                            // After this clear the saved file is read back, so the in-memory set
+                            // holds the rebuilt data.
                             cfgOperatorDataSet.Clear();// 必须clear，否则，文件中会存在一个oerator_table
+                            fs = File.Open(OperatorFile, FileMode.Open, FileAccess.Read);
+                            csDecry = new CryptoStream(fs, GlobalCrypt.getDecryptor(), CryptoStreamMode.Read);
+                            cfgOperatorDataSet.ReadXml(new XmlTextReader(csDecry));
+                            csDecry.Close();
+                            fs.Close();
                             logger.PublishMsg(LogLevel.LOG_INFO, false, OperatorFile + "文件中RTGS资金账户勾单权限数据不存在，重新初始化RTGS资金账户权限数据");
                         }
 						
@@ -248,6 +254,7 @@ namespace MISAREN.DCOM.ISTConfig
                         logger.PublishMsg(LogLevel.LOG_ERROR, true, "加载ISTCfgOperator.dat失败，原因:" + ex.Message + "(" + ex.GetType().ToString() + "类型异常),位置:" + ex.StackTrace);
                     }
                     //try to read from backup file if any exception had happened
+                    cfgOperatorDataSet.Clear();
                     finfo = new FileInfo(OperatorFile + ".bak");
                     if (!finfo.Exists)
                     {
@@ -274,6 +281,11 @@ namespace MISAREN.DCOM.ISTConfig
                             initOperatorRTGS();
                             SaveOperator();
                             cfgOperatorDataSet.Clear();// 必须clear，否则，文件中会存在一个oerator_table
+                            fs2 = File.Open(OperatorFile + ".bak", FileMode.Open, FileAccess.Read);
+                            csDecry2 = new CryptoStream(fs2, GlobalCrypt.getDecryptor(), CryptoStreamMode.Read);
+                            cfgOperatorDataSet.ReadXml(new XmlTextReader(csDecry2));
+                            csDecry2.Close();
+                            fs2.Close();
                             logger.PublishMsg(LogLevel.LOG_INFO, false, OperatorFile + "文件中RTGS资金账户勾单权限数据不存在，重新初始化RTGS资金账户权限数据");
                         }
                     }

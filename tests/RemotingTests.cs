@@ -106,6 +106,26 @@ namespace DCOM.Tests
         }
 
         [Fact]
+        public void TerminalChangesOnlyFilesInTheUploadDirectory()
+        {
+            Login("ist5");
+            string other = Path.Combine(LibraryTests.NewDir(), "a.txt");
+            File.WriteAllBytes(other, new byte[] { 7 });
+            string name = "up" + Guid.NewGuid().ToString("N") + ".txt";
+            string uploaded = AsTerminal("ist5", service =>
+            {
+                string fullName, err;
+                Assert.Equal(RSERV_ERR_TYPE.RSERV_ERR_NONE, service.CreateFile(name, out fullName, out err));
+                Assert.NotEqual(RSERV_ERR_TYPE.RSERV_ERR_NONE, service.AppendFile(other, new byte[] { 1 }, out err));
+                Assert.NotEqual(RSERV_ERR_TYPE.RSERV_ERR_NONE, service.RemoveFile(other));
+                Assert.Equal(RSERV_ERR_TYPE.RSERV_ERR_NONE, service.RemoveFile(fullName));
+                return fullName;
+            });
+            Assert.Equal(new byte[] { 7 }, File.ReadAllBytes(other));
+            Assert.False(File.Exists(uploaded));
+        }
+
+        [Fact]
         public void CallerNotLoggedInIsRefused()
         {
             string path = Path.Combine(LibraryTests.NewDir(), "a.txt");

@@ -790,12 +790,34 @@ namespace MISAREN.DCOM.Remoting
                 return retVal;
             }
 
+            if (!isInDir(FileFullName, ConfigInfoXML.GetInstance().ISTUploadFileBaseDir))
+            {
+                logger.PublishMsg(LogLevel.Warn, true, "终端用户" + istName + ":在DCOM上删除" + FileFullName + "文件时失败，原因:文件不在上传目录中.");
+                return RSERV_ERR_TYPE.RSERV_ERR_INPARAM;
+            }
             if (File.Exists(FileFullName))
             {
                 File.Delete(FileFullName);
             }
             logger.PublishMsg(LogLevel.Error, true, "终端用户" + istName + ":在DCOM上删除了" + FileFullName + "文件.");
             return retVal;
+        }
+
+        /// <summary>
+        /// 判断文件是否位于指定目录下
+        /// </summary>
+        private bool isInDir(string _fileFullName, string _dir)
+        {
+            try
+            {
+                string full = Path.GetFullPath(_fileFullName);
+                string dir = Path.GetFullPath(_dir + @"\");
+                return full.StartsWith(dir, StringComparison.OrdinalIgnoreCase);
+            }
+            catch (Exception)
+            {
+                return false;
+            }
         }
 
         /// <summary>
@@ -836,6 +858,12 @@ namespace MISAREN.DCOM.Remoting
 
             //刷新在线时间
             RefreshHeartBeatTimeBy(istName);
+
+            if (!isInDir(FileFullName, ConfigInfoXML.GetInstance().ISTUploadFileBaseDir))
+            {
+                ErrMessage = FileFullName + "文件不在上传目录中.";
+                return RSERV_ERR_TYPE.RSERV_ERR_FILE_WRITE;
+            }
 
             try
             {
@@ -1810,7 +1838,7 @@ namespace MISAREN.DCOM.Remoting
                 logger.PublishMsg(LogLevel.Warn, true,
                     "终端用户" + istName + ":在DCOM上开始下载指定的文件(fileID:" + _fileID + "),结果:" + retVal);
             }
-            return RSERV_ERR_TYPE.RSERV_ERR_NONE;
+            return retVal;
         }
 
         #endregion

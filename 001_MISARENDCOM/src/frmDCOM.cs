@@ -632,7 +632,7 @@ namespace MISAREN.DCOM
                                 }
                                 else if ("XML User Group" == strParentNodeKey)
                                 {
-                                    if (!MISAREN.DCOM.XMLStreamUI.XMLStreamServer.GetInstance().UserSessDataSet.ContainsKey((string)strInstNo))
+                                    if (!MISAREN.DCOM.XMLStreamUI.XMLStreamServer.GetInstance().UserSessDataSet.ContainsKey(strInstNo))
                                     {
                                         row[1] = "-";
                                         row[2] = "未连接";
@@ -643,10 +643,10 @@ namespace MISAREN.DCOM
                                     else
                                     {
                                         row[1] = "-";
-                                        row[2] = MISAREN.DCOM.XMLStreamUI.XMLStreamServer.GetInstance().UserSessDataSet[(string)strInstNo].SentToISCPCount;
+                                        row[2] = MISAREN.DCOM.XMLStreamUI.XMLStreamServer.GetInstance().UserSessDataSet[strInstNo].SentToISCPCount;
                                         row[3] = "-";
                                         row[4] = "-";
-                                        row[5] = MISAREN.DCOM.XMLStreamUI.XMLStreamServer.GetInstance().UserSessDataSet[(string)strInstNo].SentToUserCount;
+                                        row[5] = MISAREN.DCOM.XMLStreamUI.XMLStreamServer.GetInstance().UserSessDataSet[strInstNo].SentToUserCount;
                                     }
                                 }
                                 else if ("XML System Group" == strParentNodeKey)

@@ -1471,7 +1471,7 @@ namespace MISAREN.DCOM.FileTranTask
                 }
                 else
                 {
-                    logger.PublishMsg(LogLevel.FATAL, true, "从ISCP主站获取指定历史日期的文件任务列表时失败，原因:" + WSMsgList.GetMsg((int)ackAFTHQ.RetCode));
+                    logger.PublishMsg(LogLevel.FATAL, true, "从ISCP主站获取指定历史日期的文件任务列表时失败，原因:" + WSMsgList.GetMsg(ackAFTHQ.RetCode));
                 }
                 TempBuffer.GetInstance().UpdateAFTHQList(ackAFTHQ, false);
             }
@@ -1555,7 +1555,7 @@ namespace MISAREN.DCOM.FileTranTask
                 else
                 {
                     retSucc = false;
-                    this.logger.PublishMsg(LogLevel.FATAL, true, "从ISCP主站上下载历史日期文件失败，原因:" + WSMsgList.GetMsg((int)ackRHF.RetCode));
+                    this.logger.PublishMsg(LogLevel.FATAL, true, "从ISCP主站上下载历史日期文件失败，原因:" + WSMsgList.GetMsg(ackRHF.RetCode));
                 }
                 TempBuffer.GetInstance().UpdateARHFList(ackRHF, false);
             }
@@ -1603,7 +1603,7 @@ namespace MISAREN.DCOM.FileTranTask
                 {
                     retSucc = false;
                     string msg = "";
-                    msg = WSMsgList.GetMsg((int)(ackRCfgF.RetCode));
+                    msg = WSMsgList.GetMsg(ackRCfgF.RetCode);
                     // The hint is chosen by exact message text, so it disappears if the WSMsgList
                     // text changes.
                     if (msg == "主站文件不存在！")
@@ -2039,7 +2039,7 @@ namespace MISAREN.DCOM.FileTranTask
                 }
             }
             // 主站未下发的文件类型置为不可用
-            IDictionaryEnumerator myEnum=(IDictionaryEnumerator)fileTypes.GetEnumerator();
+            IDictionaryEnumerator myEnum=fileTypes.GetEnumerator();
             // Cached types the hub did not send are disabled, not removed. A key that does not
             // split into exactly two parts on @ is always disabled.
             while(myEnum.MoveNext())
@@ -2076,7 +2076,7 @@ namespace MISAREN.DCOM.FileTranTask
             {
                 //打包上传文件请求数据包
                 PktReqUploadFile sendPkt = WanMProtocolEngine.CreatePktReqUploadFile(_groupName, _typeName, _readyFileName, _sender,
-                _receiver, _clientFileName, (ulong)_fileLength, (long)_overwrittenID, _fileTime, _queryID);
+                _receiver, _clientFileName, (ulong)_fileLength, _overwrittenID, _fileTime, _queryID);
                 misaren.WanM.DotNetWanM.Message sendMessage = WanMProtocolEngine.SerializeWanMPacket<PktReqUploadFile>(sendPkt);
 
                 //发送信息出错
@@ -3551,12 +3551,12 @@ namespace MISAREN.DCOM.FileTranTask
                 if (task.CFTInfo.IsDownload)
                 {
                     this.logger.PublishMsg(LogLevel.FATAL, true, "收到来自ISCP主站的开始传送文件数据响应，" + task.CFTInfo.ClientFileFullName
-                        + "文件开始进行下载文件数据失败，原因:" + WSMsgList.GetMsg((int)_ackFTB.RetCode));
+                        + "文件开始进行下载文件数据失败，原因:" + WSMsgList.GetMsg(_ackFTB.RetCode));
                 }
                 else
                 {
                     this.logger.PublishMsg(LogLevel.FATAL, true, "收到来自ISCP主站的开始传送文件数据响应，" + task.CFTInfo.ClientFileFullName
-                        + "文件开始进行上传文件数据失败，原因:" + WSMsgList.GetMsg((int)_ackFTB.RetCode));
+                        + "文件开始进行上传文件数据失败，原因:" + WSMsgList.GetMsg(_ackFTB.RetCode));
                 }
             }
 
@@ -3599,7 +3599,7 @@ namespace MISAREN.DCOM.FileTranTask
             {
                 string taskName = (null != task) ? task.CFTInfo.ClientFileFullName : ("FileID为" + _ackFTS.FileID + "的");
                 this.logger.PublishMsg(LogLevel.FATAL, true, "收到来自ISCP主站的终止文件响应，终止传输" + taskName
-                    + "文件数据失败，原因:" + WSMsgList.GetMsg((int)_ackFTS.RetCode));
+                    + "文件数据失败，原因:" + WSMsgList.GetMsg(_ackFTS.RetCode));
             }
             // This also runs when the stop was refused. The task leaves INOUPBEGIN unless it is
             // COMPLETE, and the stop flag is reset so another stop can be requested later.
@@ -3658,7 +3658,7 @@ namespace MISAREN.DCOM.FileTranTask
                     File.Delete(tmpFileName + ".TX");
                     //创建一个失败文件
                     StreamWriter sr = new StreamWriter(tmpFileName + ".FAIL");
-                    sr.WriteLine(WSMsgList.GetMsg((int)_ackRUF.RetCode));
+                    sr.WriteLine(WSMsgList.GetMsg(_ackRUF.RetCode));
                     sr.Close();
                 }
             }
@@ -3678,7 +3678,7 @@ namespace MISAREN.DCOM.FileTranTask
             else
             {
                 this.logger.PublishMsg(LogLevel.FATAL, true, "收到来自ISCP主站的建立上传文件任务响应，请求建立上传" + reqUploadFileMsg.ClientFileName
-                    + "文件任务失败，原因:" + WSMsgList.GetMsg((int)_ackRUF.RetCode));
+                    + "文件任务失败，原因:" + WSMsgList.GetMsg(_ackRUF.RetCode));
             }
 
             // Requests sent under QUERYID_DCOM are only removed from the pending list. Those under

@@ -42,9 +42,9 @@ namespace MISAREN.DCOM.DBFile
 		    for (int i=0;i< retcount;i++)
 			    rt[i] =new CSZHKREC();
 
-			base.GetRecord(recno,retcount,(CSZHKREC[])rt);
+			base.GetRecord(recno,retcount,rt);
 			
-			return (Record [])rt;
+			return rt;
 		}
 	
     }

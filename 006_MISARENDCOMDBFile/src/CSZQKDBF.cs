@@ -45,9 +45,9 @@ namespace MISAREN.DCOM.DBFile
 		    for (int i=0;i< retcount;i++)
 			    rt[i] =new CSZQKREC();
 
-			base.GetRecord(recno,retcount,(CSZQKREC[])rt);
+			base.GetRecord(recno,retcount,rt);
 
-			return (Record [])rt;
+			return rt;
 		}
 		
 		

@@ -245,7 +245,7 @@ namespace MISAREN.DCOM.DBFile
 						continue;
 
 					FieldInfo fi =new FieldInfo(fieldValue[0], (byte)fieldValue[1][0], 
-						tmpOffset, Convert.ToByte(fieldValue[2]), (byte)Convert.ToByte(fieldValue[3]));
+						tmpOffset, Convert.ToByte(fieldValue[2]), Convert.ToByte(fieldValue[3]));
 					_FieldMustExist.Add(fi);
 					tmpOffset = tmpOffset + Convert.ToInt32(fieldValue[2]);
 				}
@@ -312,7 +312,7 @@ namespace MISAREN.DCOM.DBFile
 					writer.Write((byte)(now.Month));
 					writer.Write((byte)(now.Day));
 
-					writer.Write((int)0);	//records: 4 bytes begins at 4
+					writer.Write(0);	//records: 4 bytes begins at 4
 					writer.Write(HeaderLen);//Lheadinfo:	2 bytes begins at 8
 					writer.Write(RecLen);	//Lrecord: 2 bytes begins at 10
 					writer.Write(new byte[16]); //16 bytes, "0" begin at 12
@@ -335,7 +335,7 @@ namespace MISAREN.DCOM.DBFile
 						writer.Write(fs.Type);
 						// The offset goes into the 4 bytes after the type. The reader later keeps
 						// only its low 16 bits.
-						writer.Write((int)(fs.Offset));
+						writer.Write(fs.Offset);
 						writer.Write(fs.Length);
 						writer.Write(fs.DecLen);
 						writer.Write((byte)0);
@@ -374,7 +374,7 @@ namespace MISAREN.DCOM.DBFile
 					_DBFFile.Seek(32, SeekOrigin.Begin);
 
 					//read all fields
-					int fieldCount = (int)(HeaderLen/32 -1);
+					int fieldCount = HeaderLen/32 -1;
 
 					_Fields = new ArrayList();
 					
@@ -525,7 +525,7 @@ namespace MISAREN.DCOM.DBFile
 				_DBFFile.Seek(32, SeekOrigin.Begin);
 
 				//read all fields
-				int fieldCount = (int)(HeaderLen/32 -1);
+				int fieldCount = HeaderLen/32 -1;
 
 				_Fields = new ArrayList();
 					

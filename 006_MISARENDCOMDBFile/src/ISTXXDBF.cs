@@ -103,9 +103,9 @@ namespace MISAREN.DCOM.DBFile
             for (int i = 0; i < retcount; i++)
                 rt[i] = new ISTXXREC();
 
-            base.GetRecord(recno, retcount, (ISTXXREC[])rt);
+            base.GetRecord(recno, retcount, rt);
 
-            return (Record[])rt;
+            return rt;
         }
 
         /// <summary>

@@ -138,7 +138,7 @@ namespace MISAREN.DCOM.DBFile
 				recs[i] = new SJSXWREC();
 			// The base overload fills the prepared records in place. The array cast works because
 			// C# arrays of a derived class convert to arrays of the base class.
-			this.GetRecord(recno,total,(Record[])recs);
+			this.GetRecord(recno,total,recs);
 			return recs;
 		}
 	}
@@ -271,7 +271,7 @@ namespace MISAREN.DCOM.DBFile
 			SJSXW2REC[] recs = new SJSXW2REC[total];
 			for(int i=0;i<total;i++)
 				recs[i] = new SJSXW2REC();
-			this.GetRecord(recno,total,(Record[])recs);
+			this.GetRecord(recno,total,recs);
 			return recs;
 		}
 	}
@@ -314,7 +314,7 @@ namespace MISAREN.DCOM.DBFile
 			BJSBPREC[] recs = new BJSBPREC[total];
 			for(int i=0;i<total;i++)
 				recs[i] = new BJSBPREC();
-			this.GetRecord(recno,total,(Record[])recs);
+			this.GetRecord(recno,total,recs);
 			return recs;
 		}
 

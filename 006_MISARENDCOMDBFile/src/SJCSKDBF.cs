@@ -44,9 +44,9 @@ namespace MISAREN.DCOM.DBFile
 		    for (int i=0;i< retcount;i++)
 			    rt[i] =new SJCSKREC();
 
-			base.GetRecord(recno,retcount,(SJCSKREC[])rt);
+			base.GetRecord(recno,retcount,rt);
 
-		    return (Record [])rt;
+		    return rt;
 		}
 	
 	}

@@ -46,9 +46,9 @@ namespace MISAREN.DCOM.DBFile
             for (int i = 0; i < retcount; i++)
                 rt[i] = new SJJYCYRREC();
 
-            base.GetRecord(recno, retcount, (SJJYCYRREC[])rt);
+            base.GetRecord(recno, retcount, rt);
 
-            return (Record[])rt;
+            return rt;
         }
     }
 }

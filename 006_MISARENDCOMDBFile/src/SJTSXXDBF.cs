@@ -43,9 +43,9 @@ namespace MISAREN.DCOM.DBFile
 		    for (int i=0;i< retcount;i++)
                 rt[i] = new SJTSXXREC();
 
-			base.GetRecord(recno,retcount,(SJTSXXREC[])rt);
+			base.GetRecord(recno,retcount,rt);
 
-		    return (Record [])rt;
+		    return rt;
 		}	
 	}
 }

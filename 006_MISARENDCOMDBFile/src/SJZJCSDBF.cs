@@ -52,9 +52,9 @@ namespace MISAREN.DCOM.DBFile
 		    for (int i=0;i< retcount;i++)
 			    rt[i] =new SJZJCSREC();
 
-			base.GetRecord(recno,retcount,(SJZJCSREC[])rt);
+			base.GetRecord(recno,retcount,rt);
 
-		    return (Record [])rt;
+		    return rt;
 		}	
 	}
 	/// <summary>

@@ -45,9 +45,9 @@ namespace MISAREN.DCOM.DBFile
             for (int i = 0; i < retcount; i++)
                 rt[i] = new YWDMREC();
 
-            base.GetRecord(recno, retcount, (YWDMREC[])rt);
+            base.GetRecord(recno, retcount, rt);
 
-            return (Record[])rt;
+            return rt;
         }
 	
 	}

@@ -65,9 +65,9 @@ namespace MISAREN.DCOM.DBFile
 		    for (int i=0;i< retcount;i++)
 			    rt[i] =new ZJMXHREC();
 
-			base.GetRecord(recno,retcount,(ZJMXHREC[])rt);
+			base.GetRecord(recno,retcount,rt);
 
-			return (Record [])rt;
+			return rt;
 		}
 	
 	}

@@ -601,7 +601,7 @@ namespace MISAREN.DCOM.WanM
             int ret = 0;
             if (conn != null && conn.GetStatus() == ConnectionStatus.CONNECTION_OK)
             {
-                ret = (int)conn.GetMsgBufAval(_priority);
+                ret = conn.GetMsgBufAval(_priority);
             }
 
             return ret;

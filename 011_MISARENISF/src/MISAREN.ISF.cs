@@ -393,7 +393,7 @@ namespace MISAREN.ISF
                         // This seeks to the start of the last header. Example: with 3 records it
                         // seeks to 235 * 2 = 470, which is the only header used to check the tail
                         // of the data file.
-                        indexFile.Seek(((long)ISFMessageHeader.MESSAGEHEADER_LENGTH) * ((long)RecNum - 1), SeekOrigin.Begin);
+                        indexFile.Seek(ISFMessageHeader.MESSAGEHEADER_LENGTH * ((long)RecNum - 1), SeekOrigin.Begin);
                     }
                     catch (Exception ex)
                     {
@@ -558,7 +558,7 @@ namespace MISAREN.ISF
             try
             {
                 // Record n starts at byte 235 * n. For example, index 2 starts at 470.
-                indexFile.Seek(((long)ISFMessageHeader.MESSAGEHEADER_LENGTH) * ((long)_idx), SeekOrigin.Begin);
+                indexFile.Seek(ISFMessageHeader.MESSAGEHEADER_LENGTH * ((long)_idx), SeekOrigin.Begin);
             }
             catch (Exception ex)
             {
@@ -611,7 +611,7 @@ namespace MISAREN.ISF
 
             try
             {
-                indexFile.Seek(((long)ISFMessageHeader.MESSAGEHEADER_LENGTH) * ((long)_idx), SeekOrigin.Begin);
+                indexFile.Seek(ISFMessageHeader.MESSAGEHEADER_LENGTH * ((long)_idx), SeekOrigin.Begin);
             }
             catch (Exception ex)
             {
@@ -678,7 +678,7 @@ namespace MISAREN.ISF
 
             try
             {
-                indexFile.Seek(((long)ISFMessageHeader.MESSAGEHEADER_LENGTH) * ((long)_idx), SeekOrigin.Begin);
+                indexFile.Seek(ISFMessageHeader.MESSAGEHEADER_LENGTH * ((long)_idx), SeekOrigin.Begin);
             }
             catch (Exception ex)
             {
@@ -864,7 +864,7 @@ namespace MISAREN.ISF
             {
 
                 tmpmsg.RecIndex = _idx;
-                indexFile.Seek(((long)ISFMessageHeader.MESSAGEHEADER_LENGTH) * ((long)_idx), SeekOrigin.Begin);
+                indexFile.Seek(ISFMessageHeader.MESSAGEHEADER_LENGTH * ((long)_idx), SeekOrigin.Begin);
             }
             catch (Exception ex)
             {

@@ -245,7 +245,7 @@ namespace MISAREN.DCOM.MACL
                 }
                 else
                 {
-                    logger.PublishMsg(LogLevel.DEBUG, true, "收到下载历史文件响应，请求下载历史文件失败(FileID:" + pktAckReqHisFile.FileID.ToString() + ")，原因:" + WSMsgList.GetMsg((int)pktAckReqHisFile.RetCode));
+                    logger.PublishMsg(LogLevel.DEBUG, true, "收到下载历史文件响应，请求下载历史文件失败(FileID:" + pktAckReqHisFile.FileID.ToString() + ")，原因:" + WSMsgList.GetMsg(pktAckReqHisFile.RetCode));
                 }
 
             }
@@ -274,7 +274,7 @@ namespace MISAREN.DCOM.MACL
                 else
                 {
                     string errormsg = "";
-                    errormsg = WSMsgList.GetMsg((int)pktAckReqCfgFile.RetCode);
+                    errormsg = WSMsgList.GetMsg(pktAckReqCfgFile.RetCode);
                     // The extra hint depends on WSMsgList returning exactly this text. If that
                     // message text changes, the hint is no longer appended.
                     if (errormsg == "主站文件不存在！")
@@ -361,7 +361,7 @@ namespace MISAREN.DCOM.MACL
                 else
                 {
                     GlobalBuffer.GetInstance().FileInitStatus = false;
-                    logger.PublishMsg(LogLevel.ERROR, true, "初始化ISCP主站文件模块数据失败，原因:" + WSMsgList.GetMsg((int)pktAckFileInit.RetCode));
+                    logger.PublishMsg(LogLevel.ERROR, true, "初始化ISCP主站文件模块数据失败，原因:" + WSMsgList.GetMsg(pktAckFileInit.RetCode));
                     IscpLogin.GetInstance().DoLogOff();
                 }
             }
@@ -412,7 +412,7 @@ namespace MISAREN.DCOM.MACL
                         GlobalBuffer.GetInstance().SSKHInitStatus = false;
                     }
                     logger.PublishMsg(LogLevel.ERROR, true, "初始化ISCP主站" + pktAckTnovrInfo.InstName
-                        + "指令模块数据失败，原因:" + WSMsgList.GetMsg((int)pktAckTnovrInfo.RetCode));
+                        + "指令模块数据失败，原因:" + WSMsgList.GetMsg(pktAckTnovrInfo.RetCode));
                     // A non-zero RetCode for any instruction module, recognised or not, logs off
                     // the whole session.
                     IscpLogin.GetInstance().DoLogOff();

@@ -342,8 +342,8 @@ namespace MISAREN.DCOM.Remoting
                             else
                             {
                                 retVal = RSERV_ERR_TYPE.RSERV_ERR_ISCPSERV;
-                                sbErrMessage.Append(WSMsgList.GetMsg((int)pktStopAck.RetCode));
-                                logger.PublishMsg(LogLevel.Warn, true, "终端用户" + istName + ":在DCOM将" + _fileFullName + "文件传送到ISCP主站服务器失败，原因:" + WSMsgList.GetMsg((int)pktStopAck.RetCode));
+                                sbErrMessage.Append(WSMsgList.GetMsg(pktStopAck.RetCode));
+                                logger.PublishMsg(LogLevel.Warn, true, "终端用户" + istName + ":在DCOM将" + _fileFullName + "文件传送到ISCP主站服务器失败，原因:" + WSMsgList.GetMsg(pktStopAck.RetCode));
                                 _errMessage = sbErrMessage.ToString();
                                 return retVal;
                             }
@@ -395,8 +395,8 @@ namespace MISAREN.DCOM.Remoting
                     else
                     {
                         retVal = RSERV_ERR_TYPE.RSERV_ERR_ISCPSERV;
-                        sbErrMessage.Append(WSMsgList.GetMsg((int)pktAckReqUploadFile.RetCode));
-                        logger.PublishMsg(LogLevel.Warn, true, "终端用户" + istName + ":在DCOM将" + _fileFullName + "文件传送到ISCP主站服务器失败，原因:" + WSMsgList.GetMsg((int)pktAckReqUploadFile.RetCode));
+                        sbErrMessage.Append(WSMsgList.GetMsg(pktAckReqUploadFile.RetCode));
+                        logger.PublishMsg(LogLevel.Warn, true, "终端用户" + istName + ":在DCOM将" + _fileFullName + "文件传送到ISCP主站服务器失败，原因:" + WSMsgList.GetMsg(pktAckReqUploadFile.RetCode));
                     }
 
                     TempBuffer.GetInstance().UpdateAckReqUpldFileList(pktAckReqUploadFile, false);
@@ -907,7 +907,7 @@ namespace MISAREN.DCOM.Remoting
                 FileTaskManager.GetInstance().GetFileTaskByFileName(_fileFullName);
             if (cfTask != null)
             {
-                _percent = (int)ctlInterface.GetFileTransPercent(cfTask.CFTInfo.FileId);
+                _percent = ctlInterface.GetFileTransPercent(cfTask.CFTInfo.FileId);
 
                 _fileID = cfTask.CFTInfo.FileId;
             }

@@ -1032,14 +1032,14 @@ namespace MISAREN.DCOM.Business
         public void SetInteractiveInterface()
         {
             FileTaskManager.GetInstance().CtlInterface = this.ctlInterface;
-            FileTaskManager.GetInstance().UIInterface = (IWorkerEvt) this.uiInterface;
+            FileTaskManager.GetInstance().UIInterface = this.uiInterface;
             ManageInstTran.GetInstance().CtlInterface = this.ctlInterface;
             IscpLogin.GetInstance().CtlInterface = this.ctlInterface;
             IscpLogin.GetInstance().UiInterface = this.uiInterface;
             ManagConfig.GetInstance().CtlInterface = this.ctlInterface;
             MISAREN.DCOM.Remoting.RemotingServer.CtlInterface = this.ctlInterface;
             ISTUserCfg.CtlInterface = this.ctlInterface;
-            MISAREN.DCOM.Remoting.RemotingServer.WorkerEvt = (IWorkerEvt) this.uiInterface;
+            MISAREN.DCOM.Remoting.RemotingServer.WorkerEvt = this.uiInterface;
             SendFileDataThread.RealPublicMessageEvent += new RealPublicMessageDgt(this.SendFileDataThread_LogMessageEvent);
             SendInstDataThread.RealPublicMessageEvent += new RealPublicMessageDgt(this.SendInstDataThread_LogMessageEvent);
             RecvMsgThread.RealPublicMessageEvent += new RealPublicMessageDgt(this.RecvMsgThread_LogMessageEvent);

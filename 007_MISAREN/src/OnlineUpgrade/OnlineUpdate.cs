@@ -543,7 +543,7 @@ namespace MISAREN.OnlineUpgrade
 
                     // 回滚进度更新
                     rollbackCount--;
-                    refreshRollbackProcess((double)rollbackCount, (double)_total, updateFileInfo.FileName);
+                    refreshRollbackProcess(rollbackCount, _total, updateFileInfo.FileName);
                 }
             }
             catch (Exception e)

@@ -1,5 +1,5 @@
 // Stands in for the Windows Script Host object model (COM type library IWshRuntimeLibrary, wshom.ocx), of which
-// 017 CustomInstaller uses only WshShellClass.CreateShortcut and IWshShortcut. Save writes the shortcut as a
+// CustomInstaller uses only WshShellClass.CreateShortcut and IWshShortcut. Save writes the shortcut as a
 // freedesktop.org desktop entry at the given path instead of a Windows .lnk.
 using System.IO;
 using System.Text;

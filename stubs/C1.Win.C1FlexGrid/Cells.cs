@@ -1,5 +1,5 @@
 // Stands in for ComponentOne's C1FlexGrid (namespace C1.Win.C1FlexGrid): columns, cell styles and cell ranges
-// as its callers in 001_MISARENDCOM use them. This is the project's own code, not the vendor's.
+// as its callers in MISAREN.DCOM use them. This is the project's own code, not the vendor's.
 using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;

@@ -1,5 +1,5 @@
 // Stands in for ComponentOne's C1FlexGrid (namespace C1.Win.C1FlexGrid): rows, tree nodes and the tree settings
-// its callers in 001_MISARENDCOM use. This is the project's own code, not the vendor's.
+// its callers in MISAREN.DCOM use. This is the project's own code, not the vendor's.
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -12,7 +12,7 @@
 // fetches only when asked (IsAutoDownload N). Uploads are stored
 // into --uploads under their client file name. Orders are confirmed with the running count of
 // records held per user, instruction and group, and answered with downlink records in the layout of
-// the downlink table (006 DBF classes). Every packet received and sent is logged to stdout; it runs
+// the downlink table (MISAREN.DCOM.DBFile classes). Every packet received and sent is logged to stdout; it runs
 // until it is killed. Each line read from a redirected stdin, "COMMANDTYPE TEXT", is pushed as a server
 // message (5, PktDownloadMsg) to every logged-in gateway: 0 shows TEXT, 1 makes the gateway log in again.
 using System;

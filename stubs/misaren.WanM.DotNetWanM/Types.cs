@@ -1,5 +1,5 @@
 // Stand-in for the vendor messaging library misaren.WanM.DotNetWanM, which cannot be had: the
-// codes, configuration classes and callback interfaces its callers (008, 021, 002, 001) use.
+// codes, configuration classes and callback interfaces its callers (MISAREN.DCOM.WanM, MISAREN.DCOM.MACL, MISAREN.DCOM.FileTranTask, MISAREN.DCOM) use.
 // Written from those callers only.
 using misaren.ssl.DotNetSsl;
 

@@ -1,5 +1,5 @@
 // Stand-in for the vendor SSL library misaren.ssl.DotNetSsl, which cannot be had.
-// Only the two types that 008 WanMCommProxy holds in fields (the certificate and the private key
+// Only the two types that WanMCommProxy holds in fields (the certificate and the private key
 // read from an EKey) are given. Nothing reads them: the WanM stand-in runs plain TCP.
 namespace misaren.ssl.DotNetSsl
 {

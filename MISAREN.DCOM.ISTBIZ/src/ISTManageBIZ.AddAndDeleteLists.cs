@@ -105,9 +105,7 @@ namespace MISAREN.DCOM.ISTBIZ
             catch (Exception err)
             {
                 logger.PublishMsg(LogLevel.ERROR, true, "AddBizRecordList2DB失败,原因:" + err.Message + ",类型:" + err.GetType().ToString() + ",位置:" + err.StackTrace);
-                if (serTra != null) serTra.Dispose();
-                if (myCommand != null) myCommand.Dispose();
-                if (conn != null) conn.Dispose();
+                ReleaseSQLiteObjects(serTra, myCommand, conn);
                 return RSERV_ERR_TYPE.DATABASE_ERROR;
             }
 
@@ -204,9 +202,7 @@ namespace MISAREN.DCOM.ISTBIZ
             catch (Exception err)
             {
                 logger.PublishMsg(LogLevel.ERROR, true, "AddBizRecordList2DB失败,原因:" + err.Message + ",类型:" + err.GetType().ToString() + ",位置:" + err.StackTrace);
-                if (serTra != null) serTra.Dispose();
-                if (myCommand != null) myCommand.Dispose();
-                if (conn != null) conn.Dispose();
+                ReleaseSQLiteObjects(serTra, myCommand, conn);
                 return RSERV_ERR_TYPE.DATABASE_ERROR;
             }
 
@@ -494,9 +490,7 @@ namespace MISAREN.DCOM.ISTBIZ
             catch (Exception err)
             {
                 logger.PublishMsg(LogLevel.ERROR, true, "AddBizRecordList2DB失败,原因:" + err.Message + ",类型:" + err.GetType().ToString() + ",位置:" + err.StackTrace);
-                if (serTra != null) serTra.Dispose();
-                if (myCommand != null) myCommand.Dispose();
-                if (conn != null) conn.Dispose();
+                ReleaseSQLiteObjects(serTra, myCommand, conn);
                 return RSERV_ERR_TYPE.DATABASE_ERROR;
             }
 
@@ -596,9 +590,7 @@ namespace MISAREN.DCOM.ISTBIZ
             catch (Exception err)
             {
                 logger.PublishMsg(LogLevel.ERROR, true, "AddBizRecordList2DB失败,原因:" + err.Message + ",类型:" + err.GetType().ToString() + ",位置:" + err.StackTrace);
-                if (serTra != null) serTra.Dispose();
-                if (myCommand != null) myCommand.Dispose();
-                if (conn != null) conn.Dispose();
+                ReleaseSQLiteObjects(serTra, myCommand, conn);
                 return RSERV_ERR_TYPE.DATABASE_ERROR;
             }
 
@@ -691,9 +683,7 @@ namespace MISAREN.DCOM.ISTBIZ
             catch (Exception err)
             {
                 logger.PublishMsg(LogLevel.ERROR, true, "AddBizRecordList2DB失败,原因:" + err.Message + ",类型:" + err.GetType().ToString() + ",位置:" + err.StackTrace);
-                if (serTra != null) serTra.Dispose();
-                if (myCommand != null) myCommand.Dispose();
-                if (conn != null) conn.Dispose();
+                ReleaseSQLiteObjects(serTra, myCommand, conn);
                 return RSERV_ERR_TYPE.DATABASE_ERROR;
             }
 
@@ -790,9 +780,7 @@ namespace MISAREN.DCOM.ISTBIZ
             catch (Exception err)
             {
                 logger.PublishMsg(LogLevel.ERROR, true, "AddBizRecordList2DB失败,原因:" + err.Message + ",类型:" + err.GetType().ToString() + ",位置:" + err.StackTrace);
-                if (serTra != null) serTra.Dispose();
-                if (myCommand != null) myCommand.Dispose();
-                if (conn != null) conn.Dispose();
+                ReleaseSQLiteObjects(serTra, myCommand, conn);
                 return RSERV_ERR_TYPE.DATABASE_ERROR;
             }
 

@@ -653,9 +653,7 @@ namespace MISAREN.DCOM.ISTBIZ
             }
             catch (Exception ex)
             {
-                if (null != transaction) transaction.Dispose();
-                if (null != sqlCommand) sqlCommand.Dispose();
-                if (null != conn) conn.Dispose();
+                ReleaseSQLiteObjects(transaction, sqlCommand, conn);
                 logger.PublishMsg(LogLevel.ERROR, true, "更新数据库记录列表失败,原因:" + ex.Message + ",类型:" + ex.GetType().ToString() + ",位置:" + ex.StackTrace);
                 return -1;
             }

@@ -146,9 +146,7 @@ namespace MISAREN.DCOM.ISTBIZ
             }
             catch (Exception exp)
             {
-                if (null != trans) trans.Dispose();
-                if (null != cmd) cmd.Dispose();
-                if (null != conn) conn.Dispose();
+                ReleaseSQLiteObjects(trans, cmd, conn);
                 logger.PublishMsg(LogLevel.FATAL, true, "更新数据库记录列表失败,原因:" + exp.Message + ",类型:" + exp.GetType().ToString() + ",位置:" + exp.StackTrace);
                 return -1;
             }
@@ -255,9 +253,7 @@ namespace MISAREN.DCOM.ISTBIZ
             }
             catch (Exception exp)
             {
-                if (null != trans) trans.Dispose();
-                if (null != cmd) cmd.Dispose();
-                if (null != conn) conn.Dispose();
+                ReleaseSQLiteObjects(trans, cmd, conn);
                 logger.PublishMsg(LogLevel.FATAL, true, "更新数据库记录列表失败,原因:" + exp.Message + ",类型:" + exp.GetType().ToString() + ",位置:" + exp.StackTrace);
                 return -1;
             }
@@ -336,9 +332,7 @@ namespace MISAREN.DCOM.ISTBIZ
             }
             catch (Exception exp)
             {
-                if (null != trans) trans.Dispose();
-                if (null != cmd) cmd.Dispose();
-                if (null != conn) conn.Dispose();
+                ReleaseSQLiteObjects(trans, cmd, conn);
                 logger.PublishMsg(LogLevel.FATAL, true, "更新数据库记录失败,原因:" + exp.Message + ",类型:" + exp.GetType().ToString() + ",位置:" + exp.StackTrace);
                 return -1;
             }
@@ -431,9 +425,7 @@ namespace MISAREN.DCOM.ISTBIZ
             }
             catch (Exception exp)
             {
-                if (null != trans) trans.Dispose();
-                if (null != cmd) cmd.Dispose();
-                if (null != conn) conn.Dispose();
+                ReleaseSQLiteObjects(trans, cmd, conn);
                 logger.PublishMsg(LogLevel.FATAL, true, "更新数据库记录失败,原因:" + exp.Message + ",类型:" + exp.GetType().ToString() + ",位置:" + exp.StackTrace);
                 return -1;
             }
@@ -525,9 +517,7 @@ namespace MISAREN.DCOM.ISTBIZ
             }
             catch (Exception exp)
             {
-                if (null != trans) trans.Dispose();
-                if (null != cmd) cmd.Dispose();
-                if (null != conn) conn.Dispose();
+                ReleaseSQLiteObjects(trans, cmd, conn);
                 logger.PublishMsg(LogLevel.FATAL, true, "更新数据库记录失败,原因:" + exp.Message + ",类型:" + exp.GetType().ToString() + ",位置:" + exp.StackTrace);
                 return -1;
             }

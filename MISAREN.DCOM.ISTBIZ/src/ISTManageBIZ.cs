@@ -377,6 +377,17 @@ namespace MISAREN.DCOM.ISTBIZ
         }
 
         /// <summary>
+        /// Releases what a failed write leaves open; disposing an uncommitted transaction rolls it
+        /// back. Any of the three may still be null.
+        /// </summary>
+        private static void ReleaseSQLiteObjects(SQLiteTransaction _transaction, SQLiteCommand _command, SQLiteConnection _connection)
+        {
+            if (null != _transaction) _transaction.Dispose();
+            if (null != _command) _command.Dispose();
+            if (null != _connection) _connection.Dispose();
+        }
+
+        /// <summary>
         /// The file prefix is the business name followed by the business type, for example "FJY" +
         /// "Info" gives "FJYInfo".
         /// </summary>

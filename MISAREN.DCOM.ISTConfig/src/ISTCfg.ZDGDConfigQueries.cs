@@ -72,9 +72,6 @@ namespace MISAREN.DCOM.ISTConfig
                 // backup tables alike.
                 trans.Commit();
                 conn.Close();
-                conn.Dispose();
-                trans.Dispose();
-                command.Dispose();
                 }
 
                 // The update time is stamped only after a commit, so it never marks a change that
@@ -172,9 +169,6 @@ namespace MISAREN.DCOM.ISTConfig
                 trans.Commit();
 
                 conn.Close();
-                trans.Dispose();
-                conn.Dispose();
-                command.Dispose();
                 }
 
                 // Stamped only after a successful commit.
@@ -431,9 +425,6 @@ namespace MISAREN.DCOM.ISTConfig
                 trans.Commit();
                
                 conn.Close();
-                trans.Dispose();
-                conn.Dispose();
-                command.Dispose();
                 }
 
                 GlobalBuffer.GetInstance().ZDGDCfgDataUpdateTime = DateTime.Now;
@@ -471,9 +462,6 @@ namespace MISAREN.DCOM.ISTConfig
                 trans.Commit();
                
                 conn.Close();
-                trans.Dispose();
-                conn.Dispose();
-                command.Dispose();
                 }
 
                 GlobalBuffer.GetInstance().ZDGDCfgDataUpdateTime = DateTime.Now;
@@ -513,9 +501,6 @@ namespace MISAREN.DCOM.ISTConfig
                 trans.Commit();
                
                 conn.Close();
-                trans.Dispose();
-                conn.Dispose();
-                command.Dispose();
                 }
 
                 GlobalBuffer.GetInstance().ZDGDCfgDataUpdateTime = DateTime.Now;

@@ -831,9 +831,6 @@ namespace MISAREN.DCOM.ISTConfig
                 transaction.Commit();
 
                 connect.Close();
-                transaction.Dispose();
-                connect.Dispose();
-                cmd.Dispose();
                 }
 
                 // The global update time is set only after a successful commit, so readers that
@@ -890,9 +887,6 @@ namespace MISAREN.DCOM.ISTConfig
                 transaction.Commit();
 
                 connect.Close();
-                transaction.Dispose();
-                connect.Dispose();
-                cmd.Dispose();
                 }
 
                 // Set only after commit, for the same reason as in the reset method.

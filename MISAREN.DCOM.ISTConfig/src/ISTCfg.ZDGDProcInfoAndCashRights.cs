@@ -84,10 +84,6 @@ namespace MISAREN.DCOM.ISTConfig
 
                 tran.Commit();
                 conn.Close();
-
-                tran.Dispose();
-                conn.Dispose();
-                command.Dispose();
                 }
 
                 // This is set only after a successful commit. It marks the configuration data as
@@ -140,10 +136,6 @@ namespace MISAREN.DCOM.ISTConfig
 
                 tran.Commit();
                 conn.Close();
-
-                tran.Dispose();
-                conn.Dispose();
-                command.Dispose();
                 }
 
                 GlobalBuffer.GetInstance().ZDGDCfgDataUpdateTime = DateTime.Now;
@@ -436,10 +428,6 @@ namespace MISAREN.DCOM.ISTConfig
 
                 tran.Commit();
                 conn.Close();
-
-                tran.Dispose();
-                conn.Dispose();
-                command.Dispose();
                 }
 
                 // The update time is set only after the commit succeeds.
@@ -578,10 +566,6 @@ namespace MISAREN.DCOM.ISTConfig
 
                 tran.Commit();
                 conn.Close();
-
-                conn.Dispose();
-                tran.Dispose();
-                command.Dispose();
                 }
 
                 GlobalBuffer.GetInstance().ZDGDCfgDataUpdateTime = DateTime.Now;
@@ -689,10 +673,6 @@ namespace MISAREN.DCOM.ISTConfig
 
                 tran.Commit();
                 conn.Close();
-
-                tran.Dispose();
-                conn.Dispose();
-                command.Dispose();
                 }
 
                 GlobalBuffer.GetInstance().ZDGDCfgDataUpdateTime = DateTime.Now;

@@ -64,9 +64,6 @@ namespace MISAREN.DCOM.ISTConfig
                 // Commit must come before Close. Closing a connection with an open transaction
                 // rolls back both updates.
                 dbWriteConn.Close();
-                sqlTran.Dispose();
-                dbWriteConn.Dispose();
-                dbWriteCmd.Dispose();
                 }
 
                 //更新全局缓存中的配置信息"更新时间"
@@ -118,9 +115,6 @@ namespace MISAREN.DCOM.ISTConfig
                 //第2行：释放连接数据库使用的SQLite访问库相关对象
                 sqlTran.Commit();
                 dbWriteConn.Close();
-                sqlTran.Dispose();
-                dbWriteConn.Dispose();
-                dbWriteCmd.Dispose();
                 }
             }
             catch (Exception exp)
@@ -329,9 +323,6 @@ namespace MISAREN.DCOM.ISTConfig
                 //第3行：释放连接数据库使用的SQLite访问库相关对象
                 sqlTran.Commit();
                 dbWriteConn.Close();
-                sqlTran.Dispose();
-                dbWriteConn.Dispose();
-                dbWriteCmd.Dispose();
                 }
                 //更新全局缓存中的配置信息"更新时间"
                 GlobalBuffer.GetInstance().ZDGDCfgDataUpdateTime = DateTime.Now;
@@ -389,9 +380,6 @@ namespace MISAREN.DCOM.ISTConfig
                 //第3行：释放连接数据库使用的SQLite访问库相关对象
                 sqlTran.Commit();
                 dbWriteConn.Close();
-                sqlTran.Dispose();
-                dbWriteConn.Dispose();
-                dbWriteCmd.Dispose();
                 }
                 //更新全局缓存中的配置信息"更新时间"
                 GlobalBuffer.GetInstance().ZDGDCfgDataUpdateTime = DateTime.Now;
@@ -443,9 +431,6 @@ namespace MISAREN.DCOM.ISTConfig
                 //第3行：释放连接数据库使用的SQLite访问库相关对象
                 sqlTran.Commit();
                 dbWriteConn.Close();
-                sqlTran.Dispose();
-                dbWriteConn.Dispose();
-                dbWriteCmd.Dispose();
                 }
                 //更新全局缓存中的配置信息"更新时间"
                 GlobalBuffer.GetInstance().ZDGDCfgDataUpdateTime = DateTime.Now;

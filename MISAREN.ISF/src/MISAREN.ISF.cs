@@ -335,7 +335,6 @@ namespace MISAREN.ISF
                         }
                 }
             }
-            {
 
                 UInt64 flen = 0;
                 flen = (UInt64)indexFile.Length;
@@ -437,7 +436,6 @@ namespace MISAREN.ISF
                 }
 
                 logger.PublishMsg(MISAREN.Log.LogLevel.INFO, "初始化" + _path + "成功，RecNumber=" + RecNum);
-            }
             }//lock
             return 0;
         }

@@ -136,8 +136,8 @@ namespace MISAREN.DCOM.DBFile
 			SJSXWREC[] recs = new SJSXWREC[total];
 			for(int i=0;i<total;i++)
 				recs[i] = new SJSXWREC();
-			// The base overload fills the prepared records in place. The array cast works because
-			// C# arrays of a derived class convert to arrays of the base class.
+			// The base overload fills the prepared records in place. The typed array passes as
+			// Record[] because C# arrays of a derived class convert to arrays of the base class.
 			this.GetRecord(recno,total,recs);
 			return recs;
 		}

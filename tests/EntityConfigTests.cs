@@ -47,6 +47,7 @@ namespace DCOM.Tests
             DeleteConfigFiles();
             File.WriteAllText(ConfigInfoXML.ISCPConfigFilePath, ConfigText);
             ConfigInfoXML config = ConfigInfoXML.GetInstance();
+            Dictionary<string, EtyInstGroupInfo> groups = new Dictionary<string, EtyInstGroupInfo>(config.Get_InstGroupInfoConfigValue());
             string err = "";
             Assert.True(config.LoadEx(ref err));
             Assert.Equal("127.0.0.1", config.CurrentIPAddress);
@@ -73,9 +74,10 @@ namespace DCOM.Tests
             Assert.Equal(7099, config.Port);
             Assert.Equal(new List<string> { "DEFAULT", "G1" }, config.Get_MyGroupConfigValue());
             Assert.Single(config.Get_XMLSTRMUIUserInfo());
-            // Back to the defaults, whose folders the shared remoting server of later classes opens.
+            // Back to the groups it found, whose folders the shared remoting server of later classes opens: without
+            // the old-format file that DeleteConfigFiles removes, LoadEx fails and would leave the relative inst00.
             DeleteConfigFiles();
-            config.LoadEx(ref err);
+            config.Set_InstGroupInfoConfigValue(groups);
         }
 
         [Fact]

@@ -186,5 +186,17 @@ namespace DCOM.Tests
             Assert.Equal(a, new BMMY("1234", "100.00", "001", "62220001", "002", "62220002", "17", "093000").getBMMY());
             Assert.NotEqual(a, new BMMY("1234", "100.01", "001", "62220001", "002", "62220002", "17", "093000").getBMMY());
         }
+
+        [Fact]
+        public void CertificateNotYetValidIsRefused()
+        {
+            // self-signed, CN=later, valid from 2040-01-01 to 2044-12-30
+            string path = Path.Combine(NewDir(), "later.cer");
+            File.WriteAllBytes(path, Convert.FromBase64String("MIIBdDCCARugAwIBAgIUX3rUP13OfAbAHydRmoxmYsyWAHEwCgYIKoZIzj0EAwIwEDEOMAwGA1UEAwwFbGF0ZXIwHhcNNDAwMTAxMDAwMDAwWhcNNDQxMjMwMDAwMDAwWjAQMQ4wDAYDVQQDDAVsYXRlcjBZMBMGByqGSM49AgEGCCqGSM49AwEHA0IABP52Ru/X9xb1nAB3BPnNia05NX83dSMh1q+3EBsuwq90xJPywUbOYX8+xe6Y/6RIsOXd4DBzG41IYR9n0dewwLujUzBRMB0GA1UdDgQWBBQJaYd5uabUHPpyPjT3o8Jzv3S5MzAfBgNVHSMEGDAWgBQJaYd5uabUHPpyPjT3o8Jzv3S5MzAPBgNVHRMBAf8EBTADAQH/MAoGCCqGSM49BAMCA0cAMEQCIC7NK1rsaSp+TUnWvzFmp7d04IJugHzLJkpwXC9WFW5XAiA6gMJfNGqEN7MPryGKR6tq2FrJlTdqM8JyKi3czmsv2g=="));
+            string userName, systemCode, thumbprint;
+            DateTime expDate;
+            bool doubleCert;
+            Assert.Equal(CERT_OP_ERROR_TYPE.CERT_EXPIRATIONDATE_ERROR, EKey.GetUserInfoFromKey(path, out userName, out systemCode, out expDate, out thumbprint, out doubleCert));
+        }
     }
 }

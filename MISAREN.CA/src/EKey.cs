@@ -81,6 +81,10 @@ namespace MISAREN.CA
                 {
                     return CERT_OP_ERROR_TYPE.CERT_EXPIRATION;
                 }
+                if (DateTime.Now < cert.NotBefore)
+                {
+                    return CERT_OP_ERROR_TYPE.CERT_EXPIRATIONDATE_ERROR;
+                }
                 //取ca名
                 string ca_name = cert.IssuerName.Name.Substring(cert.IssuerName.Name.IndexOf("CN=") + 3).Split(new char[] { ',' })[0];
                 if (ca_name == CA_ISSUERNAME_MISAREN)

@@ -106,7 +106,7 @@ namespace DCOM.Tests
         }
 
         [Fact]
-        public void TerminalChangesOnlyFilesInTheUploadDirectory()
+        public void TerminalReadsOnlyFilesInTheFileDirectoriesAndChangesOnlyThoseInTheUploadDirectory()
         {
             Login("ist5");
             string other = Path.Combine(LibraryTests.NewDir(), "a.txt");
@@ -115,7 +115,10 @@ namespace DCOM.Tests
             string uploaded = AsTerminal("ist5", service =>
             {
                 string fullName, err;
+                byte[] data;
                 Assert.Equal(RSERV_ERR_TYPE.RSERV_ERR_NONE, service.CreateFile(name, out fullName, out err));
+                Assert.NotEqual(RSERV_ERR_TYPE.RSERV_ERR_NONE, service.GetFile(other, 0, 1, out data));
+                Assert.NotEqual(RSERV_ERR_TYPE.RSERV_ERR_NONE, service.GetFileEx(other, 0, 1, out data));
                 Assert.NotEqual(RSERV_ERR_TYPE.RSERV_ERR_NONE, service.AppendFile(other, new byte[] { 1 }, out err));
                 Assert.NotEqual(RSERV_ERR_TYPE.RSERV_ERR_NONE, service.RemoveFile(other));
                 Assert.Equal(RSERV_ERR_TYPE.RSERV_ERR_NONE, service.RemoveFile(fullName));

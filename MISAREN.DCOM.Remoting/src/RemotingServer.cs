@@ -643,6 +643,12 @@ namespace MISAREN.DCOM.Remoting
                 logger.PublishMsg(LogLevel.Debug, "终端用户" + istName + ":从DCOM上读取" + FileName + "文件的数据时失败，原因:" + EtyServerReturnVal.ConvertReturnValToChineseText(retVal));
                 return retVal;
             }
+            if (!isInFileDirs(FileName))
+            {
+                logger.PublishMsg(LogLevel.Warn, true, "终端用户" + istName + ":从DCOM上读取" + FileName + "文件的数据时失败，原因:文件不在文件目录中.");
+                FileData = null;
+                return RSERV_ERR_TYPE.RSERV_ERR_INPARAM;
+            }
 
             try
             {
@@ -678,6 +684,12 @@ namespace MISAREN.DCOM.Remoting
             {
                 logger.PublishMsg(LogLevel.Debug, "终端用户" + istName + ":从DCOM上读取" + FileName + "文件的数据时失败，原因:" + EtyServerReturnVal.ConvertReturnValToChineseText(retVal));
                 return retVal;
+            }
+            if (!isInFileDirs(FileName))
+            {
+                logger.PublishMsg(LogLevel.Warn, true, "终端用户" + istName + ":从DCOM上读取" + FileName + "文件的数据时失败，原因:文件不在文件目录中.");
+                FileData = null;
+                return RSERV_ERR_TYPE.RSERV_ERR_INPARAM;
             }
 
             try
@@ -818,6 +830,19 @@ namespace MISAREN.DCOM.Remoting
             {
                 return false;
             }
+        }
+
+        /// <summary>
+        /// 判断文件是否位于终端可取文件的目录(GetFileList列出的目录)下
+        /// </summary>
+        private bool isInFileDirs(string _fileFullName)
+        {
+            foreach (DCOM_FILE_TYPE fileType in Enum.GetValues(typeof(DCOM_FILE_TYPE)))
+            {
+                if (isInDir(_fileFullName, getFileBaseDir(fileType)))
+                    return true;
+            }
+            return false;
         }
 
         /// <summary>
@@ -964,9 +989,8 @@ namespace MISAREN.DCOM.Remoting
             {
                 if (_channel == null)
                 {
-                    //创建Provider对象 例如有客户端传递过来的对象为一个结构体类型，默认Net是不允许传送结构体，
-                    //所以必须加上TypeFilterLevel.Full参数
-                    serverProvider.TypeFilterLevel = TypeFilterLevel.Full;
+                    //创建Provider对象 客户端传递过来的可序列化对象(包括结构体)在Low级别下即可反序列化
+                    serverProvider.TypeFilterLevel = TypeFilterLevel.Low;
 
                     IDictionary idic = new Hashtable();
                     idic["port"] = RemotingConfig.RemotingPort;

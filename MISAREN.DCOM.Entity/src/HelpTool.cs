@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
+using System.Runtime.Serialization.Formatters;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Runtime.Serialization.Json;
 using System.Text;
@@ -48,7 +49,7 @@ namespace MISAREN.DCOM.Entity
         {
             using (MemoryStream ms = new MemoryStream(_data))
             {
-                return (T)new BinaryFormatter().Deserialize(ms);
+                return (T)new BinaryFormatter { FilterLevel = TypeFilterLevel.Low }.Deserialize(ms);
             }
         }
 

@@ -620,7 +620,7 @@ namespace MISAREN.DCOM.ISTBIZ
                 if (null == _channel)
                 {
                     //设置通道信息
-                    serverProvider.TypeFilterLevel = System.Runtime.Serialization.Formatters.TypeFilterLevel.Full;
+                    serverProvider.TypeFilterLevel = System.Runtime.Serialization.Formatters.TypeFilterLevel.Low;
                     Hashtable channelProperty = new Hashtable();
                     channelProperty["port"] = RemotingConfig.RemotingPort;
                     _channel = new TcpChannel(channelProperty, clientProvider, serverProvider);

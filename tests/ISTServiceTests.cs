@@ -198,6 +198,26 @@ namespace DCOM.Tests
         }
 
         [Fact]
+        public void PagedVoucherQueryCountsAndListsOnlyTheGroupsVouchers()
+        {
+            AsTerminal<IVoucher>("admin", "IVoucher", vouchers =>
+            {
+                foreach (int group in new[] { 6, 9 })
+                {
+                    int id;
+                    Assert.Equal(RSERV_ERR_TYPE.OK, vouchers.Fill(new VoucherInfo { GroupID = group, jszh = NewName("P"), bz = "RMB", skyhzh = "622", hkje = 1m, zy = "page", HYDH = "H1", TradeDate = DateTime.Today, ywlb = "01", type = 1, filler = 2, fillerName = "filler" }, out id));
+                }
+                int pages, count;
+                List<EtyInfoRecord> records;
+                Assert.Equal(RSERV_ERR_TYPE.OK, vouchers.GetInfoRecordListOfPage(9, "State>=0", 0, 1000, out pages, out count, out records));
+                Assert.NotEmpty(records);
+                Assert.All(records, record => Assert.Equal(9, record.GroupID));
+                Assert.Equal(RSERV_ERR_TYPE.OK, vouchers.GetInfoRecordListOfPage(9, "State>=0", 0, 1000, out pages, out count));
+                Assert.Equal(records.Count, count);
+            });
+        }
+
+        [Fact]
         public void ZDGDCashDeductionIsTakenFromTheQuotaAndOneBeyondTheRemainIsRefused()
         {
             string account = NewName("Z");

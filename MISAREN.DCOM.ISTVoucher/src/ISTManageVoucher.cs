@@ -177,7 +177,7 @@ namespace MISAREN.DCOM.ISTVoucher
         {
             List<EtyInfoRecord> etyInfoRecords = new List<EtyInfoRecord>();
             VoucherDataSet voucherDataSet = null;
-            if (GetVoucherInfoListOfSQLiteDB(Voucher_InfoName, out etyInfoRecords))
+            if (GetVoucherInfoListOfSQLiteDB(Voucher_InfoName, out etyInfoRecords) && etyInfoRecords != null)
             {
                 voucherDataSet = SQLiteDBTransDataSet(etyInfoRecords);
             }
@@ -2916,8 +2916,9 @@ namespace MISAREN.DCOM.ISTVoucher
                 string curSQLStr = "";
                 SQLiteCommand curSQLiteCommand = new SQLiteCommand();
                 curSQLiteCommand.Connection = curConnection;
+                curSQLiteCommand.Parameters.AddWithValue("@GroupID", groupID);
                 //获取总数
-                curSQLStr = "SELECT COUNT(*) as dc  FROM VoucherInfo WHERE " + whereClause;
+                curSQLStr = "SELECT COUNT(*) as dc  FROM (SELECT * FROM VoucherInfo WHERE " + whereClause + ") WHERE GroupID=@GroupID";
                 curSQLiteCommand.CommandText = curSQLStr;
                 curSQLiteCommand.ExecuteNonQuery();
                 SQLiteDataReader reader = curSQLiteCommand.ExecuteReader();
@@ -2984,8 +2985,9 @@ namespace MISAREN.DCOM.ISTVoucher
                 string curSQLStr = "";
                 SQLiteCommand curSQLiteCommand = new SQLiteCommand();
                 curSQLiteCommand.Connection = curConnection;
+                curSQLiteCommand.Parameters.AddWithValue("@GroupID", groupID);
                 //获取总数
-                curSQLStr = "SELECT COUNT(*) as dc  FROM VoucherInfo WHERE " + whereClause;
+                curSQLStr = "SELECT COUNT(*) as dc  FROM (SELECT * FROM VoucherInfo WHERE " + whereClause + ") WHERE GroupID=@GroupID";
                 curSQLiteCommand.CommandText = curSQLStr;
                 curSQLiteCommand.ExecuteNonQuery();
                 SQLiteDataReader reader = curSQLiteCommand.ExecuteReader();
@@ -3006,7 +3008,7 @@ namespace MISAREN.DCOM.ISTVoucher
                 reader.Close();
 
                 //查询所需页的内容
-                curSQLStr = "SELECT * FROM VoucherInfo  WHERE " + whereClause + " " + OrderByIDClause + " LIMIT " + page * offset + "," + offset;
+                curSQLStr = "SELECT * FROM (SELECT * FROM VoucherInfo  WHERE " + whereClause + ") WHERE GroupID=@GroupID " + OrderByIDClause + " LIMIT " + page * offset + "," + offset;
                 curSQLiteCommand.CommandText = curSQLStr;
                 reader = curSQLiteCommand.ExecuteReader();
                 while (reader.Read())

@@ -6,6 +6,7 @@ using System.Net.Sockets;
 using System.Runtime.Remoting.Messaging;
 using System.Security.Cryptography;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Xml;
@@ -190,8 +191,8 @@ namespace DCOM.Tests
             }
         }
 
-        [Fact]
-        public void ATerminalUserAddedOnTheMainAndTheMainsSettingsReachTheBackup()
+        // Adds a terminal user on the main; returns its name.
+        string addUserOnTheMain()
         {
             string name = "sync" + Guid.NewGuid().ToString("N").Substring(0, 8);
             remote<IUserCfg>("127.0.0.1", "IUserCfg", "admin", users =>
@@ -205,6 +206,13 @@ namespace DCOM.Tests
                 Assert.Equal(RSERV_ERR_TYPE.OK, users.Add(user));
                 Assert.Equal(RSERV_ERR_TYPE.OK, users.Logout());
             });
+            return name;
+        }
+
+        [Fact]
+        public void ATerminalUserAddedOnTheMainAndTheMainsSettingsReachTheBackup()
+        {
+            string name = addUserOnTheMain();
 
             // The backup asks every 10 s and copies the user file whose time changed.
             Assert.True(WaitFor(() => userFile(gateways.Backup).Contains("<Name>" + name + "</Name>"), 30), "the user did not reach the backup");
@@ -215,6 +223,20 @@ namespace DCOM.Tests
             config.Load(Path.Combine(gateways.Backup.Dir, "Config", "DCOMConfig.Cfg"));
             Assert.Equal("64", config.SelectSingleNode("//DCOMCfgInfo/SendRate/@value").Value);
             Assert.Equal("False", config.SelectSingleNode("//DCOMCfgInfo/IsDCOMMainPC/@value").Value);
+        }
+
+        [Fact]
+        public void AUserSyncThatFailsOnTheBackupIsTriedAgain()
+        {
+            Func<int> failures = () => Regex.Matches(gateways.Backup.Log(), "用户配置数据失败").Count;
+            int failed = failures();
+            string file = Path.Combine(gateways.Backup.Dir, "Config", "UserCfg.dat");
+            File.Delete(file);
+            Directory.CreateDirectory(file); // the backup cannot write its user file
+            string name = addUserOnTheMain();
+            Assert.True(WaitFor(() => failures() > failed, 30), "the backup did not fail to save the users");
+            Directory.Delete(file);
+            Assert.True(WaitFor(() => userFile(gateways.Backup).Contains("<Name>" + name + "</Name>"), 30), "the user did not reach the backup");
         }
 
         [Fact]

@@ -213,7 +213,6 @@ namespace MISAREN.DCOM.SyncDCOMMainPC
                                     try
                                     {
                                         logger.PublishMsg(LogLevel.Info, true, "SyncDCOMMainPCLog:开始同步D-COM网关主用机器(IP地址:" + ConfigInfoXML.GetInstance().DCOMMainPCAddress + ")资金账户配置数据！");
-                                        accountUpdateTime = item.LastTime;
 
                                         object data = null;
                                         SYNC_DCOMMainPC_RETURNTYPE qret = r_service.SyncDCOMMainPC_GetData(SYNC_DCOMMainPC_TYPE.Account, "", out data);
@@ -225,6 +224,7 @@ namespace MISAREN.DCOM.SyncDCOMMainPC
 
                                         if (data == null)
                                         {
+                                            accountUpdateTime = item.LastTime;
                                             return;
                                         }
 
@@ -233,6 +233,7 @@ namespace MISAREN.DCOM.SyncDCOMMainPC
                                         ISTCfg istCfg = new ISTCfg();
                                         istCfg.Save(accountData);
 
+                                        accountUpdateTime = item.LastTime;
                                         logger.PublishMsg(LogLevel.Info, true, "SyncDCOMMainPCLog:完成同步D-COM网关主用机器(IP地址:" + ConfigInfoXML.GetInstance().DCOMMainPCAddress + ")资金账户配置数据！");
 
                                     }
@@ -252,7 +253,6 @@ namespace MISAREN.DCOM.SyncDCOMMainPC
                                     try
                                     {
                                         logger.PublishMsg(LogLevel.Info, true, "SyncDCOMMainPCLog:开始同步D-COM网关主用机器(IP地址:" + ConfigInfoXML.GetInstance().DCOMMainPCAddress + ")用户配置数据！");
-                                        userUpdateTime = item.LastTime;
 
                                         object data = null;
                                         SYNC_DCOMMainPC_RETURNTYPE qret = r_service.SyncDCOMMainPC_GetData(SYNC_DCOMMainPC_TYPE.User, "", out data);
@@ -264,11 +264,13 @@ namespace MISAREN.DCOM.SyncDCOMMainPC
 
                                         if (data == null)
                                         {
+                                            userUpdateTime = item.LastTime;
                                             return;
                                         }
 
                                         UserDataSet userData = data as UserDataSet;
                                         ISTUserCfg.Save(userData);
+                                        userUpdateTime = item.LastTime;
                                         logger.PublishMsg(LogLevel.Info, true, "SyncDCOMMainPCLog:完成同步D-COM网关主用机器(IP地址:" + ConfigInfoXML.GetInstance().DCOMMainPCAddress + ")用户配置数据！");
                                     }
                                     catch (Exception ex)
@@ -287,7 +289,6 @@ namespace MISAREN.DCOM.SyncDCOMMainPC
                                     try
                                     {
                                         logger.PublishMsg(LogLevel.Info, true, "SyncDCOMMainPCLog:开始同步D-COM网关主用机器(IP地址:" + ConfigInfoXML.GetInstance().DCOMMainPCAddress + ")RTGS配置数据！");
-                                        rtgsUpdateTime = item.LastTime;
 
                                         object data = null;
                                         SYNC_DCOMMainPC_RETURNTYPE qret = r_service.SyncDCOMMainPC_GetData(SYNC_DCOMMainPC_TYPE.RTGS, "", out data);
@@ -299,11 +300,13 @@ namespace MISAREN.DCOM.SyncDCOMMainPC
 
                                         if (data == null)
                                         {
+                                            rtgsUpdateTime = item.LastTime;
                                             return;
                                         }
 
                                         RTGSConfigDS rtgsCfg = data as RTGSConfigDS;
                                         ISTManageVoucher.SaveRTGSCfgFile(rtgsCfg);
+                                        rtgsUpdateTime = item.LastTime;
                                         logger.PublishMsg(LogLevel.Info, true, "SyncDCOMMainPCLog:完成同步D-COM网关主用机器(IP地址:" + ConfigInfoXML.GetInstance().DCOMMainPCAddress + ")RTGS配置数据！");
                                     }
                                     catch (Exception ex)
@@ -322,7 +325,6 @@ namespace MISAREN.DCOM.SyncDCOMMainPC
                                     try
                                     {
                                         logger.PublishMsg(LogLevel.Info, true, "SyncDCOMMainPCLog:开始同步D-COM网关主用机器(IP地址:" + ConfigInfoXML.GetInstance().DCOMMainPCAddress + ")资金上行指令缓存数据！");
-                                        voucherXSDUpdateTime = item.LastTime;
 
                                         object data = null;
                                         SYNC_DCOMMainPC_RETURNTYPE qret = r_service.SyncDCOMMainPC_GetData(SYNC_DCOMMainPC_TYPE.VoucherXSD, "", out data);
@@ -334,12 +336,14 @@ namespace MISAREN.DCOM.SyncDCOMMainPC
 
                                         if (data == null)
                                         {
+                                            voucherXSDUpdateTime = item.LastTime;
                                             return;
                                         }
 
                                         VoucherDataSet voucherData = data as VoucherDataSet;
                                         ISTManageVoucher.Save(voucherData);
 
+                                        voucherXSDUpdateTime = item.LastTime;
                                         logger.PublishMsg(LogLevel.Info, true, "SyncDCOMMainPCLog:完成同步D-COM网关主用机器(IP地址:" + ConfigInfoXML.GetInstance().DCOMMainPCAddress + ")资金上行指令缓存数据！");
                                     }
                                     catch (Exception ex)
@@ -369,7 +373,6 @@ namespace MISAREN.DCOM.SyncDCOMMainPC
                                         try
                                         {
                                             logger.PublishMsg(LogLevel.Info, true, "SyncDCOMMainPCLog:开始同步D-COM网关主用机器(IP地址:" + ConfigInfoXML.GetInstance().DCOMMainPCAddress + ")" + item.BizName + "业务(XML指令)上行指令缓存数据！");
-                                            xmlUpdateTime[item.BizName] = item.LastTime;
 
                                             object data = null;
                                             SYNC_DCOMMainPC_RETURNTYPE qret = r_service.SyncDCOMMainPC_GetData(SYNC_DCOMMainPC_TYPE.XMLXSD, item.BizName, out data);
@@ -381,12 +384,14 @@ namespace MISAREN.DCOM.SyncDCOMMainPC
 
                                             if (data == null)
                                             {
+                                                xmlUpdateTime[item.BizName] = item.LastTime;
                                                 return;
                                             }
 
                                             BizInfo bizInfo = data as BizInfo;
                                             ISTManageBIZ.Save(bizInfo);
 
+                                            xmlUpdateTime[item.BizName] = item.LastTime;
                                             logger.PublishMsg(LogLevel.Info, true, "SyncDCOMMainPCLog:完成同步D-COM网关主用机器(IP地址:" + ConfigInfoXML.GetInstance().DCOMMainPCAddress + ")" + item.BizName + "业务(XML指令)上行指令缓存数据！");
                                         }
                                         catch (Exception ex)
@@ -415,7 +420,6 @@ namespace MISAREN.DCOM.SyncDCOMMainPC
                                     try
                                     {
                                         logger.PublishMsg(LogLevel.Info, true, "SyncDCOMMainPCLog:开始同步D-COM网关主用机器(IP地址:" + ConfigInfoXML.GetInstance().DCOMMainPCAddress + ")DCOM配置数据(" + item.BizName + ")数据！");
-                                        dcomCfgUpdateTime[item.BizName] = item.LastTime;
 
                                         object data = null;
                                         SYNC_DCOMMainPC_RETURNTYPE qret = r_service.SyncDCOMMainPC_GetData(SYNC_DCOMMainPC_TYPE.DCOMCfg, item.BizName, out data);
@@ -427,6 +431,7 @@ namespace MISAREN.DCOM.SyncDCOMMainPC
 
                                         if (data == null)
                                         {
+                                            dcomCfgUpdateTime[item.BizName] = item.LastTime;
                                             return;
                                         }
 
@@ -461,6 +466,7 @@ namespace MISAREN.DCOM.SyncDCOMMainPC
                                                 break;
                                         }
 
+                                        dcomCfgUpdateTime[item.BizName] = item.LastTime;
                                         logger.PublishMsg(LogLevel.Info, true, "SyncDCOMMainPCLog:完成同步D-COM网关主用机器(IP地址:" + ConfigInfoXML.GetInstance().DCOMMainPCAddress + ")DCOM配置数据(" + item.BizName + ")！");
                                     }
                                     catch (Exception ex)
@@ -479,7 +485,6 @@ namespace MISAREN.DCOM.SyncDCOMMainPC
                                     try
                                     {
                                         logger.PublishMsg(LogLevel.Info, true, "SyncDCOMMainPCLog:开始同步D-COM网关主用机器(IP地址:" + ConfigInfoXML.GetInstance().DCOMMainPCAddress + ")自动勾单配置数据！");
-                                        zdgdUpdateTime = item.LastTime;
 
                                         object data = null;
                                         SYNC_DCOMMainPC_RETURNTYPE qret = r_service.SyncDCOMMainPC_GetData(SYNC_DCOMMainPC_TYPE.ZDGDCfg, "", out data);
@@ -491,12 +496,14 @@ namespace MISAREN.DCOM.SyncDCOMMainPC
 
                                         if (data == null)
                                         {
+                                            zdgdUpdateTime = item.LastTime;
                                             return;
                                         }
 
                                         EtySyncDCOMMainPC_ZDGDCfgData zdgdCfgData = data as EtySyncDCOMMainPC_ZDGDCfgData;
                                         ISTCfg.SaveZDGDSyncData(zdgdCfgData);
 
+                                        zdgdUpdateTime = item.LastTime;
                                         logger.PublishMsg(LogLevel.Info, true, "SyncDCOMMainPCLog:完成同步D-COM网关主用机器(IP地址:" + ConfigInfoXML.GetInstance().DCOMMainPCAddress + ")自动勾单配置数据！");
 
                                     }
@@ -516,7 +523,6 @@ namespace MISAREN.DCOM.SyncDCOMMainPC
                                     try
                                     {
                                         logger.PublishMsg(LogLevel.Info, true, "SyncDCOMMainPCLog:开始同步D-COM网关主用机器(IP地址:" + ConfigInfoXML.GetInstance().DCOMMainPCAddress + ")资金上行指令缓存数据！");
-                                        voucherDB3UpdateTime = item.LastTime;
 
                                         object data = null;
                                         SYNC_DCOMMainPC_RETURNTYPE qret = r_service.SyncDCOMMainPC_GetData(SYNC_DCOMMainPC_TYPE.VoucherDB3, "", out data);
@@ -528,12 +534,14 @@ namespace MISAREN.DCOM.SyncDCOMMainPC
 
                                         if (data == null)
                                         {
+                                            voucherDB3UpdateTime = item.LastTime;
                                             return;
                                         }
 
                                         List<EtyInfoRecord> vouIRLst = data as List<EtyInfoRecord>;
                                         ISTManageVoucher.Save(vouIRLst);
 
+                                        voucherDB3UpdateTime = item.LastTime;
                                         logger.PublishMsg(LogLevel.Info, true, "SyncDCOMMainPCLog:完成同步D-COM网关主用机器(IP地址:" + ConfigInfoXML.GetInstance().DCOMMainPCAddress + ")资金上行指令缓存数据！");
                                     }
                                     catch (Exception ex)
@@ -563,7 +571,6 @@ namespace MISAREN.DCOM.SyncDCOMMainPC
                                         try
                                         {
                                             logger.PublishMsg(LogLevel.Info, true, "SyncDCOMMainPCLog:开始同步D-COM网关主用机器(IP地址:" + ConfigInfoXML.GetInstance().DCOMMainPCAddress + ")" + item.BizName + "业务(XML指令)上行指令缓存数据！");
-                                            xmlUpdateTime[item.BizName] = item.LastTime;
 
                                             object data = null;
                                             SYNC_DCOMMainPC_RETURNTYPE qret = r_service.SyncDCOMMainPC_GetData(SYNC_DCOMMainPC_TYPE.XMLDB3, item.BizName, out data);
@@ -575,12 +582,14 @@ namespace MISAREN.DCOM.SyncDCOMMainPC
 
                                             if (data == null)
                                             {
+                                                xmlUpdateTime[item.BizName] = item.LastTime;
                                                 return;
                                             }
 
                                             Dictionary<string, List<EtyInfoRecord>> dicBizNameIRLst = data as Dictionary<string, List<EtyInfoRecord>>;
                                             ISTManageBIZ.Save(dicBizNameIRLst, item.BizName);
 
+                                            xmlUpdateTime[item.BizName] = item.LastTime;
                                             logger.PublishMsg(LogLevel.Info, true, "SyncDCOMMainPCLog:完成同步D-COM网关主用机器(IP地址:" + ConfigInfoXML.GetInstance().DCOMMainPCAddress + ")" + item.BizName + "业务(XML指令)上行指令缓存数据！");
                                         }
                                         catch (Exception ex)
@@ -600,7 +609,6 @@ namespace MISAREN.DCOM.SyncDCOMMainPC
                                     try
                                     {
                                         logger.PublishMsg(LogLevel.Info, true, "SyncDCOMMainPCLog:开始同步D-COM网关主用机器(IP地址:" + ConfigInfoXML.GetInstance().DCOMMainPCAddress + ")RTGS勾单操作数据！");
-                                        rtgsProcUpdateTime = item.LastTime;
 
                                         object data = null;
                                         SYNC_DCOMMainPC_RETURNTYPE qret = r_service.SyncDCOMMainPC_GetData(SYNC_DCOMMainPC_TYPE.RTGSPROC, "", out data);
@@ -612,11 +620,13 @@ namespace MISAREN.DCOM.SyncDCOMMainPC
 
                                         if (data == null)
                                         {
+                                            rtgsProcUpdateTime = item.LastTime;
                                             return;
                                         }
 
                                         List<EtyRTGSProcInfoItem> lstRTGSProcInfoItem = data as List<EtyRTGSProcInfoItem>;
                                         ISTManageVoucher.SaveRTGSProcInfoFile(lstRTGSProcInfoItem);
+                                        rtgsProcUpdateTime = item.LastTime;
                                         logger.PublishMsg(LogLevel.Info, true, "SyncDCOMMainPCLog:完成同步D-COM网关主用机器(IP地址:" + ConfigInfoXML.GetInstance().DCOMMainPCAddress + ")RTGS勾单操作数据！");
                                     }
                                     catch (Exception ex)

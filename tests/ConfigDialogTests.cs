@@ -10,6 +10,7 @@ using MISAREN.DCOM.Business;
 using MISAREN.DCOM.Configuration;
 using MISAREN.DCOM.Entity;
 using MISAREN.DCOM.Entity.XMLStreamUI;
+using MISAREN.DCOM.ISTUserManagement;
 using Xunit;
 
 namespace DCOM.Tests
@@ -225,6 +226,54 @@ namespace DCOM.Tests
             find<TextBox>("textBox_CaCertPath").Text = caCertPath;
             return save(seen);
         }
+
+        /// <summary>
+        /// 取消 on a window left untouched, then on one whose login mode changed and whose 新建 was cancelled, answering
+        /// OK to leaving unsaved. Returns the windows seen and whether the terminals' EKey right (-100) kept its value.
+        /// </summary>
+        public string[] CancelUntouchedAndChangedLoginMode(out bool eKeyRightKept)
+        {
+            List<string> seen = open("pageInst");
+            click("btnCancel", seen);
+            seen.Add("--");
+            bool useEKey = ConfigInfoXML.GetInstance().UseEKey;
+            System.Data.DataTable rights = ((System.Data.DataSet)ISTUserCfg.GetUserDataSet()).Tables["AuthList"];
+            rights.Rows.Add("-100", "EKey", "0", useEKey);
+            open("pageLogin");
+            find<RadioButton>(useEKey ? "radioButton_UseWithOutCert" : "radioButton_UseCert").Checked = true;
+            find<TabControl>("tabConfig").SelectedTab = find<TabPage>("pageInst");
+            click("btNewGroup", seen, dialog => dialog.CancelButton.PerformClick());
+            click("btnCancel", seen, Modals.Accept);
+            eKeyRightKept = useEKey.Equals(rights.Select("AuthCode = '-100'")[0]["NeedKey"]);
+            return seen.ToArray();
+        }
+
+        /// <summary>A new send rate, then 自动下载 switched on and off again.</summary>
+        public string[] SetSendRateAndSwitchAutoDownloadTwice(string send)
+        {
+            List<string> seen = open("pageConfigNet");
+            find<TextBox>("txtSendSpeed").Text = send;
+            CheckBox box = find<CheckBox>("cbAutoDnldManualMDTypeFile");
+            box.Checked = !box.Checked;
+            box.Checked = !box.Checked;
+            return save(seen);
+        }
+
+        /// <summary>Opens the window with the given number of days to keep files; returns the number it shows.</summary>
+        public decimal OpenWithStoredDays(int days)
+        {
+            int stored = ConfigInfoXML.GetInstance().StoreFileDateCount;
+            ConfigInfoXML.GetInstance().StoreFileDateCount = days;
+            try
+            {
+                open("c1fgOther");
+                return find<NumericUpDown>("nudStoreDate").Value;
+            }
+            finally
+            {
+                ConfigInfoXML.GetInstance().StoreFileDateCount = stored;
+            }
+        }
     }
 
     public class ConfigDialogFixture : IDisposable
@@ -367,6 +416,27 @@ namespace DCOM.Tests
             Assert.Equal("True", saved("UserEKey"));
             Assert.Equal("1", saved("CertMode"));
             Assert.Equal(ca, saved("CaCertPath"));
+        }
+
+        [Fact]
+        public void CancelAsksOnlyAfterAChangeAndWritesNothing()
+        {
+            bool eKeyRightKept;
+            Assert.Equal(new[] { "--", "新建分组接口", "请确认" }, dialogs.CancelUntouchedAndChangedLoginMode(out eKeyRightKept));
+            Assert.True(eKeyRightKept);
+        }
+
+        [Fact]
+        public void ACheckboxSwitchedBackKeepsTheOtherChangesToSave()
+        {
+            Assert.Equal(new[] { SAVE }, dialogs.SetSendRateAndSwitchAutoDownloadTwice("96"));
+            Assert.Equal("96", saved("SendRate"));
+        }
+
+        [Fact]
+        public void StoredDaysAboveTheBoxsDefaultMaximumAreShown()
+        {
+            Assert.Equal(200, dialogs.OpenWithStoredDays(200));
         }
 
         [Fact]

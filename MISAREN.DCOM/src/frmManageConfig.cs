@@ -305,6 +305,7 @@ namespace MISAREN.DCOM
             if (0 < storeFileDateCount)
             {
                 this.nudStoreDate.Enabled = true;
+                this.nudStoreDate.Maximum = Math.Max(this.nudStoreDate.Maximum, storeFileDateCount);
                 this.nudStoreDate.Value = storeFileDateCount;
                 this.cbStoreTime.Checked = false;
             }
@@ -460,6 +461,8 @@ namespace MISAREN.DCOM
             this.tabConfig.SelectedTab = this.pageInst;
             this.ctlInterface = _ctlInterface;
             this.parentWin = _parentWin;
+            // The init* calls above fire change handlers that set isDirty.
+            this.isDirty = false;
 		}
         /// <summary>
         /// This is the only signal that the dialog holds unsaved changes. btnOk_Click,
@@ -2073,10 +2076,6 @@ namespace MISAREN.DCOM
             {
                 userEKey = false; // 不使用证书和使用EKEY
             }
-			// Unlike the other settings, this value goes to ISTUserCfg straight away during
-			// updateData, not in saveConfigData. It therefore also runs when updateData is called
-			// only to prepare the add-group or add-user dialogs.
-			MISAREN.DCOM.ISTUserManagement.ISTUserCfg.UpdateISTEkeyCfg(userEKey);
 			
             // All five certificate fields are normalised the same way as the directories, even
             // though SetCertTextBox fills them with file paths. For example, "C:\app\cer\ca.pem"
@@ -2157,6 +2156,7 @@ namespace MISAREN.DCOM
             this.ctlInterface.SetAutoBackup(this.autoBackup);
            
             this.ctlInterface.SetUseEKey(this.userEKey);
+            MISAREN.DCOM.ISTUserManagement.ISTUserCfg.UpdateISTEkeyCfg(userEKey);
             // The date format goes straight onto the shared ConfigInfoXML instance, not through
             // ctlInterface. SaveConfig still persists it with the rest.
             this.config.DateTimeFormatShortDate = this.DateTimeFormatShortDate;
@@ -2717,9 +2717,7 @@ namespace MISAREN.DCOM
 
         private void cbAutoDnldManualMDTypeFile_CheckedChanged(object sender, System.EventArgs e)
         {
-            // Assigning rather than setting true means toggling back to the loaded value clears
-            // isDirty, including changes made on other pages.
-            this.isDirty = (this.cbAutoDnldManualMDTypeFile.Checked == this.autoDnldMDTypeFile) ? false : true;
+            this.isDirty |= (this.cbAutoDnldManualMDTypeFile.Checked != this.autoDnldMDTypeFile);
         }
 
         private void c1fgOther_Click(object sender, EventArgs e)
@@ -2935,8 +2933,7 @@ namespace MISAREN.DCOM
 
         private void cbAutoBackup_CheckedChanged(object sender, EventArgs e)
         {
-            // As with the other checkboxes, going back to the loaded value clears isDirty.
-            this.isDirty = (this.cbAutoBackup.Checked == this.autoBackup) ? false : true;
+            this.isDirty |= (this.cbAutoBackup.Checked != this.autoBackup);
         }
 
         private void btAddIP_Click(object sender, EventArgs e)
@@ -3012,7 +3009,7 @@ namespace MISAREN.DCOM
 
 		private void cbIsLogXMLData_CheckedChanged(object sender, EventArgs e)
 		{
-			this.isDirty = (this.cbIsLogXMLData.Checked == this.isLogXMLData) ? false : true;
+			this.isDirty |= (this.cbIsLogXMLData.Checked != this.isLogXMLData);
 		}
 
 		private void CreateXMLUser_Click(object sender, EventArgs e)

@@ -152,12 +152,15 @@ namespace MISAREN.DCOM.DBFile
 
 				// Position is the header plus whole records plus the field offset. Example:
 				// HeaderLen 129, RecLen 16, recno 2, offset 11 gives 129 + 32 + 11 = 172.
-				writer.BaseStream.Position = HeaderLen + RecLen*recno + fs.Offset;
-				writer.Write(byteVal);
+				lock(this)
+				{
+					writer.BaseStream.Position = HeaderLen + RecLen*recno + fs.Offset;
+					writer.Write(byteVal);
 
-				byte[] blank = new byte[fs.Length-byteVal.Length];
+					byte[] blank = new byte[fs.Length-byteVal.Length];
 
-				writer.Write(blank);
+					writer.Write(blank);
+				}
 			}
 			catch(ObjectDisposedException oe)
 			{
@@ -188,10 +191,13 @@ namespace MISAREN.DCOM.DBFile
 				// null.
 				if(FieldValue.Length > fs.Length) return(false);
 
-				_DBFFile.Seek(HeaderLen+RecLen*recno + fs.Offset, SeekOrigin.Begin);
+				lock(this)
+				{
+					_DBFFile.Seek(HeaderLen+RecLen*recno + fs.Offset, SeekOrigin.Begin);
 
-				byte[] byteVal = reader.ReadBytes(fs.Length);
-				FieldValue = ConvFunc.GetString(byteVal);
+					byte[] byteVal = reader.ReadBytes(fs.Length);
+					FieldValue = ConvFunc.GetString(byteVal);
+				}
 			}
 			catch(ObjectDisposedException oe)
 			{
@@ -849,8 +855,11 @@ namespace MISAREN.DCOM.DBFile
 					
 					try
 					{
-						_DBFFile.Seek(HeaderLen + RecLen * (recno+i), SeekOrigin.Begin);
-						_tmp = reader.ReadBytes(RecLen);
+						lock(this)
+						{
+							_DBFFile.Seek(HeaderLen + RecLen * (recno+i), SeekOrigin.Begin);
+							_tmp = reader.ReadBytes(RecLen);
+						}
 					}
 					catch(ObjectDisposedException oe)
 					{
@@ -936,8 +945,11 @@ namespace MISAREN.DCOM.DBFile
 					
 				try
 				{
-					_DBFFile.Seek(HeaderLen+RecLen*recno, SeekOrigin.Begin);
-					_tmp = reader.ReadBytes(RecLen);
+					lock(this)
+					{
+						_DBFFile.Seek(HeaderLen+RecLen*recno, SeekOrigin.Begin);
+						_tmp = reader.ReadBytes(RecLen);
+					}
 				}
 				catch(ObjectDisposedException oe)
 				{

@@ -267,6 +267,9 @@ namespace DCOM.Tests
         [Fact]
         public void AnUpdatedAuthListThatDoesNotParseLeavesTheRightsInForce()
         {
+            // The running program has made its folders (the update folder in FileTaskManager.CreateFileDir).
+            Directory.CreateDirectory(DCOMSystemBizFlag.ConfigFileDir);
+            Directory.CreateDirectory(ConfigInfoXML.GetInstance().UpdateFileDir);
             new ISTUserCfg();
             int rights = ISTUserCfg.GetUserDataSet().AuthList.Count;
             Assert.True(rights > 0);
